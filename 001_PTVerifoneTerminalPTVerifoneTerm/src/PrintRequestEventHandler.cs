@@ -1,0 +1,4 @@
+namespace PTVerifoneTerminal.PTVerifoneTerminal
+{
+    public delegate void PrintRequestEventHandler(object sender, string plainTextPrint);
+}

@@ -1,0 +1,4 @@
+namespace PTVerifoneTerminal.PTVerifoneTerminal
+{
+    public delegate void VimEventHandler(object sender, object result);
+}

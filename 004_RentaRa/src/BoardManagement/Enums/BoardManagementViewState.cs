@@ -1,0 +1,11 @@
+namespace RentaRa.BoardManagement.Enums
+{
+    public enum BoardManagementViewState
+    {
+        Regular,
+        MoveProducts,
+        MoveTable,
+        PartlyPay,
+        AddProduct
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace RentaRa.Common.Dialogs
+{
+    public interface IClosable
+    {
+        event EventHandler Closed;
+    }
+}

@@ -1,0 +1,9 @@
+namespace RentaRa.Common.Enums
+{
+    public enum EnumAutoPrintReceiptRule
+    {
+        Always,
+        Ask,
+        NotPrint
+    }
+}

@@ -1,0 +1,12 @@
+namespace RentaRa.ViewModel.PinCode
+{
+    public class PinCodeSettings
+    {
+        public PinCodeSettings(string userName)
+        {
+            UserName = userName;
+        }
+
+        public string UserName { get; }
+    }
+}

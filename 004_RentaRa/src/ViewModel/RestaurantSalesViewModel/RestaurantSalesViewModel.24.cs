@@ -1,0 +1,8 @@
+using GalaSoft.MvvmLight;
+
+namespace RentaRa.ViewModel.RestaurantSalesViewModel
+{
+    public partial class RestaurantSalesViewModel : ViewModelBase
+    {
+    }
+}

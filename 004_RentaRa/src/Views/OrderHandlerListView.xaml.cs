@@ -1,0 +1,25 @@
+using GalaSoft.MvvmLight.Messaging;
+using RentaRa.Model.GlobalObjects;
+using BriraDor.OrderHandlerEntity;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace RentaRa.Views
+{
+    /// <summary>
+    /// Interaction logic for OrderHandlerListView.xaml
+    /// </summary>
+    public partial class OrderHandlerListView : Window
+    {
+        public OrderHandlerListView()
+        {
+            PTWindowStack.ShowWaitCursor();
+            InitializeComponent();
+            this.Language = XmlLanguage.GetLanguage(System.Threading.Thread.CurrentThread.CurrentCulture.Name);
+            Messenger.Default.Send(this, "OrderHandlerListViewModel");
+            PTWindowStack.setWindow = OrderHandlerListViewWindow;
+            PTWindowStack.HideWaitCursor();
+        }
+    }
+}

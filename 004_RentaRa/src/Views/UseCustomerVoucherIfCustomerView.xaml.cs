@@ -1,0 +1,24 @@
+using GalaSoft.MvvmLight.Messaging;
+using RentaRa.Model.GlobalObjects;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RentaRa.Views
+{
+    /// <summary>
+    /// Interaction logic for UseCustomerVoucherIfCustomerView.xaml
+    /// </summary>
+    public partial class UseCustomerVoucherIfCustomerView : Window
+    {
+        public static UseCustomerVoucherIfCustomerView use_customer_voucher_if_customer_view;
+        public UseCustomerVoucherIfCustomerView()
+        {
+            PTWindowStack.ShowWaitCursor();
+            InitializeComponent();
+            use_customer_voucher_if_customer_view = this;
+            Messenger.Default.Send(this, "UseCustomerVoucherViewModel");
+            PTWindowStack.setWindow = UseCustomerVoucherIfCustomerWindow;
+            PTWindowStack.HideWaitCursor();
+        }
+    }
+}

@@ -1,0 +1,924 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DBScript
+{
+   public class DBVersion1007 : IDBVersion
+    {
+        public List<Tuple<int, string, string>> scriptList()
+        {
+            return new List<Tuple<int, string, string>>
+                {
+                    new Tuple<int, string, string>(1,"Responsive design changes and comments in product line cart",
+                    @"USE [SelviNix]
+-- =============================================
+-- Create Comment Column in ParkedOrders and ServerParkedOrders table
+-- =============================================
+IF NOT EXISTS(SELECT * FROM sys.columns
+WHERE Name = N'Comment' AND OBJECT_ID = OBJECT_ID(N'ParkedOrders')) 
+BEGIN
+ALTER TABLE ParkedOrders
+ADD [Comment] nvarchar(max) NULL;
+END
+
+
+IF NOT EXISTS(SELECT * FROM sys.columns
+WHERE Name = N'Comment' AND OBJECT_ID = OBJECT_ID(N'ServerParkedOrders')) 
+BEGIN
+ALTER TABLE ServerParkedOrders
+ADD [Comment] nvarchar(max) NULL;
+END
+
+---- 16 September 2016
+GO
+/****** Object:  StoredProcedure [dbo].[sp_MoveTables]    Script Date: 2016-09-16 12:21:44 ******/
+SET ANSI_NULLS ON
+GO
+SET QUOTED_IDENTIFIER ON
+GO
+ALTER PROCEDURE [dbo].[sp_MoveTables] @from_table_id int,
+@to_table_id int,
+@user_id int,
+@pos_id int,
+@IsSuccess int OUTPUT
+AS
+BEGIN
+
+  DECLARE @i int;
+  DECLARE @to_parked_order_uuid uniqueidentifier;
+  DECLARE @from_parked_order_uuid uniqueidentifier;
+  DECLARE @new_parked_order_uuid uniqueidentifier;
+  DECLARE @to_customer_id int;
+  DECLARE @from_customer_id int;
+  DECLARE @customer_id int = NULL;
+  DECLARE @current_datetime datetime = GetDate();
+  DECLARE @previous_datetime datetime = DATEADD(DAY, -1, GETDATE());
+  --DECLARE @tempCount int;
+
+  --:::: Created Temporary table variable to save old data of parked orders (source and destination tables)
+  DECLARE @TempExistingParkedOrderTable TABLE (
+    [TableId] int,
+    [LineNumber] [tinyint] NOT NULL,
+    [ProductId] [int] NOT NULL,
+    [ProductName] [nvarchar](150) NOT NULL,
+    [Quantity] [decimal](10, 2) NOT NULL,
+    [ProductPriceInclVat] [money] NOT NULL,
+    [ProductPriceExclVat] [money] NOT NULL,
+    [TotalProductPriceInclVat] [money] NOT NULL,
+    [TotalProductPriceExclVat] [money] NOT NULL,
+    [VatRateMultiplier] [float] NOT NULL,
+    [VatRatePercent] [decimal](10, 2) NULL,
+    [TotalVatAmount] [money] NOT NULL,
+    [DiscountPercentage] [real] NULL,
+    [ProductDiscount] [money] NULL,
+    [TotalProductDiscount] [money] NULL,
+    [PurchasePrice] [money] NULL,
+    [SubTotal] [money] NOT NULL,
+    [ParkedOrderUuid] [uniqueidentifier] NOT NULL,
+    [CustomerId] [int] NULL,
+    [PosId] [int] NOT NULL,
+    [CreatedDateTime] [datetime] NOT NULL,
+    [CreatedBy] [int] NOT NULL,
+    [UpdatedDateTime] [datetime] NULL,
+    [UpdatedBy] [int] NULL,
+    [IsActive] [bit] NOT NULL,
+    [IsDeleted] [bit] NOT NULL,
+    [IsTakeAway] [bit] NOT NULL,
+    [IsPriceChanged] [bit] NOT NULL,
+    [FailSyncAttemptCount] [tinyint] NULL,
+    [IsSyncSuccess] [bit] NOT NULL,
+    [SyncAttemptDate] [datetime] NULL,
+    [IsLocked] [bit] NOT NULL,
+    [IsBonged] [bit] NOT NULL,
+    [IsPaymentDone] [bit] NOT NULL,
+    [NormalPriceInclVat] [money] NULL,
+    [NormalPriceExclVat] [money] NULL,
+    [TakeAwayPriceInclVat] [money] NULL,
+    [TakeAwayPriceExclVat] [money] NULL,
+    [RowNumberUuid] [uniqueidentifier] NOT NULL,
+	[Comment] [nvarchar](max) NULL
+  )
+
+
+  BEGIN TRANSACTION;
+
+    BEGIN TRY
+      SET NOCOUNT ON;
+
+      BEGIN
+
+        --:::: set new parked order uuid to set for destination table
+        SET @new_parked_order_uuid = NEWID();
+
+        --:::: Save fromParkedOrderUuid(source table uuid) and customer id in variable
+        SELECT TOP 1
+          @from_parked_order_uuid = a.ParkedOrderUuid,
+          @from_customer_id = ISNULL(a.CustomerId, 0)
+        FROM --dbo.ParkedOrders po
+        (SELECT
+          po.IsDeleted,
+          po.IsPaymentDone,
+          po.ParkedOrderUuid,
+          po.TableId,
+          po.CustomerId
+        FROM dbo.ParkedOrders po
+        UNION ALL
+        SELECT
+          spo.IsDeleted,
+          spo.IsPaymentDone,
+          spo.ParkedOrderUuid,
+          spo.TableId,
+          spo.CustomerId
+        FROM dbo.ServerParkedOrders spo) a
+        WHERE a.TableId = @from_table_id
+        AND a.IsDeleted = 0
+        AND a.IsPaymentDone = 0
+
+        --:::: save old(existing) fromParkedOrderUuid(source table uuid) records(from both parked orders tables) in temporaray table
+        --:::: with IsDeleted=True, IsSync = False, CreatedDateTime = Previous day(so records sync first)
+        INSERT @TempExistingParkedOrderTable (TableId,
+        LineNumber,
+        ProductId,
+        ProductName,
+        Quantity,
+        ProductPriceInclVat,
+        ProductPriceExclVat,
+        TotalProductPriceInclVat,
+        TotalProductPriceExclVat,
+        VatRateMultiplier,
+        VatRatePercent,
+        TotalVatAmount,
+        DiscountPercentage,
+        ProductDiscount,
+        TotalProductDiscount,
+        PurchasePrice,
+        SubTotal,
+        ParkedOrderUuid,
+        CustomerId,
+        PosId,
+        CreatedDateTime,
+        CreatedBy,
+        UpdatedDateTime,
+        UpdatedBy,
+        IsActive,
+        IsDeleted,
+        IsTakeAway,
+        IsPriceChanged,
+        FailSyncAttemptCount,
+        IsSyncSuccess,
+        SyncAttemptDate,
+        IsLocked,
+        IsBonged,
+        IsPaymentDone,
+        NormalPriceInclVat,
+        NormalPriceExclVat,
+        TakeAwayPriceInclVat,
+        TakeAwayPriceExclVat,
+        RowNumberUuid,
+		Comment)
+          SELECT
+            po.TableId,
+            po.LineNumber,
+            po.ProductId,
+            po.ProductName,
+            po.Quantity,
+            po.ProductPriceInclVat,
+            po.ProductPriceExclVat,
+            po.TotalProductPriceInclVat,
+            po.TotalProductPriceExclVat,
+            po.VatRateMultiplier,
+            po.VatRatePercent,
+            po.TotalVatAmount,
+            po.DiscountPercentage,
+            po.ProductDiscount,
+            po.TotalProductDiscount,
+            po.PurchasePrice,
+            po.SubTotal,
+            po.ParkedOrderUuid,
+            po.CustomerId,
+            po.PosId,
+            @previous_datetime,
+            po.CreatedBy,
+            @current_datetime,--po.UpdatedDateTime,
+            po.UpdatedBy,
+            po.IsActive,
+            1,
+            po.IsTakeAway,
+            po.IsPriceChanged,
+            0,
+            0,
+            po.SyncAttemptDate,
+            po.IsLocked,
+            po.IsBonged,
+            po.IsPaymentDone,
+            po.NormalPriceInclVat,
+            po.NormalPriceExclVat,
+            po.TakeAwayPriceInclVat,
+            po.TakeAwayPriceExclVat,
+            po.RowNumberUuid,
+			po.Comment
+          FROM dbo.ParkedOrders po
+          WHERE po.ParkedOrderUuid = @from_parked_order_uuid
+          AND po.IsDeleted = 0
+          AND po.IsPaymentDone = 0
+
+
+        INSERT @TempExistingParkedOrderTable (TableId,
+        LineNumber,
+        ProductId,
+        ProductName,
+        Quantity,
+        ProductPriceInclVat,
+        ProductPriceExclVat,
+        TotalProductPriceInclVat,
+        TotalProductPriceExclVat,
+        VatRateMultiplier,
+        VatRatePercent,
+        TotalVatAmount,
+        DiscountPercentage,
+        ProductDiscount,
+        TotalProductDiscount,
+        PurchasePrice,
+        SubTotal,
+        ParkedOrderUuid,
+        CustomerId,
+        PosId,
+        CreatedDateTime,
+        CreatedBy,
+        UpdatedDateTime,
+        UpdatedBy,
+        IsActive,
+        IsDeleted,
+        IsTakeAway,
+        IsPriceChanged,
+        FailSyncAttemptCount,
+        IsSyncSuccess,
+        SyncAttemptDate,
+        IsLocked,
+        IsBonged,
+        IsPaymentDone,
+        NormalPriceInclVat,
+        NormalPriceExclVat,
+        TakeAwayPriceInclVat,
+        TakeAwayPriceExclVat,
+        RowNumberUuid,
+		Comment)
+          SELECT
+            po.TableId,
+            po.LineNumber,
+            po.ProductId,
+            po.ProductName,
+            po.Quantity,
+            po.ProductPriceInclVat,
+            po.ProductPriceExclVat,
+            po.TotalProductPriceInclVat,
+            po.TotalProductPriceExclVat,
+            po.VatRateMultiplier,
+            po.VatRatePercent,
+            po.TotalVatAmount,
+            po.DiscountPercentage,
+            po.ProductDiscount,
+            po.TotalProductDiscount,
+            po.PurchasePrice,
+            po.SubTotal,
+            po.ParkedOrderUuid,
+            po.CustomerId,
+            po.PosId,
+            @previous_datetime,
+            po.CreatedBy,
+            @current_datetime,--po.UpdatedDateTime,
+            po.UpdatedBy,
+            po.IsActive,
+            1,
+            po.IsTakeAway,
+            po.IsPriceChanged,
+            0,
+            0,
+            po.SyncAttemptDate,
+            po.IsLocked,
+            po.IsBonged,
+            po.IsPaymentDone,
+            po.NormalPriceInclVat,
+            po.NormalPriceExclVat,
+            po.TakeAwayPriceInclVat,
+            po.TakeAwayPriceExclVat,
+            po.RowNumberUuid,
+			po.Comment
+          FROM dbo.ServerParkedOrders po
+          WHERE po.ParkedOrderUuid = @from_parked_order_uuid
+          AND po.IsDeleted = 0
+          AND po.IsPaymentDone = 0
+
+
+        --select @tempCount=count( *) from @TempExistingParkedOrderTable;
+        --PRINT 'Count temp 1 ::' + cast(@tempCount AS varchar(20));
+
+        --:::: check if destination table is empty or parked, if already parked then save toParkedOrderUuid and Customer Id
+        IF EXISTS (SELECT
+            1
+          FROM --dbo.ParkedOrders po
+          (SELECT
+            po.IsDeleted,
+            po.IsPaymentDone,
+            po.ParkedOrderUuid,
+            po.TableId
+          FROM dbo.ParkedOrders po
+          UNION ALL
+          SELECT
+            spo.IsDeleted,
+            spo.IsPaymentDone,
+            spo.ParkedOrderUuid,
+            spo.TableId
+          FROM dbo.ServerParkedOrders spo) a
+          WHERE a.TableId = @to_table_id
+          AND a.IsDeleted = 0
+          AND a.IsPaymentDone = 0)
+        BEGIN
+          SELECT TOP 1
+            @i = ISNULL(MAX(a.LineNumber), 0) + 1,
+            @to_parked_order_uuid = a.ParkedOrderUuid,
+            @to_customer_id = ISNULL(a.CustomerId, 0)
+          FROM --dbo.ParkedOrders po
+          (SELECT
+            po.IsDeleted,
+            po.LineNumber,
+            po.CustomerId,
+            po.IsPaymentDone,
+            po.ParkedOrderUuid,
+            po.TableId
+          FROM dbo.ParkedOrders po
+          UNION ALL
+          SELECT
+            spo.IsDeleted,
+            spo.LineNumber,
+            spo.CustomerId,
+            spo.IsPaymentDone,
+            spo.ParkedOrderUuid,
+            spo.TableId
+          FROM dbo.ServerParkedOrders spo) a
+          WHERE a.TableId = @to_table_id
+          AND a.IsDeleted = 0
+          AND a.IsPaymentDone = 0
+          GROUP BY a.ParkedOrderUuid,
+                   a.CustomerId;
+
+
+
+          -- Save toParkedOrderUuid in variable
+          --SELECT
+          --  @from_parked_order_uuid = po.ParkedOrderUuid
+          --FROM dbo.ParkedOrders po
+          --WHERE po.TableId = @from_table_id
+          --AND po.IsDeleted = 0
+          --AND po.IsPaymentDone = 0
+          --PRINT 'destination table parked'
+
+          --:::: save old(existing) toParkedOrderUuid(destination table uuid) records(from both parked orders tables) in temporaray table
+          --:::: with IsDeleted=True, IsSync = False, CreatedDateTime = Previous day(so records sync first)
+          INSERT @TempExistingParkedOrderTable (TableId,
+          LineNumber,
+          ProductId,
+          ProductName,
+          Quantity,
+          ProductPriceInclVat,
+          ProductPriceExclVat,
+          TotalProductPriceInclVat,
+          TotalProductPriceExclVat,
+          VatRateMultiplier,
+          VatRatePercent,
+          TotalVatAmount,
+          DiscountPercentage,
+          ProductDiscount,
+          TotalProductDiscount,
+          PurchasePrice,
+          SubTotal,
+          ParkedOrderUuid,
+          CustomerId,
+          PosId,
+          CreatedDateTime,
+          CreatedBy,
+          UpdatedDateTime,
+          UpdatedBy,
+          IsActive,
+          IsDeleted,
+          IsTakeAway,
+          IsPriceChanged,
+          FailSyncAttemptCount,
+          IsSyncSuccess,
+          SyncAttemptDate,
+          IsLocked,
+          IsBonged,
+          IsPaymentDone,
+          NormalPriceInclVat,
+          NormalPriceExclVat,
+          TakeAwayPriceInclVat,
+          TakeAwayPriceExclVat,
+          RowNumberUuid,
+		  Comment)
+            SELECT
+              po.TableId,
+              po.LineNumber,
+              po.ProductId,
+              po.ProductName,
+              po.Quantity,
+              po.ProductPriceInclVat,
+              po.ProductPriceExclVat,
+              po.TotalProductPriceInclVat,
+              po.TotalProductPriceExclVat,
+              po.VatRateMultiplier,
+              po.VatRatePercent,
+              po.TotalVatAmount,
+              po.DiscountPercentage,
+              po.ProductDiscount,
+              po.TotalProductDiscount,
+              po.PurchasePrice,
+              po.SubTotal,
+              po.ParkedOrderUuid,
+              po.CustomerId,
+              po.PosId,
+              @previous_datetime,
+              po.CreatedBy,
+              @current_datetime,--po.UpdatedDateTime,
+              po.UpdatedBy,
+              po.IsActive,
+              1,
+              po.IsTakeAway,
+              po.IsPriceChanged,
+              0,
+              0,
+              po.SyncAttemptDate,
+              po.IsLocked,
+              po.IsBonged,
+              po.IsPaymentDone,
+              po.NormalPriceInclVat,
+              po.NormalPriceExclVat,
+              po.TakeAwayPriceInclVat,
+              po.TakeAwayPriceExclVat,
+              po.RowNumberUuid,
+			  po.Comment
+            FROM dbo.ParkedOrders po
+            WHERE po.ParkedOrderUuid = @to_parked_order_uuid
+            AND po.IsDeleted = 0
+            AND po.IsPaymentDone = 0
+
+
+          INSERT @TempExistingParkedOrderTable (TableId,
+          LineNumber,
+          ProductId,
+          ProductName,
+          Quantity,
+          ProductPriceInclVat,
+          ProductPriceExclVat,
+          TotalProductPriceInclVat,
+          TotalProductPriceExclVat,
+          VatRateMultiplier,
+          VatRatePercent,
+          TotalVatAmount,
+          DiscountPercentage,
+          ProductDiscount,
+          TotalProductDiscount,
+          PurchasePrice,
+          SubTotal,
+          ParkedOrderUuid,
+          CustomerId,
+          PosId,
+          CreatedDateTime,
+          CreatedBy,
+          UpdatedDateTime,
+          UpdatedBy,
+          IsActive,
+          IsDeleted,
+          IsTakeAway,
+          IsPriceChanged,
+          FailSyncAttemptCount,
+          IsSyncSuccess,
+          SyncAttemptDate,
+          IsLocked,
+          IsBonged,
+          IsPaymentDone,
+          NormalPriceInclVat,
+          NormalPriceExclVat,
+          TakeAwayPriceInclVat,
+          TakeAwayPriceExclVat,
+          RowNumberUuid,
+		  Comment)
+            SELECT
+              po.TableId,
+              po.LineNumber,
+              po.ProductId,
+              po.ProductName,
+              po.Quantity,
+              po.ProductPriceInclVat,
+              po.ProductPriceExclVat,
+              po.TotalProductPriceInclVat,
+              po.TotalProductPriceExclVat,
+              po.VatRateMultiplier,
+              po.VatRatePercent,
+              po.TotalVatAmount,
+              po.DiscountPercentage,
+              po.ProductDiscount,
+              po.TotalProductDiscount,
+              po.PurchasePrice,
+              po.SubTotal,
+              po.ParkedOrderUuid,
+              po.CustomerId,
+              po.PosId,
+              @previous_datetime,
+              po.CreatedBy,
+              @current_datetime,--po.UpdatedDateTime,
+              po.UpdatedBy,
+              po.IsActive,
+              1,
+              po.IsTakeAway,
+              po.IsPriceChanged,
+              0,
+              0,
+              po.SyncAttemptDate,
+              po.IsLocked,
+              po.IsBonged,
+              po.IsPaymentDone,
+              po.NormalPriceInclVat,
+              po.NormalPriceExclVat,
+              po.TakeAwayPriceInclVat,
+              po.TakeAwayPriceExclVat,
+              po.RowNumberUuid,
+			  po.Comment
+            FROM dbo.ServerParkedOrders po
+            WHERE po.ParkedOrderUuid = @to_parked_order_uuid
+            AND po.IsDeleted = 0
+            AND po.IsPaymentDone = 0
+
+        END
+        ELSE
+        BEGIN
+          SET @to_customer_id = -1;
+        END
+
+        IF (@to_customer_id = 0
+          AND @from_customer_id = 0)
+        BEGIN
+          SET @customer_id = NULL;
+        END
+        ELSE
+        IF (@to_customer_id = 0
+          AND @from_customer_id > 0)
+        BEGIN
+          --PRINT 'customer id condition'
+          SET @customer_id = @from_customer_id;
+
+          --:::: update records of destination tables with updated customer id and new guid
+          UPDATE dbo.ParkedOrders
+          SET dbo.ParkedOrders.CustomerId = @customer_id, -- int
+              dbo.ParkedOrders.PosId = @pos_id, -- int
+              dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              dbo.ParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ParkedOrders.UpdatedBy = @user_id -- int
+          WHERE dbo.ParkedOrders.TableId = @to_table_id
+
+          UPDATE dbo.ServerParkedOrders
+          SET dbo.ServerParkedOrders.CustomerId = @customer_id, -- int
+              dbo.ServerParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              dbo.ServerParkedOrders.PosId = @pos_id, -- int
+              dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ServerParkedOrders.UpdatedBy = @user_id -- int
+          WHERE dbo.ServerParkedOrders.TableId = @to_table_id
+
+        END
+        ELSE
+        IF (@to_customer_id > 0
+          AND @from_customer_id > 0)
+        BEGIN
+          SET @customer_id = @to_customer_id;
+        END
+        ELSE
+        IF (@to_customer_id > 0
+          AND @from_customer_id = 0)
+        BEGIN
+          SET @customer_id = @to_customer_id;
+        END
+
+        --:::: if destination table is empty
+        IF (@to_customer_id = -1)
+        BEGIN
+          --PRINT 'if destination table is empty'
+          --:::: update records of source tables with new guid and new table id(destination tableid)
+          UPDATE dbo.ParkedOrders
+          SET dbo.ParkedOrders.TableId = @to_table_id, -- int
+              dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              dbo.ParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ParkedOrders.UpdatedBy = @user_id, -- int
+              dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
+              dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
+          WHERE dbo.ParkedOrders.TableId = @from_table_id
+
+
+          UPDATE dbo.ServerParkedOrders
+          SET dbo.ServerParkedOrders.TableId = @to_table_id, -- int
+              dbo.ServerParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ServerParkedOrders.UpdatedBy = @user_id, -- int
+              dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
+              dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
+          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
+
+          --:::: insert records from server parked orders to main parked orders for SYNC
+          INSERT dbo.ParkedOrders (
+          --ParkedOrderId - this column value is auto-generated
+          TableId,
+          LineNumber,
+          ProductId,
+          ProductName,
+          Quantity,
+          ProductPriceInclVat,
+          ProductPriceExclVat,
+          TotalProductPriceInclVat,
+          TotalProductPriceExclVat,
+          VatRateMultiplier,
+          VatRatePercent,
+          TotalVatAmount,
+          DiscountPercentage,
+          ProductDiscount,
+          TotalProductDiscount,
+          PurchasePrice,
+          SubTotal,
+          ParkedOrderUuid,
+          CustomerId,
+          PosId,
+          CreatedDateTime,
+          CreatedBy,
+          UpdatedDateTime,
+          UpdatedBy,
+          IsActive,
+          IsDeleted,
+          IsTakeAway,
+          IsPriceChanged,
+          FailSyncAttemptCount,
+          IsSyncSuccess,
+          SyncAttemptDate,
+          IsLocked,
+          IsBonged,
+          IsPaymentDone,
+          NormalPriceInclVat,
+          NormalPriceExclVat,
+          TakeAwayPriceInclVat,
+          TakeAwayPriceExclVat,
+          RowNumberUuid,
+		  Comment)
+            SELECT
+              TableId,
+              LineNumber,
+              ProductId,
+              ProductName,
+              Quantity,
+              ProductPriceInclVat,
+              ProductPriceExclVat,
+              TotalProductPriceInclVat,
+              TotalProductPriceExclVat,
+              VatRateMultiplier,
+              VatRatePercent,
+              TotalVatAmount,
+              DiscountPercentage,
+              ProductDiscount,
+              TotalProductDiscount,
+              PurchasePrice,
+              SubTotal,
+              ParkedOrderUuid,
+              CustomerId,
+              PosId,
+              CreatedDateTime,
+              CreatedBy,
+              UpdatedDateTime,
+              UpdatedBy,
+              IsActive,
+              IsDeleted,
+              IsTakeAway,
+              IsPriceChanged,
+              FailSyncAttemptCount,
+              IsSyncSuccess,
+              SyncAttemptDate,
+              IsLocked,
+              IsBonged,
+              IsPaymentDone,
+              NormalPriceInclVat,
+              NormalPriceExclVat,
+              TakeAwayPriceInclVat,
+              TakeAwayPriceExclVat,
+              RowNumberUuid,
+			  Comment
+            FROM dbo.ServerParkedOrders spo
+            WHERE spo.TableId = @to_table_id
+
+          UPDATE dbo.ParkedOrders
+          SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
+          WHERE dbo.ParkedOrders.TableId = @to_table_id
+
+        END
+        ELSE
+        --:::: if destination table is NOT empty and already parked
+        BEGIN
+          --PRINT 'if destination table is NOT empty and already parked'
+          UPDATE dbo.ParkedOrders
+          SET dbo.ParkedOrders.TableId = @to_table_id, -- int
+              dbo.ParkedOrders.LineNumber = @i,
+              @i = @i + 1, -- tinyint
+              dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              -- dbo.ParkedOrders.ParkedOrderUuid = @to_parked_order_uuid, -- uniqueidentifier
+              dbo.ParkedOrders.CustomerId = @customer_id, -- int
+              dbo.ParkedOrders.PosId = @pos_id, -- int
+              dbo.ParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ParkedOrders.UpdatedBy = @user_id, -- int
+              dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
+              dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
+          WHERE dbo.ParkedOrders.TableId = @from_table_id
+          OR dbo.ParkedOrders.TableId = @to_table_id
+
+
+          UPDATE dbo.ServerParkedOrders
+          SET dbo.ServerParkedOrders.TableId = @to_table_id, -- int
+              dbo.ServerParkedOrders.LineNumber = @i,
+              @i = @i + 1, -- tinyint
+              dbo.ServerParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, -- uniqueidentifier
+              --dbo.ServerParkedOrders.ParkedOrderUuid = @to_parked_order_uuid, -- uniqueidentifier
+              dbo.ServerParkedOrders.CustomerId = @customer_id, -- int
+              dbo.ServerParkedOrders.PosId = @pos_id, -- int
+              dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
+              dbo.ServerParkedOrders.UpdatedBy = @user_id, -- int
+              dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
+              dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
+          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
+          OR dbo.ServerParkedOrders.TableId = @to_table_id
+
+          --:::: insert records from server parked orders to main parked orders for SYNC
+          INSERT dbo.ParkedOrders (
+          --ParkedOrderId - this column value is auto-generated
+          TableId,
+          LineNumber,
+          ProductId,
+          ProductName,
+          Quantity,
+          ProductPriceInclVat,
+          ProductPriceExclVat,
+          TotalProductPriceInclVat,
+          TotalProductPriceExclVat,
+          VatRateMultiplier,
+          VatRatePercent,
+          TotalVatAmount,
+          DiscountPercentage,
+          ProductDiscount,
+          TotalProductDiscount,
+          PurchasePrice,
+          SubTotal,
+          ParkedOrderUuid,
+          CustomerId,
+          PosId,
+          CreatedDateTime,
+          CreatedBy,
+          UpdatedDateTime,
+          UpdatedBy,
+          IsActive,
+          IsDeleted,
+          IsTakeAway,
+          IsPriceChanged,
+          FailSyncAttemptCount,
+          IsSyncSuccess,
+          SyncAttemptDate,
+          IsLocked,
+          IsBonged,
+          IsPaymentDone,
+          NormalPriceInclVat,
+          NormalPriceExclVat,
+          TakeAwayPriceInclVat,
+          TakeAwayPriceExclVat,
+          RowNumberUuid,
+		  Comment)
+            SELECT
+              TableId,
+              LineNumber,
+              ProductId,
+              ProductName,
+              Quantity,
+              ProductPriceInclVat,
+              ProductPriceExclVat,
+              TotalProductPriceInclVat,
+              TotalProductPriceExclVat,
+              VatRateMultiplier,
+              VatRatePercent,
+              TotalVatAmount,
+              DiscountPercentage,
+              ProductDiscount,
+              TotalProductDiscount,
+              PurchasePrice,
+              SubTotal,
+              ParkedOrderUuid,
+              CustomerId,
+              PosId,
+              CreatedDateTime,
+              CreatedBy,
+              @current_datetime,--po.UpdatedDateTime,
+              UpdatedBy,
+              IsActive,
+              IsDeleted,
+              IsTakeAway,
+              IsPriceChanged,
+              FailSyncAttemptCount,
+              IsSyncSuccess,
+              SyncAttemptDate,
+              IsLocked,
+              IsBonged,
+              IsPaymentDone,
+              NormalPriceInclVat,
+              NormalPriceExclVat,
+              TakeAwayPriceInclVat,
+              TakeAwayPriceExclVat,
+              RowNumberUuid,
+			  Comment
+            FROM dbo.ServerParkedOrders spo
+            WHERE spo.TableId = @to_table_id
+
+
+          UPDATE dbo.ParkedOrders
+          SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
+          WHERE dbo.ParkedOrders.TableId = @to_table_id
+
+        END
+
+        --:::: insert temp table records in parkedOrders table
+        INSERT dbo.ParkedOrders (TableId,
+        LineNumber,
+        ProductId,
+        ProductName,
+        Quantity,
+        ProductPriceInclVat,
+        ProductPriceExclVat,
+        TotalProductPriceInclVat,
+        TotalProductPriceExclVat,
+        VatRateMultiplier,
+        VatRatePercent,
+        TotalVatAmount,
+        DiscountPercentage,
+        ProductDiscount,
+        TotalProductDiscount,
+        PurchasePrice,
+        SubTotal,
+        ParkedOrderUuid,
+        CustomerId,
+        PosId,
+        CreatedDateTime,
+        CreatedBy,
+        UpdatedDateTime,
+        UpdatedBy,
+        IsActive,
+        IsDeleted,
+        IsTakeAway,
+        IsPriceChanged,
+        FailSyncAttemptCount,
+        IsSyncSuccess,
+        SyncAttemptDate,
+        IsLocked,
+        IsBonged,
+        IsPaymentDone,
+        NormalPriceInclVat,
+        NormalPriceExclVat,
+        TakeAwayPriceInclVat,
+        TakeAwayPriceExclVat,
+        RowNumberUuid,
+		Comment)
+          SELECT
+            tepot.*
+          FROM @TempExistingParkedOrderTable tepot
+
+        --:::: Delete temp table records
+        DELETE FROM @TempExistingParkedOrderTable
+      --select @tempCount=count( *) from @TempExistingParkedOrderTable;
+      --PRINT 'Count temp 2 ::' + cast(@tempCount AS varchar(20));
+
+      COMMIT TRANSACTION
+
+
+
+      --  DELETE FROM @TempExistingParkedOrderTable
+      SET @IsSuccess = 1
+    END
+
+  END TRY
+
+  BEGIN CATCH
+    ROLLBACK TRANSACTION;
+
+    SET @IsSuccess = 0
+  END CATCH;
+
+  SELECT
+    @IsSuccess
+END
+
+
+
+"
+                    )
+                };
+
+        }
+    }
+}
