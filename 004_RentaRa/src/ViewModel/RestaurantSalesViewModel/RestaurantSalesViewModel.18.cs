@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Ioc;
 using System;
 using RentaRa.BoardManagement;
 using RentaRa.BoardManagement.Enums;
@@ -24,7 +23,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Adyen;
-using GalaSoft.MvvmLight.Threading;
 using Newtonsoft.Json.Serialization;
 using RentaRa.Controllers;
 using RentaRa.ITaskBarUpdates;
