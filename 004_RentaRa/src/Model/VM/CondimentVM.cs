@@ -1,0 +1,7 @@
+namespace RentaRa.Model.VM
+{
+    public class CondimentVM : CondimentBase
+    {
+        public int CondimentId { get; set; }
+    }
+}
