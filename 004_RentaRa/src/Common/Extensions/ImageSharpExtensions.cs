@@ -1,4 +1,5 @@
 using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.Advanced;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 
@@ -42,7 +43,7 @@ namespace RentaRa.Common.Extensions
 			byte[] values = new byte[widthBytes * image.Height];
 			for (int y = 0; y < image.Height; y++)
 			{
-				var span = image.GetPixelRowSpan(y);
+				var span = image.DangerousGetPixelRowMemory(y).Span;
 				int rowOffset = (y * widthBytes);
 				for (int x = 0; x < span.Length; x++)
 				{
