@@ -1,4 +1,3 @@
-using RentaRa.UserControls;
 using System.Windows;
 
 namespace RentaRa.Common

@@ -1,0 +1,93 @@
+using Newtonsoft.Json;
+using RentaRa.Model.VM;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using TelreVo.DTO.BoardManagement;
+
+namespace RentaRa.Common
+{
+    /// <summary>
+    /// Settings the program fetches while it runs: the back-office access token, the server time, the price rules.
+    /// </summary>
+    public static class CommonSettings
+    {
+        #region Public Fields
+
+        public static List<PriceRulesVM> _listPriceRules = new List<PriceRulesVM>();
+
+        #endregion Public Fields
+
+        #region Public Methods
+
+        /// <summary>
+        /// Logs in to the back office (api/v1/login) with the given user, or the API user of App.config when none is given,
+        /// and keeps the token in ApplicationVariables.AccessToken.
+        /// </summary>
+        public static string GetAccessToken(string username = "", string password = "")
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(username))
+                {
+                    username = ApplicationVariables.ApiUsername;
+                    password = ApplicationVariables.ApiPassword;
+                }
+
+                var request = (HttpWebRequest)WebRequest.Create(ApplicationVariables.ApiUrl + "api/v1/login");
+                request.Method = "POST";
+                request.ContentType = "application/json";
+                request.Accept = "application/json";
+                byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { username, password }));
+                request.ContentLength = body.Length;
+                using (var stream = request.GetRequestStream())
+                {
+                    stream.Write(body, 0, body.Length);
+                }
+
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var accessToken = JsonConvert.DeserializeObject<GetAccessToken>(reader.ReadToEnd());
+                    if (!string.IsNullOrEmpty(accessToken?.Token))
+                    {
+                        ApplicationVariables.AccessToken = accessToken.Token;
+                    }
+                    else
+                    {
+                        AppLog.Error("CommonSettings", "GetAccessToken", "No token: " + accessToken?.message, "");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CommonSettings", "GetAccessToken", ex.ToString(), "");
+            }
+
+            return ApplicationVariables.AccessToken;
+        }
+
+        /// <summary>
+        /// Reads the time of the database server into ApplicationVariables.ServerDateTime.
+        /// </summary>
+        public static void GetServerDateTimeOnStartup()
+        {
+            try
+            {
+                using (var baseDA = new BaseDA())
+                {
+                    ApplicationVariables.ServerDateTime = baseDA.PTDB.Database.SqlQuery<DateTime>("SELECT GETDATE()").Single();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CommonSettings", "GetServerDateTimeOnStartup", ex.ToString(), "");
+            }
+        }
+
+        #endregion Public Methods
+    }
+}
