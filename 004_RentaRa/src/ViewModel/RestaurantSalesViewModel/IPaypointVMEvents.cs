@@ -1,18 +1,8 @@
 using System.Windows;
-using CommonEntities;
-using CommonEntities.Model;
-using CommonEntities.RabbitMQ;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RentaRa.CustomWindow;
-using RentaRa.Entity;
-using RentaRa.IView;
 using RentaRa.Print;
-using RentaRa.Properties;
-using RentaRa.Resources.Classes.Implemented;
-using RentaRa.ViewModel.RestaurantSalesViewModel.TableOrder;
-using RentaRa.ViewModel.RestaurantSalesViewModel.User;
 using RentaRa.Views;
 using BriraDor;
 
