@@ -1,4 +1,3 @@
-using baxi_dotnet.base_classes;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
