@@ -137,7 +137,7 @@ namespace RentaRa.Common
             {
                 if (isShowWaitCursor)
                 {
-                    Views.PTWindowStack.ShowWaitCursor();
+                    SetWaitCursor(true);
                 }
 
                 if (NetworkInterface.GetIsNetworkAvailable() && !string.IsNullOrWhiteSpace(ApplicationVariables.ApiUrl))
@@ -169,12 +169,24 @@ namespace RentaRa.Common
             {
                 if (isShowWaitCursor)
                 {
-                    Views.PTWindowStack.HideWaitCursor();
+                    SetWaitCursor(false);
                 }
             }
 
             ApplicationVariables.IsInternetAvailable = isAvailable;
             return isAvailable;
+        }
+
+        private static void SetWaitCursor(bool isWaiting)
+        {
+            if (isWaiting)
+            {
+                Views.PTWindowStack.ShowWaitCursor();
+            }
+            else
+            {
+                Views.PTWindowStack.HideWaitCursor();
+            }
         }
 
         #endregion Internet
