@@ -98,6 +98,15 @@ namespace RentaRa.Common
 
         #endregion Payment methods
 
+        #region Order misc codes
+
+        /// <summary>
+        /// The OrderMisc type of a customer voucher prefill (the database's cash-settlement procedures sum OrderMisc rows of type 'CV').
+        /// </summary>
+        public static readonly string CustomerVoucherCode = "CV";
+
+        #endregion Order misc codes
+
         #region Terminal
 
         public static string IntegratedEcrSerial { get; set; }

@@ -1,3 +1,5 @@
+using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
+
 namespace RentaRa.ViewModel
 {
     /// <summary>
@@ -7,5 +9,22 @@ namespace RentaRa.ViewModel
     /// </summary>
     public class ViewModelLocator
     {
+        #region Private Fields
+
+        private static SalesViewModel _restaurantSalesViewModel;
+
+        #endregion Private Fields
+
+        #region Public Properties
+
+        /// <summary>
+        /// The view model of the sales screen (RestaurantSalesView, the main window).
+        /// </summary>
+        public SalesViewModel RestaurantSalesViewModel
+        {
+            get { return _restaurantSalesViewModel ?? (_restaurantSalesViewModel = new SalesViewModel()); }
+        }
+
+        #endregion Public Properties
     }
 }
