@@ -17,6 +17,8 @@ namespace RentaRa.SmartWaves
         private const string testUrl = "https://sandbox.smartwaves.cloud/MerchantAPI/";
         private const string prodAdminUrl = "https://api.smartwaves.cloud/AdminAPI/";
         private const string prodUrl = "https://api.smartwaves.cloud/MerchantAPI/";
+        // The MerchantAPI address set in App.config (SmartWavesUrl); when empty, the sandbox or the live one
+        public static string ConfiguredUrl = System.Configuration.ConfigurationManager.AppSettings["SmartWavesUrl"];
         private RequestPurchase PurchaseRequest { get; set; }
         private string SelectedClientId { get; set; }
 
@@ -34,6 +36,8 @@ namespace RentaRa.SmartWaves
         {
             get
             {
+                if (!string.IsNullOrEmpty(ConfiguredUrl))
+                    return ConfiguredUrl;
                 if (!ApplicationVariables.IsLiveServer)
                     return testUrl;
                 return prodUrl;
