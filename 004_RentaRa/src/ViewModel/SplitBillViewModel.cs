@@ -8,6 +8,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Newtonsoft.Json;
 using RentaRa.Common;
+using RentaRa.Common.Extensions;
 using RentaRa.Common.AppModuleHandler;
 using RentaRa.Model;
 using RentaRa.Model.VM;
@@ -37,7 +38,7 @@ namespace RentaRa.ViewModel
         /// <param name="discountValue">Percentage Value Convert into decimal</param>
         private void ApplyDiscountForTile(TilesVM tile, decimal discountValue)
         {
-            var pCategory = this.GetTileCategory(tile);
+            var pCategory = tile.GetTileCategory();
 
             //if the tile is gift card or prefill voucher, then its category should not get any discount
             if (tile.IsGiftCard == false && tile.IsPrefillVoucher == false)

@@ -14,6 +14,13 @@ namespace RentaRa.ViewModel
 
         private static SalesViewModel _restaurantSalesViewModel;
         private static PinCodeViewModel _pinCodeViewModel;
+        private static HoldOrdersViewModel _holdOrdersViewModel;
+        private static DepartmentStockViewModel _departmentStockViewModel;
+        private static UseGiftCardsViewModel _useGiftCardsViewModel;
+        private static UseCreditNotesViewModel _useCreditNotesViewModel;
+        private static AddCustomersViewModel _addCustomersViewModel;
+        private static SearchCustomersViewModel _searchCustomersViewModel;
+        private static SwitchUsersViewModel _switchUsersViewModel;
 
         #endregion Private Fields
 
@@ -30,6 +37,41 @@ namespace RentaRa.ViewModel
         public PinCodeViewModel PinCodeViewModel
         {
             get { return _pinCodeViewModel ?? (_pinCodeViewModel = new PinCodeViewModel()); }
+        }
+
+        public HoldOrdersViewModel HoldOrdersViewModel
+        {
+            get { return _holdOrdersViewModel ?? (_holdOrdersViewModel = new HoldOrdersViewModel()); }
+        }
+
+        public DepartmentStockViewModel DepartmentStockViewModel
+        {
+            get { return _departmentStockViewModel ?? (_departmentStockViewModel = new DepartmentStockViewModel()); }
+        }
+
+        public UseGiftCardsViewModel UseGiftCardsViewModel
+        {
+            get { return _useGiftCardsViewModel ?? (_useGiftCardsViewModel = new UseGiftCardsViewModel()); }
+        }
+
+        public UseCreditNotesViewModel UseCreditNotesViewModel
+        {
+            get { return _useCreditNotesViewModel ?? (_useCreditNotesViewModel = new UseCreditNotesViewModel()); }
+        }
+
+        public AddCustomersViewModel AddCustomersViewModel
+        {
+            get { return _addCustomersViewModel ?? (_addCustomersViewModel = new AddCustomersViewModel()); }
+        }
+
+        public SearchCustomersViewModel SearchCustomersViewModel
+        {
+            get { return _searchCustomersViewModel ?? (_searchCustomersViewModel = new SearchCustomersViewModel()); }
+        }
+
+        public SwitchUsersViewModel SwitchUsersViewModel
+        {
+            get { return _switchUsersViewModel ?? (_switchUsersViewModel = new SwitchUsersViewModel()); }
         }
 
         #endregion Public Properties

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using RentaRa.Helpers;
 
 namespace RentaRa.Views
 {
