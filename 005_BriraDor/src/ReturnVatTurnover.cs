@@ -1,0 +1,15 @@
+namespace BriraDor
+{
+    using System;
+    
+    public partial class ReturnVatTurnover
+    {
+        public int ReturnVatTurnoverId { get; set; }
+        public int CashSettlementId { get; set; }
+        public string VatRateTitle { get; set; }
+        public double VatRatePercent { get; set; }
+        public Nullable<decimal> Turnover { get; set; }
+        public Nullable<decimal> Vat { get; set; }
+        public Nullable<int> TotalProducts { get; set; }
+    }
+}
