@@ -1,0 +1,10 @@
+namespace Jaltanex.SelviNix.AppUpdater
+{
+    /// <summary>
+    /// A file of an update to download.
+    /// </summary>
+    public class DownloadFileInfo
+    {
+        public string DownloadUrl { get; set; }
+    }
+}
