@@ -1,4 +1,5 @@
 using TelreVo.Common;
+using TelreVo.DAO;
 using TelreVo.DTO;
 using TelreVo.Extensions;
 using System;
@@ -27,6 +28,27 @@ namespace TelreVo
         public OrderInfoClass ReceiveOrderInfo(string receiptNumber, string accessToken, string apiUrl, string headerName, string headerValuePrefix)
         {
             return Get<OrderInfoClass>("api/v1/orders/" + Uri.EscapeDataString(receiptNumber), accessToken, apiUrl, headerName, headerValuePrefix);
+        }
+
+        /// <summary>
+        /// Sends the orders of the POS that are not yet in the back office and marks each as synchronised or failed.
+        /// </summary>
+        public bool SendOrder(int posId, int totalOrderToSync, int maxAttemptForOrderSync, int syncAttemptDurationInHours, string accessToken, string apiUrl, string headerName, string headerValuePrefix)
+        {
+            bool isAllSent = true;
+            var orderDAO = new OrderDAO();
+            foreach (OrderDTO order in orderDAO.GetOrdersByPosId(posId, totalOrderToSync, maxAttemptForOrderSync, syncAttemptDurationInHours))
+            {
+                var request = ApiRequest.Create(apiUrl + "api/v1/orders", ApiRequest.PostMethod, headerName, headerValuePrefix, accessToken);
+                var response = ApiRequest.Send<ApiResponse>(request, order);
+                if (!response.status)
+                {
+                    AppLog.Error("TelreVoClass", "SendOrder", "order " + order.orderId + ": error code - " + response.code + " || error - " + response.message, "");
+                }
+                orderDAO.UpdateOrderSyncStatus(response.status, order.orderId, maxAttemptForOrderSync);
+                isAllSent &= response.status;
+            }
+            return isAllSent;
         }
 
         public ReturnOrdersResponse ReceiveReturnOrdersInfo(int orderId, string accessToken, string apiUrl, string headerName, string headerValuePrefix)

@@ -21,5 +21,6 @@ namespace BriraDor
         public int CreatedBy { get; set; }
         public Nullable<System.DateTime> UpdatedDateTime { get; set; }
         public Nullable<int> UpdatedBy { get; set; }
+        public Nullable<System.DateTime> ExpiryDate { get; set; }
     }
 }

@@ -32,6 +32,7 @@ namespace BriraDor
             modelBuilder.Entity<Customers>().HasKey(m => m.CustomerId);
             modelBuilder.Entity<CustomerVoucherCodes>().HasKey(m => m.CustomerVoucherCodeId);
             modelBuilder.Entity<Orders>().HasKey(m => m.OrderId);
+            modelBuilder.Entity<Payments>().HasKey(m => m.PaymentId);
             modelBuilder.Entity<PriceRules>().HasKey(m => m.PriceRuleId);
             modelBuilder.Entity<Products>().HasKey(m => m.ProductId);
             modelBuilder.Entity<Users>().HasKey(m => m.UserId);
@@ -60,7 +61,9 @@ namespace BriraDor
         public virtual DbSet<DualScreen> DualScreen { get; set; }
         public virtual DbSet<DualScreenDetails> DualScreenDetails { get; set; }
         public virtual DbSet<NetTurnover> NetTurnover { get; set; }
+        public virtual DbSet<OrderDetails> OrderDetails { get; set; }
         public virtual DbSet<Orders> Orders { get; set; }
+        public virtual DbSet<Payments> Payments { get; set; }
         public virtual DbSet<PaymentMethodTurnover> PaymentMethodTurnover { get; set; }
         public virtual DbSet<PriceRules> PriceRules { get; set; }
         public virtual DbSet<Products> Products { get; set; }

@@ -9,7 +9,7 @@ namespace TelreVo.DTO
     public class CashSettlementDTO
     {
         public int cashSettlementId { get; set; }
-        public int? cashSettlementNumber { get; set; }
+        public int cashSettlementNumber { get; set; }
         public decimal? openingBalance { get; set; }
         public decimal? calculatedCashBalance { get; set; }
         public decimal? countedCash { get; set; }
@@ -23,11 +23,11 @@ namespace TelreVo.DTO
         public int? issuedCreditNotesTransactions { get; set; }
         public string signDate { get; set; }
         public TimeSpan signTime { get; set; }
-        public DateTime? cashSettlementDate { get; set; }
-        public DateTime? createdDateTime { get; set; }
+        public DateTime cashSettlementDate { get; set; }
+        public DateTime createdDateTime { get; set; }
         public string comments { get; set; }
-        public int? posId { get; set; }
-        public int? posUserId { get; set; }
+        public int posId { get; set; }
+        public int posUserId { get; set; }
         public string userName { get; set; }
         public decimal? totalRoundOff { get; set; }
         public decimal? sumTerminal { get; set; }
@@ -41,7 +41,7 @@ namespace TelreVo.DTO
         public decimal? sumReturnTurnover { get; set; }
         public decimal? sumReturnVat { get; set; }
         public string terminalResponse { get; set; }
-        public bool? IsZReport { get; set; }
+        public bool IsZReport { get; set; }
         public decimal? grandTotalSales { get; set; }
         public decimal? grandTotalReturns { get; set; }
         public decimal? grandTotalNet { get; set; }
@@ -125,7 +125,7 @@ namespace TelreVo.DTO
     public class UserTurnoverDTO
     {
         public int cashSettlementId { get; set; }
-        public int? userId { get; set; }
+        public int userId { get; set; }
         public string name { get; set; }
         public decimal? turnoverExclVat { get; set; }
         public decimal? vat { get; set; }
@@ -133,19 +133,19 @@ namespace TelreVo.DTO
 
     public class CashTransactionsDTO
     {
-        public int cashSettlementId { get; set; }
+        public int? cashSettlementId { get; set; }
         public decimal? amount { get; set; }
         public string description { get; set; }
-        public DateTime? createdDateTime { get; set; }
-        public int? userId { get; set; }
+        public DateTime createdDateTime { get; set; }
+        public int userId { get; set; }
     }
 
     public class CardProvidersDTO
     {
         public int cashSettlementId { get; set; }
         public string cardProviderName { get; set; }
-        public decimal? amount { get; set; }
-        public int? numberOfTransactions { get; set; }
+        public decimal amount { get; set; }
+        public int numberOfTransactions { get; set; }
     }
 
     public class CashSettlementListClass

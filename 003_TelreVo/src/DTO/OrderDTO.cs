@@ -47,10 +47,10 @@ namespace TelreVo.DTO
         public decimal totalProductPriceExcludingVat { get; set; }
         public decimal? purchasePrice { get; set; }
         public double vatrateMultiplier { get; set; }
-        public decimal vatratePercent { get; set; }
-        public decimal vatAmount { get; set; }
+        public decimal? vatratePercent { get; set; }
+        public decimal? vatAmount { get; set; }
         public decimal totalVatAmount { get; set; }
-        public decimal discountPercentage { get; set; }
+        public decimal? discountPercentage { get; set; }
         public decimal? productDiscount { get; set; }
         public decimal? totalProductDiscount { get; set; }
         public decimal handlingDiscount { get; set; }
