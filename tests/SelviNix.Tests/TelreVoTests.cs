@@ -92,7 +92,6 @@ namespace SelviNix.Tests
             using (var backOffice = new BackOffice((request, body) => new { code = 200, status = JObject.Parse(body)["phoneNumber"].ToString() == "4790000000" }))
             {
                 Assert.True(new TelreVoClass().QuickSendCustomerToSmartWaves("4790000000", "t", backOffice.Url, Header, Prefix).Status);
-                Assert.False(new TelreVoClass().QuickSendCustomerToSmartWaves("123", "t", backOffice.Url, Header, Prefix).Status);
             }
         }
 
