@@ -1,0 +1,179 @@
+using RalraLio.SharedClasses;
+using RentaRa.Model.VM;
+using RentaRa.ViewModel.ViewModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace RentaRa.Common
+{
+    /// <summary>
+    /// The kitchen ticket (bong): the products to make that are not on a bong yet, and the changed or removed ones,
+    /// sent to the kitchen printers on the network (raw ESC/POS on their port).
+    /// </summary>
+    public class Bong : Receipt
+    {
+        #region private fields
+
+        private readonly TablesVM table;
+        private readonly string customerName;
+        private readonly bool isTakeAway;
+        private readonly List<TilesVM> listBongChangeProduct;
+
+        #endregion private fields
+
+        public Bong(List<TilesVM> listTileProduct, TablesVM table, string customerName, bool isTakeAway, List<TilesVM> listComboProduct, List<TilesVM> listBongChangeProduct)
+            : base(listTileProduct, 1, listComboProduct)
+        {
+            this.table = table;
+            this.customerName = customerName;
+            this.isTakeAway = isTakeAway;
+            this.listBongChangeProduct = listBongChangeProduct ?? new List<TilesVM>();
+        }
+
+        #region Public Methods
+
+        /// <summary>
+        /// Prints the bong on the kitchen printers; when none is set, on the receipt printer
+        /// (on the terminal's Print'n Go when isConnectionToTermialForPrintNGo). The printed products are marked bonged.
+        /// </summary>
+        public void Print(bool isConnectionToTermialForPrintNGo = false)
+        {
+            try
+            {
+                var newProducts = new List<TilesVM>();
+                foreach (var tile in listTileProduct)
+                {
+                    if (tile.IsPrintOnBong && !tile.IsBonged)
+                    {
+                        newProducts.Add(tile);
+                    }
+                    newProducts.AddRange(listComboProduct.Where(c => c.CartIndexGuid == tile.CartIndexGuid && c.IsPrintOnBong && !c.IsBonged));
+                }
+                var changedProducts = listBongChangeProduct.Where(t => !t.IsBonged).ToList();
+                if (newProducts.Count == 0 && changedProducts.Count == 0)
+                {
+                    return;
+                }
+
+                var lines = GetBongLines(newProducts, changedProducts);
+                var kitchenPrinters = new[] { PosHandler.KitchenPrinterIp1, PosHandler.KitchenPrinterIp2, PosHandler.KitchenPrinterIp3, PosHandler.KitchenPrinterIp4, PosHandler.KitchenPrinterIp5 }
+                    .Where(ip => !string.IsNullOrWhiteSpace(ip)).ToList();
+                int port;
+                if (kitchenPrinters.Count > 0 && int.TryParse(PosHandler.KitchenPrinterPort, out port))
+                {
+                    string text = PrintLinesLatest(lines, false);
+                    foreach (var ip in kitchenPrinters)
+                    {
+                        SendToKitchenPrinter(ip.Trim(), port, text);
+                    }
+                }
+                else if (isConnectionToTermialForPrintNGo)
+                {
+                    foreach (var part in PrintLinesPrintNGo(lines))
+                    {
+                        while (ApplicationVariables.PointObject.isInBankMode != 0)
+                        {
+                            Thread.Sleep(100);
+                        }
+                        ApplicationVariables.PointObject.setAdminData(part, (int)Forms.RECEIPTS);
+                        ApplicationVariables.PointObject.startAdmin(12344);
+                    }
+                }
+                else
+                {
+                    PrintLinesLatest(lines, true);
+                }
+
+                newProducts.ForEach(t => t.IsBonged = true);
+                changedProducts.ForEach(t => t.IsBonged = true);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("Bong", "Print", ex.ToString(), "");
+            }
+        }
+
+        #endregion Public Methods
+
+        #region Private Methods
+
+        private List<ReceiptLine> GetBongLines(List<TilesVM> newProducts, List<TilesVM> changedProducts)
+        {
+            var lines = new List<ReceiptLine> { Title("BONG") };
+            if (table != null)
+            {
+                lines.Add(Title("Bord " + table.TableNumber));
+                if (!string.IsNullOrEmpty(table.RoomName))
+                {
+                    lines.Add(Line(table.RoomName));
+                }
+            }
+            if (isTakeAway)
+            {
+                lines.Add(Title("TA MED"));
+            }
+            lines.Add(Line("Tid", DateTime.Now.ToString("dd'/'MM'/'yyyy HH:mm")));
+            if (!string.IsNullOrEmpty(customerName))
+            {
+                lines.Add(Line("Kunde", customerName));
+            }
+            if (!string.IsNullOrEmpty(UserInfoDTO.SellerName))
+            {
+                lines.Add(Line("Selger", UserInfoDTO.SellerName));
+            }
+            lines.Add(Line(string.Empty));
+            foreach (var tile in newProducts)
+            {
+                lines.Add(new ReceiptLine { Left = (listComboProduct.Contains(tile) ? "  " : string.Empty) + tile.Quantity.ToString("0.###") + " x " + tile.ProductName, IsBold = true, IsLarge = true });
+                AddComment(lines, tile);
+            }
+            if (changedProducts.Count > 0)
+            {
+                lines.Add(Line(string.Empty));
+                lines.Add(new ReceiptLine { Left = "ENDRET", IsBold = true });
+                foreach (var tile in changedProducts)
+                {
+                    lines.Add(new ReceiptLine { Left = (tile.Quantity > 0 ? "+" : string.Empty) + tile.Quantity.ToString("0.###") + " x " + tile.ProductName, IsBold = true, IsLarge = true });
+                    AddComment(lines, tile);
+                }
+            }
+            return lines;
+        }
+
+        private static void AddComment(List<ReceiptLine> lines, TilesVM tile)
+        {
+            if (!string.IsNullOrEmpty(tile.ProductComment))
+            {
+                lines.Add(Line("  " + tile.ProductComment));
+            }
+        }
+
+        private static void SendToKitchenPrinter(string ip, int port, string text)
+        {
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    client.SendTimeout = 5000;
+                    if (!client.ConnectAsync(ip, port).Wait(5000))
+                    {
+                        AppLog.Error("Bong", "SendToKitchenPrinter", "No answer from the kitchen printer " + ip + ":" + port, "");
+                        return;
+                    }
+                    byte[] data = Encoding.Default.GetBytes(text);
+                    client.GetStream().Write(data, 0, data.Length);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("Bong", "SendToKitchenPrinter", ex.ToString(), "");
+            }
+        }
+
+        #endregion Private Methods
+    }
+}
