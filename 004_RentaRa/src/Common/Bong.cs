@@ -1,12 +1,9 @@
-using RalraLio.SharedClasses;
 using RentaRa.Model.VM;
-using RentaRa.ViewModel.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace RentaRa.Common
 {
@@ -37,8 +34,8 @@ namespace RentaRa.Common
         #region Public Methods
 
         /// <summary>
-        /// Prints the bong on the kitchen printers; when none is set, on the receipt printer
-        /// (on the terminal's Print'n Go when isConnectionToTermialForPrintNGo). The printed products are marked bonged.
+        /// Prints the bong on the kitchen printers; when none is set, on the receipt printer, unless the receipts
+        /// go to the payment terminal's Print'n Go (isConnectionToTermialForPrintNGo). The printed products are marked bonged.
         /// </summary>
         public void Print(bool isConnectionToTermialForPrintNGo = false)
         {
@@ -71,21 +68,14 @@ namespace RentaRa.Common
                         SendToKitchenPrinter(ip.Trim(), port, text);
                     }
                 }
-                else if (isConnectionToTermialForPrintNGo)
+                else if (!isConnectionToTermialForPrintNGo)
                 {
-                    foreach (var part in PrintLinesPrintNGo(lines))
-                    {
-                        while (ApplicationVariables.PointObject.isInBankMode != 0)
-                        {
-                            Thread.Sleep(100);
-                        }
-                        ApplicationVariables.PointObject.setAdminData(part, (int)Forms.RECEIPTS);
-                        ApplicationVariables.PointObject.startAdmin(12344);
-                    }
+                    PrintLinesLatest(lines, true);
                 }
                 else
                 {
-                    PrintLinesLatest(lines, true);
+                    AppLog.Info("Bong: no kitchen printer is set and the receipts go to the terminal; the bong is not printed");
+                    return;
                 }
 
                 newProducts.ForEach(t => t.IsBonged = true);
@@ -120,10 +110,6 @@ namespace RentaRa.Common
             if (!string.IsNullOrEmpty(customerName))
             {
                 lines.Add(Line("Kunde", customerName));
-            }
-            if (!string.IsNullOrEmpty(UserInfoDTO.SellerName))
-            {
-                lines.Add(Line("Selger", UserInfoDTO.SellerName));
             }
             lines.Add(Line(string.Empty));
             foreach (var tile in newProducts)

@@ -1,5 +1,3 @@
-using RentaRa.Common.Enums;
-using RentaRa.Model;
 using RentaRa.Model.VM;
 using RentaRa.Print.ESCPOSPrintingVariables;
 using System;

@@ -1,4 +1,3 @@
-using RentaRa.Model;
 using RentaRa.Print.ESCPOSPrintingVariables;
 using System;
 using System.Collections.Generic;

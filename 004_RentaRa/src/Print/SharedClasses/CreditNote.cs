@@ -1,6 +1,5 @@
 using RentaRa.Common;
-using RentaRa.Common.Enums;
-using RentaRa.ViewModel.ViewModel;
+using RentaRa.Model.VM;
 using System;
 using System.Collections.Generic;
 using Verifone.Vim.Api.Parameters;

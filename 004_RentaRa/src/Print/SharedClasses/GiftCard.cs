@@ -1,5 +1,4 @@
 using RentaRa.Common;
-using RentaRa.Common.Enums;
 using RentaRa.Model.VM;
 using System;
 using System.Collections.Generic;
