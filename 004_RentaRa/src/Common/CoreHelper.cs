@@ -335,5 +335,21 @@ namespace RentaRa.Common
         }
 
         #endregion Style
+
+        #region Printing
+
+        /// <summary>
+        /// The header of the printed reports (FlowDocument): the company name.
+        /// </summary>
+        public static void Print_header(System.Windows.Documents.Section section)
+        {
+            var header = new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(DepartmentHandler.CompanyName));
+            header.TextAlignment = TextAlignment.Center;
+            header.FontSize = 14;
+            header.FontWeight = FontWeights.Bold;
+            section.Blocks.Add(header);
+        }
+
+        #endregion Printing
     }
 }
