@@ -19,7 +19,7 @@ namespace RentaRa
             );
 
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<DualScreen10Window>(
-                this, "DualScreenViewModel"
+                this, "DualScreen10ViewModel"
             );
 
             PTWindowStack.HideWaitCursor();
@@ -28,7 +28,7 @@ namespace RentaRa
         public void SendMsgForInitializeComponent()
         {
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<DualScreen10Window>(
-                this, "DualScreenViewModel"
+                this, "DualScreen10ViewModel"
             );
         }
     }

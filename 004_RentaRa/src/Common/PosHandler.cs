@@ -66,6 +66,11 @@ namespace RentaRa.Common
         public static bool IsTipsVippsIntegratedEnabled { get; set; }
         public static bool IsVippsIntegratedEnabled { get; set; }
 
+        /// <summary>
+        /// The version of the program running now (the one before an update), which the Verifone terminal is told at login.
+        /// </summary>
+        public static Version PreviousAppVersion { get; set; } = typeof(PosHandler).Assembly.GetName().Version;
+
         #endregion Public Properties
 
         #region Public Methods

@@ -1,6 +1,5 @@
 using Adyen;
 using Adyen.Model.Nexo;
-using Adyen.Model.Nexo.Message;
 using Adyen.Model.Terminal;
 using Adyen.Security;
 using Adyen.Service;
@@ -10,7 +9,6 @@ using RentaRa.Common;
 using RentaRa.Common.Baxi;
 using RentaRa.Common.Enums;
 using RentaRa.Common.Vim;
-using RentaRa.Common.VISMA;
 using RentaRa.Model.AdyenTerminal;
 using RentaRa.Utils;
 using RentaRa.ViewModel.ViewModel;

@@ -18,6 +18,7 @@ using System.IO;
 using System.Globalization;
 using RentaRa.Model.ResponseModel;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
+using DualScreenWindow = RentaRa.DualScreen10Window;
 
 namespace RentaRa.ViewModel
 {

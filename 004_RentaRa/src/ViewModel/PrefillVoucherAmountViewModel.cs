@@ -7,7 +7,6 @@ using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using RentaRa.Views;
 using RentaRa.Common;
-using Xceed.Wpf.Toolkit;
 using System.Windows.Controls;
 using System.Printing;
 

@@ -9,18 +9,11 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Newtonsoft.Json;
 using RentaRa.Common;
 using RentaRa.Common.Extensions;
-using RentaRa.Common.AppModuleHandler;
 using RentaRa.Model;
 using RentaRa.Model.VM;
 using TelreVo;
-using TelreVo.CouchDB.DataSyncParameters;
-using RentaRa.View;
-using RentaRa.View.Order;
-using RentaRa.ViewModel.Base;
-using RentaRa.ViewModel.Commands;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using BriraDor;
-using Spark;
 
 namespace RentaRa.ViewModel
 {

@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using RentaRa.Model.GlobalObjects;
-using BriraDor.OrderHandlerEntity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using RentaRa.Model.GlobalObjects;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using RentaRa.SmartWaves;
 using System.Windows.Controls;
-using RentaRa.Model.GlobalObjects;
 
 namespace RentaRa.Views
 {

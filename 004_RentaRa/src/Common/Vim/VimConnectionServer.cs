@@ -1,5 +1,4 @@
 using RentaRa.Common.Enums;
-using RentaRa.Enums;
 using RentaRa.ViewModel.ViewModel;
 using RentaRa.Views.UserControls;
 using System;
@@ -12,7 +11,6 @@ using Verifone.Vim.Api.Common;
 using Verifone.Vim.Api.Common.Content;
 using Verifone.Vim.Api.Common.Token;
 using Verifone.Vim.Api.Configuration;
-using Verifone.Vim.Api.Configuration.Exceptions;
 using Verifone.Vim.Api.DeviceRequests.Display;
 using Verifone.Vim.Api.DeviceRequests.Input;
 using Verifone.Vim.Api.DeviceRequests.Print;

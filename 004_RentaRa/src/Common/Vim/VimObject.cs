@@ -1,10 +1,6 @@
 using Newtonsoft.Json;
 using RentaRa.Common.Helpers;
-using RentaRa.Enums;
-using RentaRa.Models;
-using RentaRa.ViewModel.ViewModelInitializer;
 using RentaRa.Views;
-using RentaRa.Views.CustomControls;
 using RentaRa.Views.UserControls;
 using System;
 using System.Linq;
