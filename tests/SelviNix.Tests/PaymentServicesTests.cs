@@ -5,9 +5,15 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using BBS.BAXI;
 using Newtonsoft.Json.Linq;
 using RentaRa.Common;
+using RentaRa.Common.Baxi;
+using RentaRa.Common.Vim;
+using Verifone.Vim.Api;
+using Verifone.Vim.Api.Results;
 using RentaRa.VippsIntegration;
 using RentaRa.VippsIntegration.Models;
 using Xunit;
@@ -76,6 +82,69 @@ namespace SelviNix.Tests
         }
 
         #endregion Vipps
+
+        #region Terminals
+
+        [Fact]
+        public void VerifonePurchaseIsApprovedForTheAmountOrFailsWhenAborted()
+        {
+            ApplicationVariables.ApplicationPath = Path.Combine(Path.GetTempPath(), "SelviNixVim" + Guid.NewGuid().ToString("N"));
+            PosHandler.PosId = 7;
+            var server = new VimConnectionServer();
+            IVimApi api = null;
+            string readySerial = null;
+            var ready = new ManualResetEventSlim();
+            server.TerminalApiReady += (sender, terminalApi, serial) => { api = terminalApi; readySerial = serial; ready.Set(); };
+            server.CreateTerminal("400-100-200", "127.0.0.1");
+            Assert.True(ready.Wait(5000));
+            Assert.Equal("400-100-200", readySerial);
+
+            TransactionResult approved = null;
+            TransactionFailureResult failed = null;
+            var done = new AutoResetEvent(false);
+            server.TransactionSuccess += (sender, result) => { approved = result; done.Set(); };
+            server.TransactionFailure += (sender, result) => { failed = result; done.Set(); };
+
+            server.StartPurchaseTransaction(api, 125.50M, out var purchase);
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(125.50M, approved.AuthorizedAmount);
+            Assert.Equal(purchase.ServiceId, approved.ServiceId);
+
+            server.StartPurchaseTransaction(api, 40M, out _);
+            server.Abort(api);
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(FailureErrorType.ABORTED, failed.Error);
+        }
+
+        [Fact]
+        public void BaxiPurchaseIsApprovedWithItsReceiptOrRejectedWhenAborted()
+        {
+            ApplicationVariables.ApplicationPath = Path.GetTempPath();
+            PosHandler.PointConnectionType = "TCP";
+            using (var baxi = new BaxiConnectionServer())
+            {
+                var results = new List<LocalModeEventArgs>();
+                string receipt = null;
+                var done = new AutoResetEvent(false);
+                baxi.InitializeControlObject();
+                baxi.OnPrinterText += (sender, args) => receipt = args.PrintText;
+                baxi.OnLocalModeEvent += (sender, args) => { results.Add(args); done.Set(); };
+                Assert.True(baxi.BaxiPrepareForTransaction());
+
+                Assert.True(baxi.BaxiPayment(99.90M));
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(0, results[0].Result);
+                Assert.Contains("kr 99,90", receipt);
+
+                Assert.True(baxi.BaxiReturn(20M));
+                Assert.True(baxi.BaxiAbortTransaction());
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(2, results[1].Result);
+                Assert.Equal("2:0", results[1].RejectionReason);
+            }
+        }
+
+        #endregion Terminals
 
         /// <summary>
         /// A server on 127.0.0.1 that answers each request with the status and text the test makes from it.
