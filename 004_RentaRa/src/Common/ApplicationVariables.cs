@@ -1,9 +1,13 @@
 using BriraDor;
+using PAYPOINTAPILib;
+using RentaRa.Common.Baxi;
+using RentaRa.Common.Vim;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using Verifone.Vim.Api;
 
 namespace RentaRa.Common
 {
@@ -112,6 +116,14 @@ namespace RentaRa.Common
         public static string IntegratedEcrSerial { get; set; }
         public static string LastTerminalReceipt { get; set; }
         public static int IntegratedVerifonePrinterLength { get; set; }
+
+        /// <summary>
+        /// The integrated terminals of this POS, by operator (PosHandler.TerminalOperator): PayPoint, Nets BAXI, Verifone and its API.
+        /// </summary>
+        public static paypoint PointObject { get; set; }
+        public static BaxiConnectionServer BaxiConnectionServer { get; set; }
+        public static VimConnectionServer VimConnectionServer { get; set; }
+        public static IVimApi IntegratedVimApi { get; set; }
 
         #endregion Terminal
     }
