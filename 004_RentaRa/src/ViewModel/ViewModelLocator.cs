@@ -14,6 +14,7 @@ namespace RentaRa.ViewModel
 
         private static SalesViewModel _restaurantSalesViewModel;
         private static PinCodeViewModel _pinCodeViewModel;
+        private static CustomKeyBoardViewModel _customKeyBoardViewModel;
         private static HoldOrdersViewModel _holdOrdersViewModel;
         private static DepartmentStockViewModel _departmentStockViewModel;
         private static UseGiftCardsViewModel _useGiftCardsViewModel;
@@ -72,6 +73,11 @@ namespace RentaRa.ViewModel
         public SwitchUsersViewModel SwitchUsersViewModel
         {
             get { return _switchUsersViewModel ?? (_switchUsersViewModel = new SwitchUsersViewModel()); }
+        }
+
+        public CustomKeyBoardViewModel CustomKeyBoardViewModel
+        {
+            get { return _customKeyBoardViewModel ?? (_customKeyBoardViewModel = new CustomKeyBoardViewModel()); }
         }
 
         #endregion Public Properties
