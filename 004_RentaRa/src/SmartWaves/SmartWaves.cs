@@ -245,7 +245,7 @@ namespace RentaRa.SmartWaves
                 product.Quantity = item.Quantity;
                 product.UnitPriceInclVat = item.BillUnitProductPriceInclVat;
                 product.Discount = item.TotalDiscount;
-                product.Vat = item.VatRatePercent;
+                product.Vat = (double)item.VatRatePercent;
                 product.CurrencyCode = "NOK";
                 purchase.Products.Add(product);
             }
