@@ -88,7 +88,6 @@ namespace SelviNix.Tests
         [Fact]
         public void VerifonePurchaseIsApprovedForTheAmountOrFailsWhenAborted()
         {
-            ApplicationVariables.ApplicationPath = Path.Combine(Path.GetTempPath(), "SelviNixVim" + Guid.NewGuid().ToString("N"));
             PosHandler.PosId = 7;
             var server = new VimConnectionServer();
             IVimApi api = null;
@@ -119,7 +118,6 @@ namespace SelviNix.Tests
         [Fact]
         public void BaxiPurchaseIsApprovedWithItsReceiptOrRejectedWhenAborted()
         {
-            ApplicationVariables.ApplicationPath = Path.GetTempPath();
             PosHandler.PointConnectionType = "TCP";
             using (var baxi = new BaxiConnectionServer())
             {
