@@ -1,4 +1,5 @@
 using BriraDor;
+using RentaRa.Model;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -106,6 +107,14 @@ namespace RentaRa.Common
         public static readonly string CustomerVoucherCode = "CV";
 
         #endregion Order misc codes
+
+        #region Journal and counters
+
+        public static JournalModel ObjJournalModel { get; } = new JournalModel();
+
+        public static CashSettlementModel ObjCashSettlementModel { get; } = new CashSettlementModel();
+
+        #endregion Journal and counters
 
         #region Terminal
 

@@ -19,6 +19,10 @@ namespace RentaRa.Common
 
         public static List<PriceRulesVM> _listPriceRules = new List<PriceRulesVM>();
 
+        public static List<TilesVM> _listProductTileProducts = new List<TilesVM>();
+
+        public static List<DualScreenVM> _listDualScreen = new List<DualScreenVM>();
+
         #endregion Public Fields
 
         #region Public Methods

@@ -6,7 +6,6 @@ using RentaRa.Common.Enums;
 using RentaRa.Common.Extensions;
 using RentaRa.Model;
 using RentaRa.Model.VM;
-using RentaRa.Resources;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using RentaRa.ViewModel.ViewModel;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using RentaRa.ViewModel.RestaurantSalesViewModel;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
+using TelreVo.DTO;
 
 namespace RentaRa.Model.VM
 {
@@ -11,12 +12,53 @@ namespace RentaRa.Model.VM
     /// </summary>
     public class TilesVM : ILineNumbered, ICloneable
     {
+        public TilesVM()
+        {
+        }
+
+        /// <summary>
+        /// A line of an order that is returned: the same product, quantity and prices, taken back (negative quantity).
+        /// </summary>
+        public TilesVM(OrderDetailsDTO orderDetail)
+        {
+            ProductId = orderDetail.productId;
+            ProductName = orderDetail.productName;
+            Quantity = -orderDetail.quantity;
+            ComboChildQuantity = -orderDetail.quantity;
+            ProductPriceInclVat = orderDetail.productPriceIncludingVat + (orderDetail.productDiscount ?? 0);
+            ProductPriceExclVat = orderDetail.productPriceExcludingVat;
+            ProductTakeAwayPriceInclVat = ProductPriceInclVat;
+            ProductTakeAwayPriceExclVat = ProductPriceExclVat;
+            NormalPriceInclVat = ProductPriceInclVat;
+            BillUnitProductPriceInclVat = orderDetail.productPriceIncludingVat;
+            BillUnitProductPriceExclVat = orderDetail.productPriceExcludingVat;
+            CartTotalProductPriceInclVat = Quantity * BillUnitProductPriceInclVat;
+            CartTotalProductPriceExclVat = Quantity * BillUnitProductPriceExclVat;
+            ProductPurchasePrice = orderDetail.purchasePrice;
+            BillProductVatRateMultiplier = orderDetail.vatrateMultiplier;
+            ProductVatRateMultiplier = orderDetail.vatrateMultiplier;
+            ProductTakeAwayVatRateMultiplier = orderDetail.vatrateMultiplier;
+            VatRatePercent = orderDetail.vatratePercent;
+            ProductVat = -orderDetail.totalVatAmount;
+            ProductDiscountPercentage = orderDetail.discountPercentage;
+            UnitProductDiscount = orderDetail.productDiscount ?? 0;
+            IsCombo = orderDetail.isCombo;
+            ComboParentProductId = orderDetail.comboParentProductId;
+            ChildProductsOnReceipt = orderDetail.childProductsOnReceipt;
+            WeightUnit = orderDetail.weightUnit;
+            ProductComment = orderDetail.comment;
+            IsProductDefective = orderDetail.isProductDefective;
+            PriceRuleId = orderDetail.priceRuleId ?? 0;
+            PriceRuleName = orderDetail.priceRuleName;
+            IsGiftCard = orderDetail.productId <= 0;
+        }
+
         #region Tile
 
         public int TileId { get; set; }
         public string TileName { get; set; }
         public int TileProductsId { get; set; }
-        public int? GroupId { get; set; }
+        public int GroupId { get; set; }
         public string GroupName { get; set; }
         public int? FolderId { get; set; }
         public string FolderName { get; set; }
