@@ -38,7 +38,6 @@ namespace BriraDor
         public int CategoryId { get; set; }
         public int VatRateId { get; set; }
         public decimal? PurchasePrice { get; set; }
-        public bool IsTakeAway { get; set; }
         public bool IsOpenPrice { get; set; }
         public bool IsPrintOnBong { get; set; }
         public bool IsCombo { get; set; }
@@ -53,24 +52,13 @@ namespace BriraDor
         public bool IsDeleted { get; set; }
     }
 
-    public partial class VatRate
-    {
-        public double VatRateMultiplier { get; set; }
-    }
-
     public partial class Users
     {
         public string CardNumber { get; set; }
     }
 
-    public partial class PriceRules
-    {
-        public bool MixProductInPriceRule { get; set; }
-    }
-
     public partial class Orders
     {
-        public string ReceiptNumber { get; set; }
         public int PosId { get; set; }
         public int PosUserId { get; set; }
         public DateTime OrderDateTime { get; set; }

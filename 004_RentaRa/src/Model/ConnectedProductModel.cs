@@ -89,9 +89,9 @@ namespace RentaRa.Model
                             }
 
                             ApplicationVariables.ObjJournalModel.InsertJournalEvent(
-                                Enums.EnumJournalEventCodes.Other.ToString(),
+                                Common.Enums.EnumJournalEventCodes.Other.ToString(),
                                 _langDataVm.GetLangDictValue(
-                                    Enums.EnumJournalEventText.JournalProductAddedToCart.ToString(),
+                                    Common.Enums.EnumJournalEventText.JournalProductAddedToCart.ToString(),
                                     "Product is added to cart.") + " " +
                                 _langDataVm.GetLangDictValue("ProductId", "Product Id") + ": " + newtile.ProductId +
                                 ", " + _langDataVm.GetLangDictValue("lblProductName", "Product Name") + ": " +

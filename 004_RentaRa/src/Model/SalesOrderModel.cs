@@ -414,7 +414,10 @@ namespace RentaRa.Model
                             PhoneNumber = customerDto.phoneNumber,
                             Email = customerDto.email,
                             Comment = customerDto.comment,
-                            CustomerGroupId = customerDto.customerGroupId
+                            CustomerGroupId = customerDto.customerGroupId,
+                            IsActive = true,
+                            CreatedDateTime = ApplicationVariables.ServerDateTime,
+                            CreatedBy = UserInfoDTO.SellerId
                         };
                         baseDA.PTDB.Customers.Add(customer);
                         baseDA.PTDB.SaveChanges();

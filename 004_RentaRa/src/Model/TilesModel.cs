@@ -526,7 +526,7 @@ namespace RentaRa.Model
         internal static TilesVM MapProduct(Products product, List<VatRate> vatRates, bool isTakeAway)
         {
             double vatMultiplier = vatRates.FirstOrDefault(v => v.VatRateId == product.VatRateId)?.VatRateMultiplier ?? 1;
-            int takeAwayVatRateId = product.TakeAwayVatRateId ?? product.VatRateId;
+            int takeAwayVatRateId = product.TakeAwayVatRateId != 0 ? product.TakeAwayVatRateId : product.VatRateId;
             double takeAwayVatMultiplier = vatRates.FirstOrDefault(v => v.VatRateId == takeAwayVatRateId)?.VatRateMultiplier ?? vatMultiplier;
             bool isTakeAwaySale = isTakeAway && product.IsTakeAway;
 
