@@ -194,6 +194,7 @@ namespace BriraDor
 
     public class HoldOrders
     {
+        [System.ComponentModel.DataAnnotations.Key]
         public int HoldOrderId { get; set; }
         public string OrderReference { get; set; }
         public byte LineNumber { get; set; }
