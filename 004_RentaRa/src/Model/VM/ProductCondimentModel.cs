@@ -15,6 +15,11 @@ namespace RentaRa.Model.VM
         public decimal DiscountPercent { get; set; }
         public Guid tileAssosiationGuid { get; set; }
 
+        /// <summary>
+        /// The name of the condiment product.
+        /// </summary>
+        public string productName => CondimentName;
+
         public ProductCondimentModel(ProductsCondiment productsCondiment)
         {
             parentProduct = productsCondiment.ParentProduct;
