@@ -19,8 +19,6 @@ namespace BriraDor
         public virtual DbSet<CampaignDiscountTimeTableDetails> CampaignDiscountTimeTableDetails { get; set; }
         public virtual DbSet<CustomerGroupDiscounts> CustomerGroupDiscounts { get; set; }
         public virtual DbSet<HoldOrders> HoldOrders { get; set; }
-        public virtual DbSet<OrderDetails> OrderDetails { get; set; }
-        public virtual DbSet<Payments> Payments { get; set; }
         public virtual DbSet<GiftCards> GiftCards { get; set; }
         public virtual DbSet<CreditNotes> CreditNotes { get; set; }
         public virtual DbSet<OrderMisc> OrderMisc { get; set; }
@@ -59,30 +57,8 @@ namespace BriraDor
 
     public partial class Orders
     {
-        public int PosId { get; set; }
-        public int PosUserId { get; set; }
-        public DateTime OrderDateTime { get; set; }
-        public int? CustomerId { get; set; }
         public int? TableId { get; set; }
-        public decimal TotalPriceInclVat { get; set; }
-        public decimal TotalPriceExclVat { get; set; }
-        public decimal TotalVat { get; set; }
-        public decimal TotalDiscount { get; set; }
-        public float? AverageDiscountPercentage { get; set; }
-        public decimal? RoundOffAmount { get; set; }
-        public decimal TotalPay { get; set; }
-        public string Comments { get; set; }
-        public string OrderReference { get; set; }
-        public string ReceiptType { get; set; }
-        public string ReceiptTypeValue { get; set; }
-        public bool IsReturn { get; set; }
-        public string ReturnOrderNumber { get; set; }
-        public string ReturnPaymentDescription { get; set; }
-        public string OrderHandlingReceiptNumber { get; set; }
-        public bool IsTakeAway { get; set; }
         public bool IsOfflineTransaction { get; set; }
-        public bool IsSyncSuccess { get; set; }
-        public byte? FailSyncAttemptCount { get; set; }
         public DateTime CreatedDateTime { get; set; }
     }
 
@@ -248,55 +224,13 @@ namespace BriraDor
         public string WeightUnit { get; set; }
     }
 
-    public class OrderDetails
+    public partial class Payments
     {
-        [System.ComponentModel.DataAnnotations.Key]
-        public int OrderDetailsId { get; set; }
-        public int OrderId { get; set; }
         public int LineNumber { get; set; }
-        public int ProductId { get; set; }
-        public string ProductName { get; set; }
-        public decimal Quantity { get; set; }
-        public decimal ProductPriceInclVat { get; set; }
-        public decimal ProductPriceExclVat { get; set; }
-        public decimal TotalProductPriceInclVat { get; set; }
-        public decimal TotalProductPriceExclVat { get; set; }
-        public decimal? PurchasePrice { get; set; }
-        public double VatRateMultiplier { get; set; }
-        public decimal VatRatePercent { get; set; }
-        public decimal VatAmount { get; set; }
-        public decimal TotalVatAmount { get; set; }
-        public decimal DiscountPercentage { get; set; }
-        public decimal? ProductDiscount { get; set; }
-        public decimal? TotalProductDiscount { get; set; }
-        public decimal SubTotal { get; set; }
-        public bool IsCombo { get; set; }
-        public int? ComboParentProductId { get; set; }
-        public bool ChildProductsOnReceipt { get; set; }
-        public Guid? CartIndexUuid { get; set; }
-        public string WeightUnit { get; set; }
-        public string Comment { get; set; }
-        public bool IsProductDefective { get; set; }
-        public int? PriceRuleId { get; set; }
-        public string PriceRuleName { get; set; }
-    }
-
-    public class Payments
-    {
-        [System.ComponentModel.DataAnnotations.Key]
-        public int PaymentId { get; set; }
-        public int OrderId { get; set; }
-        public int LineNumber { get; set; }
-        public int PaymentTypeId { get; set; }
         public string PaymentType { get; set; }
-        public decimal Amount { get; set; }
         public decimal PaidAmount { get; set; }
-        public string ReferenceNumber { get; set; }
         public bool IsTerminalManual { get; set; }
-        public string TerminalOperator { get; set; }
         public string TerminalText { get; set; }
-        public string CardMaskedPan { get; set; }
-        public string CardPaymentBrand { get; set; }
         public string VoucherCode { get; set; }
     }
 

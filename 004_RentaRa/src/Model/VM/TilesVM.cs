@@ -38,9 +38,9 @@ namespace RentaRa.Model.VM
             BillProductVatRateMultiplier = orderDetail.vatrateMultiplier;
             ProductVatRateMultiplier = orderDetail.vatrateMultiplier;
             ProductTakeAwayVatRateMultiplier = orderDetail.vatrateMultiplier;
-            VatRatePercent = orderDetail.vatratePercent;
+            VatRatePercent = orderDetail.vatratePercent ?? 0;
             ProductVat = -orderDetail.totalVatAmount;
-            ProductDiscountPercentage = orderDetail.discountPercentage;
+            ProductDiscountPercentage = orderDetail.discountPercentage ?? 0;
             UnitProductDiscount = orderDetail.productDiscount ?? 0;
             IsCombo = orderDetail.isCombo;
             ComboParentProductId = orderDetail.comboParentProductId;

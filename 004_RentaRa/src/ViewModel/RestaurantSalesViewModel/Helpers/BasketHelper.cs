@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using PowerTouch;
 using RentaRa.Common;
 using RentaRa.Common.Enums;
 using RentaRa.Model;
