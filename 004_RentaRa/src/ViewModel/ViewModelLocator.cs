@@ -1,3 +1,4 @@
+using RentaRa.ViewModel.PinCode;
 using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
 
 namespace RentaRa.ViewModel
@@ -12,6 +13,7 @@ namespace RentaRa.ViewModel
         #region Private Fields
 
         private static SalesViewModel _restaurantSalesViewModel;
+        private static PinCodeViewModel _pinCodeViewModel;
 
         #endregion Private Fields
 
@@ -23,6 +25,14 @@ namespace RentaRa.ViewModel
         public SalesViewModel RestaurantSalesViewModel
         {
             get { return _restaurantSalesViewModel ?? (_restaurantSalesViewModel = new SalesViewModel()); }
+        }
+
+        /// <summary>
+        /// The view model of the pin code dialog that a basket of another seller asks for.
+        /// </summary>
+        public PinCodeViewModel PinCodeViewModel
+        {
+            get { return _pinCodeViewModel ?? (_pinCodeViewModel = new PinCodeViewModel()); }
         }
 
         #endregion Public Properties
