@@ -2,6 +2,7 @@ using BriraDor;
 using PAYPOINTAPILib;
 using RentaRa.Common.Baxi;
 using RentaRa.Common.Vim;
+using RentaRa.Model;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -110,6 +111,14 @@ namespace RentaRa.Common
         public static readonly string CustomerVoucherCode = "CV";
 
         #endregion Order misc codes
+
+        #region Journal and counters
+
+        public static JournalModel ObjJournalModel { get; } = new JournalModel();
+
+        public static CashSettlementModel ObjCashSettlementModel { get; } = new CashSettlementModel();
+
+        #endregion Journal and counters
 
         #region Terminal
 

@@ -35,6 +35,9 @@ namespace RentaRa.ViewModel
             get { return _restaurantSalesViewModel ?? (_restaurantSalesViewModel = new SalesViewModel()); }
         }
 
+        /// <summary>
+        /// The view model of the pin code dialog that a basket of another seller asks for.
+        /// </summary>
         public PinCodeViewModel PinCodeViewModel
         {
             get { return _pinCodeViewModel ?? (_pinCodeViewModel = new PinCodeViewModel()); }
