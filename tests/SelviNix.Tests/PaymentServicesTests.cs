@@ -12,6 +12,8 @@ using Newtonsoft.Json.Linq;
 using RentaRa.Common;
 using RentaRa.Common.Baxi;
 using RentaRa.Common.Vim;
+using RentaRa.Model.VM;
+using RentaRa.SmartWaves;
 using Verifone.Vim.Api;
 using Verifone.Vim.Api.Results;
 using RentaRa.VippsIntegration;
@@ -82,6 +84,59 @@ namespace SelviNix.Tests
         }
 
         #endregion Vipps
+
+        #region SmartWaves
+
+        [Fact]
+        public void SmartWavesFindsTheMemberCalculatesTheLoyaltyAndRegistersThatPurchaseOnce()
+        {
+            using (var server = new Server((method, path, body) =>
+            {
+                if (path.EndsWith("/Authorize/GetToken"))
+                    return (200, "\"token-1\"");
+                if (path.Contains("/Member/GetInfoByPhoneNumber/"))
+                    return (200, new JObject { ["Id"] = "client-9", ["StatusCode"] = "200", ["Data"] = new JObject { ["Member"] = new JObject { ["PhoneNumber"] = path.Split('/').Last() } } }.ToString());
+                var purchase = JObject.Parse(body);
+                decimal total = purchase["Products"].Sum(p => (decimal)p["Quantity"] * (decimal)p["UnitPriceInclVat"]);
+                if (path.Contains("/Purchase/CalculateLoyalty/"))
+                    return (200, new JObject { ["StatusCode"] = "200", ["Data"] = new JObject { ["ApplyLoyaltyCampaignIds"] = purchase["ApplyLoyaltyCampaignIds"], ["TotalAppliedLoyaltyDiscount"] = total / 10 } }.ToString());
+                return (200, new JObject { ["StatusCode"] = "200", ["Data"] = new JObject { ["TotalBonusPointsEarned"] = total } }.ToString());
+            }))
+            {
+                SmartWaves.ConfiguredUrl = server.Url;
+                var smartWaves = new SmartWaves("key", "secret");
+
+                var info = smartWaves.GetInfoByPhoneNumber(" 4790000000 ");
+                Assert.Equal("4790000000", info.Data.Member.PhoneNumber);
+                Assert.Equal("token-1", server.Headers[1]["APIToken"]);
+
+                var tiles = new List<TilesVM> { new TilesVM { ProductId = 5, ProductName = "Pizza", Quantity = 2, BillUnitProductPriceInclVat = 150M, VatRatePercent = 15M } };
+                var loyalty = smartWaves.CalculateLoyalty(info.Id, "campaign-3", tiles);
+                Assert.Equal(30M, loyalty.Data.TotalAppliedLoyaltyDiscount);
+                Assert.Equal("campaign-3", loyalty.Data.ApplyLoyaltyCampaignIds.Single());
+
+                Assert.Equal(300M, smartWaves.RegisterPurchase().Data.TotalBonusPointsEarned);
+                Assert.Equal("/api/v1/Purchase/RegisterPurchase/client-9", server.Paths.Last());
+                Assert.Null(smartWaves.RegisterPurchase());
+            }
+        }
+
+        [Fact]
+        public void SmartWavesErrorAnswersGiveNoMemberAndAnEmptyLoyalty()
+        {
+            using (var server = new Server((method, path, body) => path.EndsWith("/GetToken") ? (200, "\"token-2\"") : (500, "{\"StatusCode\":\"500\"}")))
+            {
+                SmartWaves.ConfiguredUrl = server.Url;
+                var smartWaves = new SmartWaves("key", "secret");
+
+                Assert.Null(smartWaves.GetInfoByPhoneNumber("4791111111"));
+                var loyalty = smartWaves.CalculateLoyalty("client-1", "campaign-1", new List<TilesVM>());
+                Assert.Null(loyalty.StatusCode);
+                Assert.Equal(0M, loyalty.Data.TotalAppliedLoyaltyDiscount);
+            }
+        }
+
+        #endregion SmartWaves
 
         #region Terminals
 

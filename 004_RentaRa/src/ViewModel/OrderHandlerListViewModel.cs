@@ -263,7 +263,7 @@ namespace RentaRa.ViewModel
                             }
                             else
                             {
-                                var tDto = new TilesModel().GetProductById(orderDetail.productId);
+                                var tDto = new TilesModel().GetProductById(orderDetail.productId, false);
                                 productPriceExclVat = tDto.BillUnitProductPriceExclVat;
                                 productPriceInclVat = tDto.BillUnitProductPriceInclVat;
                             }

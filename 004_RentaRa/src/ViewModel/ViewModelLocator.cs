@@ -1,3 +1,4 @@
+using RentaRa.ViewModel.Basket;
 using RentaRa.ViewModel.PinCode;
 using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
 
@@ -22,6 +23,11 @@ namespace RentaRa.ViewModel
         private static AddCustomersViewModel _addCustomersViewModel;
         private static SearchCustomersViewModel _searchCustomersViewModel;
         private static SwitchUsersViewModel _switchUsersViewModel;
+        private static SelectedBasketsViewModel _selectedBasketsViewModel;
+        private static SplitTotalViewModel _splitTotalViewModel;
+        private static WasteViewModel _wasteViewModel;
+        private static DualScreen10ViewModel _dualScreen10ViewModel;
+        private static SmartWavesSelectCampaignViewModel _smartWavesSelectCampaignViewModel;
 
         #endregion Private Fields
 
@@ -81,6 +87,31 @@ namespace RentaRa.ViewModel
         public CustomKeyBoardViewModel CustomKeyBoardViewModel
         {
             get { return _customKeyBoardViewModel ?? (_customKeyBoardViewModel = new CustomKeyBoardViewModel()); }
+        }
+
+        public SelectedBasketsViewModel SelectedBasketsViewModel
+        {
+            get { return _selectedBasketsViewModel ?? (_selectedBasketsViewModel = new SelectedBasketsViewModel()); }
+        }
+
+        public SplitTotalViewModel SplitTotalViewModel
+        {
+            get { return _splitTotalViewModel ?? (_splitTotalViewModel = new SplitTotalViewModel()); }
+        }
+
+        public WasteViewModel WasteViewModel
+        {
+            get { return _wasteViewModel ?? (_wasteViewModel = new WasteViewModel()); }
+        }
+
+        public DualScreen10ViewModel DualScreen10ViewModel
+        {
+            get { return _dualScreen10ViewModel ?? (_dualScreen10ViewModel = new DualScreen10ViewModel()); }
+        }
+
+        public SmartWavesSelectCampaignViewModel SmartWavesSelectCampaignViewModel
+        {
+            get { return _smartWavesSelectCampaignViewModel ?? (_smartWavesSelectCampaignViewModel = new SmartWavesSelectCampaignViewModel()); }
         }
 
         #endregion Public Properties
