@@ -14,7 +14,6 @@ using System.Windows.Xps.Packaging;
 using System.Drawing.Printing;
 using PdfSharp.Xps;
 using RentaRa.Model;
-using RentaRa.Model.Helpers;
 using RentaRa.Model.VM;
 using BriraDor;
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Linq;
 using System.Text;
-using RentaRa.Handlers;
 using RentaRa.Model.VM;
 using System.Globalization;
 

@@ -145,7 +145,7 @@ namespace RentaRa.Common
             }
             lines.Add(Line("Kvittering nr.", order.ReceiptNumber));
             lines.Add(Line("Dato", order.OrderDateTime.ToString("dd'/'MM'/'yyyy HH:mm")));
-            lines.Add(Line("Kasse", PosHandler.PosNumber.ToString().PadLeft(4, '0')));
+            lines.Add(Line("Kasse", Convert.ToString(PosHandler.PosNumber).PadLeft(4, '0')));
             if (!string.IsNullOrEmpty(order.PlacedBy))
             {
                 lines.Add(Line("Selger", order.PlacedBy));
@@ -529,18 +529,19 @@ namespace RentaRa.Common
         private void AddLabelValueV400m(PrintParameters.Builder builder, string label, string value)
         {
             int width = ApplicationVariables.IntegratedVerifonePrinterLength;
+            value = value ?? string.Empty;
             builder.AddPrintElement(TextV400m(label.PadRight(width - value.Length) + value, TextAlignment.Left));
         }
 
         protected void AddAvdV400m(PrintParameters.Builder builder)
         {
-            string departmentNumber = CoreHelper.IsNumericInteger(DepartmentHandler.DepartmentNumber) ? DepartmentHandler.DepartmentNumber.ToString().PadLeft(4, '0') : DepartmentHandler.DepartmentNumber;
+            string departmentNumber = CoreHelper.IsNumericInteger(DepartmentHandler.DepartmentNumber) ? DepartmentHandler.DepartmentNumber.PadLeft(4, '0') : DepartmentHandler.DepartmentNumber;
             AddLabelValueV400m(builder, "AVD", departmentNumber);
         }
 
         protected void AddKaV400m(PrintParameters.Builder builder)
         {
-            AddLabelValueV400m(builder, "KA.", PosHandler.PosNumber.ToString().PadLeft(4, '0'));
+            AddLabelValueV400m(builder, "KA.", Convert.ToString(PosHandler.PosNumber).PadLeft(4, '0'));
         }
 
         protected void AddNrV400m(PrintParameters.Builder builder, string number)
