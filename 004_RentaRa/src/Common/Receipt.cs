@@ -145,7 +145,7 @@ namespace RentaRa.Common
             }
             lines.Add(Line("Kvittering nr.", order.ReceiptNumber));
             lines.Add(Line("Dato", order.OrderDateTime.ToString("dd'/'MM'/'yyyy HH:mm")));
-            lines.Add(Line("Kasse", Convert.ToString(PosHandler.PosNumber).PadLeft(4, '0')));
+            lines.Add(Line("Kasse", (PosHandler.PosNumber ?? string.Empty).PadLeft(4, '0')));
             if (!string.IsNullOrEmpty(order.PlacedBy))
             {
                 lines.Add(Line("Selger", order.PlacedBy));
@@ -206,7 +206,7 @@ namespace RentaRa.Common
                 lines.Add(Line("Øreavrunding", Money(order.RoundOff)));
             }
             lines.Add(Line("Totalt", Money(total), true));
-            lines.Add(Line("MVA%", "MVA      Grunnlag"));
+            lines.Add(Line("MVA%", "MVA".PadLeft(8) + "Grunnlag".PadLeft(9)));
             foreach (var vatGroup in listTileProduct.GroupBy(t => t.VatRatePercent).OrderBy(g => g.Key))
             {
                 decimal inclVat = vatGroup.Sum(t => t.CartTotalProductPriceInclVat);
@@ -541,7 +541,7 @@ namespace RentaRa.Common
 
         protected void AddKaV400m(PrintParameters.Builder builder)
         {
-            AddLabelValueV400m(builder, "KA.", Convert.ToString(PosHandler.PosNumber).PadLeft(4, '0'));
+            AddLabelValueV400m(builder, "KA.", (PosHandler.PosNumber ?? string.Empty).PadLeft(4, '0'));
         }
 
         protected void AddNrV400m(PrintParameters.Builder builder, string number)
