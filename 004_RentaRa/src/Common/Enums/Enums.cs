@@ -249,6 +249,7 @@ namespace RentaRa.Common.Enums
 
     public enum EnumTerminalPrintingStatus
     {
+        Idle,
         SuccessfulPrinting,
         FailurePrinting,
     }

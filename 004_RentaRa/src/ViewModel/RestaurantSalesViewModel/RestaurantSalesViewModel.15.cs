@@ -4,7 +4,6 @@ using RentaRa.Common;
 using RentaRa.Common.Enums;
 using RentaRa.Common.LiveServices;
 using RentaRa.Common.Printer;
-using RentaRa.Common.Printing;
 using RentaRa.Common.Vim;
 using RentaRa.Context;
 using RentaRa.Enums;

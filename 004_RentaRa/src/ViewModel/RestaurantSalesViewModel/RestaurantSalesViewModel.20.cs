@@ -7,7 +7,6 @@ using RentaRa.Model.Ecom.AddCustomer;
 using RentaRa.Model.Ecom.Preference;
 using RentaRa.Model.RestLib.Reporting;
 using RentaRa.Model.VM;
-using RentaRa.Printing.Pdf;
 using RentaRa.Resources;
 using RentaRa.Services.Restaurant.ApiInfo;
 using RentaRa.Services.Restaurant.Boprint;
@@ -44,7 +43,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Printer = RentaRa.Printing.BarcodeReceipt.ProductInfo.Printer;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {
