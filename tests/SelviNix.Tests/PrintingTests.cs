@@ -13,9 +13,6 @@ using RentaRa.Common;
 using RentaRa.Model.VM;
 using Xunit;
 
-// PosHandler and the other settings are static: tests that set them must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace SelviNix.Tests
 {
     /// <summary>
