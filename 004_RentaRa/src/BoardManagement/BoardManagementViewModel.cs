@@ -37,8 +37,28 @@ namespace RentaRa.BoardManagement
         public ICommand CloseViewCommand { get; }
         public ICommand RegularTableClickCommand { get; }
         public ICommand AlternativeTableClickCommand { get; }
-        public RoomsViewModel Rooms { get; set; }
-        public BoardsViewModel RoomBoards { get; set; }
+        private RoomsViewModel _rooms;
+        private BoardsViewModel _roomBoards;
+
+        public RoomsViewModel Rooms
+        {
+            get { return _rooms; }
+            set
+            {
+                _rooms = value;
+                RaisePropertyChanged(nameof(Rooms));
+            }
+        }
+
+        public BoardsViewModel RoomBoards
+        {
+            get { return _roomBoards; }
+            set
+            {
+                _roomBoards = value;
+                RaisePropertyChanged(nameof(RoomBoards));
+            }
+        }
 
         private readonly BoardManagementSyncClass _boardManagementSync;
         private readonly ViewModelLocator _locator;

@@ -42,7 +42,7 @@ namespace RentaRa.Common
         /// <summary>
         /// Reads an amount or quantity typed or shown on screen (current culture, else invariant); 0 when it is no number.
         /// </summary>
-        public static decimal ConvertToDecimal(string value)
+        public static decimal ConvertToDecimal(this string value)
         {
             if (string.IsNullOrWhiteSpace(value))
             {

@@ -3,6 +3,7 @@ namespace RentaRa.BoardManagement.Enums
     public enum BoardManagementViewState
     {
         Regular,
+        WithContextOptions,
         MoveProducts,
         MoveTable,
         PartlyPay,

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media;
-using RentaRa.BoardManagement.Components;
 
 namespace RentaRa.BoardManagement.Models.VisualElements
 {
