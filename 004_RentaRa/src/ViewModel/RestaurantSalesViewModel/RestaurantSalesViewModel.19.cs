@@ -21,7 +21,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using RentaRa.Views.UserControls.RestaurantSales.Tickets;
 using TelreVo.DTO;
-using RentaRa.Adyen;
 using RentaRa.Asset;
 using RentaRa.Customer;
 using RentaRa.GiftCardManagement.Views.UserControls;

@@ -1,4 +1,3 @@
-using Adyen.HttpClient;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

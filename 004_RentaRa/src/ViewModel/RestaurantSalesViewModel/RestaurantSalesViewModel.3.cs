@@ -1,11 +1,9 @@
-using Adyen.Model.Checkout;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PdfSharp.Pdf;
 using PdfSharp.Xps;
 using RentaRa.Common;
 using RentaRa.Controllers;

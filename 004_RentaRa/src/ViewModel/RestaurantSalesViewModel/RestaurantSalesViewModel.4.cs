@@ -142,8 +142,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
         }
 
-        bool _isVisibleVippsPaymentProgressBar;
-
         public bool IsVisibleVippsPaymentProgressBar
         {
             get { return _isVisibleVippsPaymentProgressBar; }
@@ -1010,7 +1008,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
 
 
-        private string _ProductName;
         /// <summary>
         /// Sets and gets the ProductName property.
         /// </summary>
@@ -1028,7 +1025,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         }
 
 
-        private string _Caption;
         /// <summary>
         /// Sets and gets the Caption property.
         /// </summary>
@@ -1045,8 +1041,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
         }
 
-
-        private string _UnitLbl;
 
         /// <summary>
         /// Sets and gets the UnitLbl property.
@@ -1065,8 +1059,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
         }
 
-        private string _TaraLbl;
-
         /// <summary>
         /// Sets and gets the TaraLbl property.
         /// Changes to that property's value raise the PropertyChanged event. 
@@ -1083,8 +1075,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 Set(ref _TaraLbl, value);
             }
         }
-
-        private Visibility _IsVisibleTaraLbl;
 
         /// <summary>
         /// Sets and gets the IsVisibleTaraLbl property.
@@ -1103,7 +1093,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
         }
 
-        private Visibility _LikePopupsVisibility;
         public Visibility LikePopupsVisibility
         {
             get
@@ -1119,7 +1108,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         }
         #region ChangePrice
 
-        private Visibility _ChangePriceHeaderVisibility;
         public Visibility ChangePriceHeaderVisibility { get { return _ChangePriceHeaderVisibility; } set { Set(ref _ChangePriceHeaderVisibility, value); } }
 
         public Visibility IsVisibleBtnLabelPrinting

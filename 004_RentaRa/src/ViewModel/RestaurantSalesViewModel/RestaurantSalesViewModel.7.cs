@@ -22,8 +22,6 @@ using TelreVo.DTO;
 using RentaRa.Services;
 using BriraDor;
 using RentaRa.ViewModel.ViewModel;
-using Verifone.Vim.Client.SocketChannel;
-using Verifone.Vim.ServiceLayer.Models;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

@@ -1,7 +1,6 @@
 using Adyen;
 using Adyen.Model;
 using Adyen.Service;
-using Baxi.Library.Communication;
 using CashRegister;
 using CustomerDisplay;
 using GalaSoft.MvvmLight;
@@ -46,7 +45,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Verifone.Vim.CommonDefinitions.DataModel;
 using Button = System.Windows.Controls.Button;
 using DataFormats = System.Windows.DataFormats;
 using MessageBox = RentaRa.Views.MessageBox;

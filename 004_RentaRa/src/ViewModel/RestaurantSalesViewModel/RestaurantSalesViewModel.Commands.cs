@@ -1,6 +1,4 @@
 using Adyen;
-using Adyen.Exceptions;
-using Adyen.Model.Checkout;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

@@ -811,7 +811,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         private decimal _difference = 0;
 
         private bool _isPrintNGoInProcess;
-        public SalesOrderModel _salesOrderModel;
+        public SalesOrderModel _salesOrderModel; // Sales model, used for finishing an order
 
         private PaymentCardInfo lastCardData = new PaymentCardInfo();
         private bool _isModifiedValue;
