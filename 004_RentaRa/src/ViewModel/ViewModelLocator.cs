@@ -1,3 +1,4 @@
+using RentaRa.ViewModel.PinCode;
 using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
 
 namespace RentaRa.ViewModel
@@ -12,6 +13,14 @@ namespace RentaRa.ViewModel
         #region Private Fields
 
         private static SalesViewModel _restaurantSalesViewModel;
+        private static PinCodeViewModel _pinCodeViewModel;
+        private static HoldOrdersViewModel _holdOrdersViewModel;
+        private static DepartmentStockViewModel _departmentStockViewModel;
+        private static UseGiftCardsViewModel _useGiftCardsViewModel;
+        private static UseCreditNotesViewModel _useCreditNotesViewModel;
+        private static AddCustomersViewModel _addCustomersViewModel;
+        private static SearchCustomersViewModel _searchCustomersViewModel;
+        private static SwitchUsersViewModel _switchUsersViewModel;
 
         #endregion Private Fields
 
@@ -23,6 +32,46 @@ namespace RentaRa.ViewModel
         public SalesViewModel RestaurantSalesViewModel
         {
             get { return _restaurantSalesViewModel ?? (_restaurantSalesViewModel = new SalesViewModel()); }
+        }
+
+        public PinCodeViewModel PinCodeViewModel
+        {
+            get { return _pinCodeViewModel ?? (_pinCodeViewModel = new PinCodeViewModel()); }
+        }
+
+        public HoldOrdersViewModel HoldOrdersViewModel
+        {
+            get { return _holdOrdersViewModel ?? (_holdOrdersViewModel = new HoldOrdersViewModel()); }
+        }
+
+        public DepartmentStockViewModel DepartmentStockViewModel
+        {
+            get { return _departmentStockViewModel ?? (_departmentStockViewModel = new DepartmentStockViewModel()); }
+        }
+
+        public UseGiftCardsViewModel UseGiftCardsViewModel
+        {
+            get { return _useGiftCardsViewModel ?? (_useGiftCardsViewModel = new UseGiftCardsViewModel()); }
+        }
+
+        public UseCreditNotesViewModel UseCreditNotesViewModel
+        {
+            get { return _useCreditNotesViewModel ?? (_useCreditNotesViewModel = new UseCreditNotesViewModel()); }
+        }
+
+        public AddCustomersViewModel AddCustomersViewModel
+        {
+            get { return _addCustomersViewModel ?? (_addCustomersViewModel = new AddCustomersViewModel()); }
+        }
+
+        public SearchCustomersViewModel SearchCustomersViewModel
+        {
+            get { return _searchCustomersViewModel ?? (_searchCustomersViewModel = new SearchCustomersViewModel()); }
+        }
+
+        public SwitchUsersViewModel SwitchUsersViewModel
+        {
+            get { return _switchUsersViewModel ?? (_switchUsersViewModel = new SwitchUsersViewModel()); }
         }
 
         #endregion Public Properties
