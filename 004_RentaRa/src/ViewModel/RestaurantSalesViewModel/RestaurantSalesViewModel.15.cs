@@ -344,6 +344,18 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
       }
     }
 
+    private void CancelPaymentCommandExecute()
+    {
+      try
+      {
+        terminalPaymentService.AbortPaymentTransaction(GetTerminalConnectionServerByOperator(PosHandler.TerminalOperator));
+      }
+      catch (Exception ex)
+      {
+        AppLog.Error("RestaurantSalesViewModel", "CancelPaymentCommandExecute", ex.ToString(), "");
+      }
+    }
+
     private void SubscribePOSOnTerminalPaymentServiceEvents(TerminalPaymentService tps)
     {
       tps.DebugTextUpdated += new Action<string,string>(UpdateDebugText);

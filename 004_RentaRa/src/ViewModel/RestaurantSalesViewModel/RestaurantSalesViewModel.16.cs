@@ -13,6 +13,7 @@ using RentaRa.VippsIntegration;
 using RentaRa.VippsIntegration.Models;
 using RentaRa.Common.Timers;
 using RentaRa.ViewModel.Basket;
+using RentaRa.Model.GlobalObjects;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

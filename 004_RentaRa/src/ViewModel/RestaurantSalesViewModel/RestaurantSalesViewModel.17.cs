@@ -511,11 +511,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     newLine.LineNumber = TileHelper.GetNextLineNumber(newLine, SelectedBasketsViewModel.SelectedBasket.ListTileProduct);
                     SelectedBasketsViewModel.AddTile(newLine);
 
-                    UpdateRestaurantVisuals(
-                        isSelectedBasketChanged: true,
-                        isSelectedCategoryChanged: false,
-                        isVatRegionChanged: false,
-                        isCustomerChanged: false);
+                    UpdateRestaurantVisuals();
 
                     //Logging prefill voucher added to cart
                     ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.Other.ToString(), _langDataVM.GetLangDictValue(
@@ -576,6 +572,87 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 AppLog.Error("RestaurantSalesViewModel", "CustomerVoucherPaymentCommandExecute", ex.ToString(), "");
             }
             PTWindowStack.HideWaitCursor();
+        }
+
+        /// <summary>
+        /// Sells a gift card: asks for its value and adds a gift card line to the cart.
+        /// </summary>
+        private void GiftCardCommandExecute()
+        {
+            try
+            {
+                ShowEnterPriceViewDialog(null, false, _langDataVM.GetLangDictValue("GiftCardPaymentType", "GIFT CARD"));
+                if (GiftCardAmount <= 0)
+                {
+                    if (GiftCardAmount != -1)
+                    {
+                        new UcErrorMessageBox(_langDataVM.GetLangDictValue("msgEnterProperAmount", "Please enter proper amount.") + ": " + GiftCardAmount, true).ShowDialog();
+                    }
+                    return;
+                }
+
+                decimal giftCardValue = GiftCardAmount;
+                SelectedBasketsViewModel.AddTile(CreateGiftCardTile(giftCardValue));
+                UpdateRestaurantVisuals();
+
+                ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.Other.ToString(), _langDataVM.GetLangDictValue(
+                            EnumJournalEventText.JournalGiftCardAddedToCart.ToString(), "Gift card is added to cart.") + " " +
+                            _langDataVM.GetLangDictValue("GiftCardValue", "Gift card value") + ": " + giftCardValue.ToString("N", CultureInfo.CurrentCulture), UserInfoDTO.SellerId);
+
+                if (PosHandler.UseCustomerDisplay)
+                {
+                    CustomerDisplayHandler.SendToDisplay(1, _langDataVM.GetLangDictValue("GiftCardPaymentType", "GIFT CARD"), giftCardValue, SelectedBasketsViewModel.SelectedBasket.TotalPay);
+                }
+
+                RefreshSecondaryScreen(SelectedBasketsViewModel.IsBasketIsNotEmpty ? 2 : 1);
+                SetFocusOnTxtSearch();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "GiftCardCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        /// <summary>
+        /// Shows the gift cards with their values, without paying with them.
+        /// </summary>
+        private void GiftCardValueCheckCommandExecute()
+        {
+            try
+            {
+                ViewModelLocator locator = new ViewModelLocator();
+                locator.UseGiftCardsViewModel.OrderPayAmount = 0;
+                locator.UseGiftCardsViewModel.PaymentPageTitle = "GiftCardValueCheck";
+                locator.UseGiftCardsViewModel.ListTempNumbers = _listTempNumbers;
+
+                new UseGiftCardsView().ShowDialog();
+                SetFocusOnTxtSearch();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "GiftCardValueCheckCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        /// <summary>
+        /// Asks for a price (an open price product, a gift card); the price is left in GiftCardAmount, -1 when the dialog is closed without one.
+        /// </summary>
+        private void ShowEnterPriceViewDialog(TilesVM tilesVm, bool isProductNameTitle = true, string title = "")
+        {
+            GiftCardAmount = -1;
+            try
+            {
+                ViewModelLocator locator = new ViewModelLocator();
+                locator.PrefillVoucherAmountViewModel.LblVoucherBalance = _langDataVM.GetLangDictValue("EnterPrice", "Enter price for:") + " " +
+                    (isProductNameTitle && tilesVm != null ? tilesVm.ProductName : title);
+
+                PrefillVoucherAmountView enterPriceView = new PrefillVoucherAmountView();
+                enterPriceView.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "ShowEnterPriceViewDialog", ex.ToString(), "");
+            }
         }
         #endregion
     }

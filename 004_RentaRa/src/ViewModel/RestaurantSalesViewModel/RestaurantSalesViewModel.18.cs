@@ -430,7 +430,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                 SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true, returnOrder?.receiptNumber);
                                 var drawerOpenResult = CoreHelper.OpenCashDrawer();
 
-                                CloseOrderView(isOnlyPopup: false);
+                                CloseOrderView(isReturn: true);
                             }
                             else if (Convert.ToInt32(result[0]) == PaymentTypesHandler.GiftVoucherPaymentTypeId)
                             {
@@ -448,7 +448,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                 };
                                 _listGiftCards.Add(giftCardsVM);
                                 SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true, returnOrder?.receiptNumber);
-                                CloseOrderView(onlyGiftCard: true, isOnlyPopup: false);
+                                CloseOrderView(isReturn: true);
                                 ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.Other.ToString(), _langDataVM.GetLangDictValue(EnumJournalEventText.JournalGiftCardAddedToCart.ToString(), "Gift card is added to cart.") + " " + _langDataVM.GetLangDictValue("GiftCardValue", "Gift card value") + ": " + giftCardsVM.OriginalAmount.ToString("N", CultureInfo.CurrentCulture), UserInfoDTO.SellerId);
                             }
                             else if (Convert.ToInt32(result[0]) == PaymentTypesHandler.CreditNotePaymentTypeId)
@@ -467,7 +467,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                 creditNotesVM.RestAmount = -SelectedBasketsViewModel.SelectedBasket.Total;
                                 _listCreditNotes.Add(creditNotesVM);
                                 SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true, returnOrder?.receiptNumber);
-                                CloseOrderView(onlyGiftCard: true, isOnlyPopup: false);
+                                CloseOrderView(isReturn: true);
                                 ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.Other.ToString(), _langDataVM.GetLangDictValue(EnumJournalEventText.JournalCreditNotesGenerated.ToString(), "Credit note is generated.") + " " + _langDataVM.GetLangDictValue("CreditNoteValue", "Credit Note value") + ": " + creditNotesVM.OriginalAmount.ToString("N", CultureInfo.CurrentCulture), UserInfoDTO.SellerId);
                             }
                             else if (Convert.ToInt32(result[0]) == PaymentTypesHandler.CardPaymentTypeId)
@@ -483,7 +483,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                     paymentVM.IsTerminalManual = true;
                                     _listPayment.Add(paymentVM);
                                     SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true, returnOrder?.receiptNumber);
-                                    CloseOrderView(isOnlyPopup: false);
+                                    CloseOrderView(isReturn: true);
                                     return;
                                 }
                                 else
@@ -570,7 +570,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                                     _listPayment.Add(paymentVM);
                                     SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true, returnOrder?.receiptNumber);
-                                    CloseOrderView(onlyGiftCard: true, isOnlyPopup: false);
+                                    CloseOrderView(isReturn: true);
                                 }
                                 else if (vippsResp is VippsErrorResponse errorResp)
                                 {
@@ -591,7 +591,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                                 SelectedBasketsViewModel.SelectedBasket.ChangeReturnMode(true);
 
-                                CloseOrderView(onlyGiftCard: true, isOnlyPopup: false);
+                                CloseOrderView(isReturn: true);
                             }
                         }
 
@@ -608,7 +608,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                             PaymentTypeId = PaymentTypesHandler.CashPaymentTypeId
                         };
                         _listPayment.Add(paymentVM);
-                        CloseOrderView(isOnlyPopup: false);
+                        CloseOrderView(isReturn: false);
                         #endregion
                     }
                 }

@@ -8,6 +8,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using RentaRa.Common;
+using Enums = RentaRa.Common.Enums;
 using RentaRa.BoardManagement;
 using RentaRa.BoardManagement.Enums;
 using RentaRa.Model;

@@ -366,7 +366,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
 
             SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
-            UpdateRestaurantVisuals(clearToPay: false, clearDiscount: false, clearTotalpaid: false, clearCartVat: false);
+            UpdateRestaurantVisuals();
             RefreshSecondaryScreen(2);
 
             if (PosHandler.UseCustomerDisplay)
@@ -387,7 +387,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
         private void ReturnState()
         {
-            UpdateRestaurantVisuals(clearToPay: false, clearDiscount: false, clearTotalpaid: false, clearCartVat: false);
+            UpdateRestaurantVisuals();
             RefreshSecondaryScreen(2);
 
             if (PosHandler.UseCustomerDisplay)

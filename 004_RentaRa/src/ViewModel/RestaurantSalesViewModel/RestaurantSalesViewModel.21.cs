@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using RentaRa.BoardManagement.Enums;
 using RentaRa.Common;
+using Enums = RentaRa.Common.Enums;
 using RentaRa.Model;
 using RentaRa.Model.DTO;
 using RentaRa.Model.VM;
@@ -184,7 +185,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     SwitchIsByttelapp = _langDataVM.GetLangDictValue("Off", "Off");
                 }
 
-                SelnoVik.GoBackView();
+                PTWindowStack.GoBackView();
             }
             catch (Exception ex)
             {

@@ -43,6 +43,9 @@ using RentaRa.Views;
 using RentaRa.Views.CustomerDisplay;
 using RentaRa.Views.UserControls;
 using TelreVo.Common;
+using AppLog = RentaRa.Common.AppLog;
+using ApplicationVariables = RentaRa.Common.ApplicationVariables;
+using CoreHelper = RentaRa.Common.CoreHelper;
 using TelreVo.DTO;
 using TelreVo.util;
 using System;
@@ -223,7 +226,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 {
                     SelectedBasketsViewModel.SelectedBasket.ApplyPriceRulesAndCustomerGroups(false, false);
                     SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
-                    UpdateRestaurantVisuals(updatePointsEarnedText: true);
+                    UpdateRestaurantVisuals();
                     RefreshSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
                     TxtQuantity = "0";
                 }
@@ -236,6 +239,42 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             catch (Exception ex)
             {
                 AppLog.Error("RestaurantSalesViewModel", "CustomerCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        private void AddCustomerCommandExecute()
+        {
+            CustomerCommandExecute();
+        }
+
+        private void RemoveCustomerExecute()
+        {
+            try
+            {
+                var customerName = SelectedBasketsViewModel.SelectedBasket.CustomerName;
+                SelectedBasketsViewModel.DropCurrentCustomer();
+                Messenger.Default.Send(new CustomersVM(), "SearchCustomersViewModel_SetCustomer");
+                IsEnableCustomerBox = true;
+                UpdateCustomersButtons();
+
+                ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.Other.ToString(),
+                        _langDataVM.GetLangDictValue(EnumJournalEventText.JournalCustomerRemovedFromOrder.ToString(), "Customer is removed from order.") + " " +
+                        _langDataVM.GetLangDictValue("lblCustomerName", "Customer Name") + ": " + customerName,
+                        UserInfoDTO.SellerId);
+
+                if (_listPayment.Count == 0)
+                {
+                    SelectedBasketsViewModel.SelectedBasket.ApplyPriceRulesAndCustomerGroups(false, false);
+                    SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
+                    UpdateRestaurantVisuals();
+                    RefreshSecondaryScreen(SelectedBasketsViewModel.IsBasketIsNotEmpty ? 2 : 1);
+                }
+                _isCartChanged = true;
+                SetFocusOnTxtSearch();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "RemoveCustomerExecute", ex.ToString(), "");
             }
         }
 
@@ -560,6 +599,69 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 AppLog.Error("RestaurantSalesViewModel", "SplitBillCommandExecute", e.ToString(), "");
             }
 
+        }
+
+        private void SplitBillByProductsCommandExecute()
+        {
+            try
+            {
+                IsVisibleSplitMenu = "Collapsed";
+                SwitchToSplitBillView(new ViewModelLocator());
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "SplitBillByProductsCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        private void SplitBillByPersonsCommandExecute()
+        {
+            try
+            {
+                IsVisibleSplitMenu = "Collapsed";
+                SwitchToSplitTotalView(new ViewModelLocator());
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "SplitBillByPersonsCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        private void SplitCloseCommandExecute()
+        {
+            IsVisibleSplitMenu = "Collapsed";
+            SetFocusOnTxtSearch();
+        }
+
+        private void OpenDrawerCommandExecute()
+        {
+            try
+            {
+                if (CoreHelper.OpenCashDrawer())
+                {
+                    ApplicationVariables.ObjCashSettlementModel.InsertZReportCounters(EnumCounterCodes.NumberOfCashDrawerOpen.ToString(), 1, UserInfoDTO.SellerId, 0);
+                    ApplicationVariables.ObjJournalModel.InsertJournalEvent(EnumJournalEventCodes.OpenDrawer.ToString(),
+                            _langDataVM.GetLangDictValue(EnumJournalEventText.JournalOpenCashDrawer.ToString(), "Cash drawer is opened."),
+                            UserInfoDTO.SellerId);
+                }
+                SetFocusOnTxtSearch();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "OpenDrawerCommandExecute", ex.ToString(), "");
+            }
+        }
+
+        private void CalculatorCommandExecute()
+        {
+            try
+            {
+                System.Diagnostics.Process.Start("calc.exe");
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "CalculatorCommandExecute", ex.ToString(), "");
+            }
         }
 
         private void ReturnProductCommandExecute()

@@ -33,6 +33,65 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             }
         }
 
+        //OPENING THE PORT OF THE SCALES
+        private void SetWeightCom()
+        {
+            try
+            {
+                var portName = SerialPort.GetPortNames().FirstOrDefault(p => p != PosHandler.CustomerDisplayName?.Trim());
+                if (portName == null)
+                {
+                    AppLog.Error("RestaurantSalesViewModel", "SetWeightCom", "No serial port for the scales", "");
+                    return;
+                }
+
+                serialPort1.PortName = portName;
+                serialPort1.DataReceived += SerialPortDataReceived;
+                serialPort1.Open();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "SetWeightCom", ex.ToString(), "");
+            }
+        }
+
+        //ASKING THE SCALES AND WAITING FOR THE WEIGHT
+        private void GetWeight()
+        {
+            SendRequestToScales();
+            WaitWeightFromScales();
+        }
+
+        /// <summary>
+        /// Weighs a product that requires weight (a connected product): the weight from the scales becomes its quantity;
+        /// without scales, the weight is entered by hand when isEnterWeight.
+        /// </summary>
+        public void CheckforWeight(TilesVM tile, bool isEnterWeight)
+        {
+            try
+            {
+                ChangedPriceOrWeightTile = tile;
+                if (ModulesHandler.IsActiveProductScale && PosHandler.IsWeightMachineAvailable)
+                {
+                    GetWeight();
+                    if (!IsWrongPackage)
+                    {
+                        tile.Quantity = ChangedQuantity;
+                        return;
+                    }
+                }
+
+                if (isEnterWeight)
+                {
+                    EnterPriceOrWeight(tile);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", "CheckforWeight", ex.ToString(), "");
+            }
+        }
+
         //SENDING THE REQUEST
         private void SendRequestToScales()
         {

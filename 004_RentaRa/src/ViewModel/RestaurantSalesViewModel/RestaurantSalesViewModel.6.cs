@@ -234,6 +234,21 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             tilesVm.IsTempPriceChanged = false;
         }
+        /// <summary>
+        /// The indexes of the tile and of its connected products counted per unit, which take the tile's quantity.
+        /// </summary>
+        private List<int> AddQtyToConnectedProduct(List<TilesVM> listTileProduct, TilesVM tilesVm)
+        {
+            var tileIndexes = new List<int> { listTileProduct.IndexOf(tilesVm) };
+            if (tilesVm.HasConnectedProducts)
+            {
+                tileIndexes.AddRange(listTileProduct
+                    .Where(t => t.IsConnectedProducts && t.ConnectedProducts != null && t.ConnectedProducts.IsPerUnit && t.ConnectedProducts.ParentCartIndexGuid == tilesVm.CartIndexGuid)
+                    .Select(t => listTileProduct.IndexOf(t)));
+            }
+            return tileIndexes;
+        }
+
         private void ComboProductsQuantityUpdate(TilesVM tilesVm, decimal quantity)
         {
 

@@ -100,6 +100,67 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         }
         #endregion
 
+        #region Folder Back and Home
+        private void BtnBackCommandExecute()
+        {
+            try
+            {
+                if (_stackFolderId.Count > 1)
+                    _stackFolderId.Pop();
+
+                var parentFolderId = _stackFolderId.Count > 0 ? _stackFolderId.Peek() : 0;
+                DrawFoldersNew(_selectedGroupId, parentFolderId);
+                DrawProductTilesNew(_selectedGroupId, parentFolderId);
+
+                if (parentFolderId == 0)
+                {
+                    FolderTitleContent = string.Empty;
+                    IsVisibleLabelFolderTitle = "Hidden";
+                    IsVisibleFolderBackButton = "Hidden";
+                    LblPreviousFolderId = string.Empty;
+                }
+                else
+                {
+                    FolderTitleContent = _listFoldersMain.FirstOrDefault(f => f.FolderId == parentFolderId)?.FolderName?.Trim();
+                    LblPreviousFolderId = parentFolderId.ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", nameof(BtnBackCommandExecute), ex.ToString(), "");
+            }
+        }
+
+        private void BtnHomeCommandExecute()
+        {
+            try
+            {
+                _stackFolderId.Clear();
+                _stackFolderId.Push(0);
+                DrawFoldersNew(_selectedGroupId, 0);
+                DrawProductTilesNew(_selectedGroupId, 0);
+
+                FolderTitleContent = string.Empty;
+                IsVisibleLabelFolderTitle = "Hidden";
+                IsVisibleFolderBackButton = "Hidden";
+                LblPreviousFolderId = string.Empty;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", nameof(BtnHomeCommandExecute), ex.ToString(), "");
+            }
+        }
+
+        private void RemoveOldTiles()
+        {
+            for (var i = _gridTiles.Children.Count - 1; i >= 0; i--)
+            {
+                if (_gridTiles.Children[i] is Grid { Name: "tileButtonGrid" or "folderButtonGrid" } grid)
+                    _gridTiles.Children.Remove(grid);
+            }
+        }
+        #endregion
+
         #region Product Click #3
         private void OnProductTileClicked(object sender, MouseButtonEventArgs args)
         {
@@ -419,6 +480,32 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             catch (Exception ex)
             {
                 AppLog.Error("RestaurantSalesViewModel", nameof(SearchFunction), ex.Message, "");
+            }
+        }
+
+        private void CategorySelectionChangedCommandExecute(object sender)
+        {
+            try
+            {
+                if (_cmbCategories.SelectedItem is not BriraDor.Categories category)
+                    return;
+
+                var isTakeAway = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode;
+                _tilesModel = new Model.TilesModel();
+                _listSearchProducts = _tilesModel.GetProductsByNumberOrName(TxtSearch?.Trim() ?? string.Empty, isTakeAway)
+                    .Where(p => p.CategoryId == category.CategoryId).ToList();
+                _listSearchProducts = _campaignsModel.CheckForCampaignsProducts(_listSearchProducts, isTakeAway);
+
+                SearchOverheadStart = 0;
+                SearchOverheadEnd = Math.Min(_listSearchProducts.Count, NumberOfSearchProducts);
+                GetSearchProducts = new ObservableCollection<TilesVM>(_listSearchProducts.Take(SearchOverheadEnd));
+                ShowSearchResultsPanel();
+                ManageSearchNavigationButtons();
+                EmptyMessageVisibility = _listSearchProducts.Count > 0 ? "hidden" : "visible";
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("RestaurantSalesViewModel", nameof(CategorySelectionChangedCommandExecute), ex.ToString(), "");
             }
         }
         #endregion SearchFunction

@@ -291,7 +291,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         if (tile != null)
                         {
                             BaseAddProduct(new List<TilesVM>(){tile});
-                            UpdateRestaurantVisuals(refreshSelectedTile: true);
+                            UpdateRestaurantVisuals(isTileClicked: true);
                             TxtSearch = string.Empty;
                             SetFocusOnTxtSearch();
                         }
@@ -438,7 +438,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     }
 
                     BaseAddProduct(new List<TilesVM>() { tile });
-                    UpdateRestaurantVisuals(refreshSelectedTile: true);
+                    UpdateRestaurantVisuals(isTileClicked: true);
                     TxtSearch = string.Empty;
                     SetFocusOnTxtSearch();
                     return true;
