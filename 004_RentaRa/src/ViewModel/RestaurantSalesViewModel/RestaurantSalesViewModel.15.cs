@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
 using RentaRa.Common;
@@ -339,6 +340,18 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
       catch (Exception ex)
       {
         AppLog.Error("RestaurantSalesViewModel", "TerminalPaymentCommandExecute", ex.ToString(), "");
+      }
+    }
+
+    private void CancelPaymentCommandExecute()
+    {
+      try
+      {
+        terminalPaymentService.AbortPaymentTransaction(GetTerminalConnectionServerByOperator(PosHandler.TerminalOperator));
+      }
+      catch (Exception ex)
+      {
+        AppLog.Error("RestaurantSalesViewModel", "CancelPaymentCommandExecute", ex.ToString(), "");
       }
     }
 

@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using RentaRa.BoardManagement.Enums;
 using RentaRa.Common;
+using Enums = RentaRa.Common.Enums;
 using RentaRa.Model;
 using RentaRa.Model.DTO;
 using RentaRa.Model.VM;
@@ -63,125 +64,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
     {
         #region Fields And Variables
 
-        #region UpdatedFields
-
-        private TextBox _txtDiscountValue, _txtPercentageDiscount, _txtChangedPriceValue;
-        private ComboBox _cmbCategories;
-        private bool _isModifiedValue;
-        private bool _isDiscountPercentage, _isClearCart;
-        private decimal _discountPercentage;
-        readonly string _placeTableButtonGray;
-        private Timer _timerToClearTableCart, _timerToCheckDrawerStatus;
-
-        internal PriceRulesModel _priceRulesModel;
-        internal CustomerGroupDiscountModel _customerGroupDiscountModel;
-        int CountDividedProduct;
-        #endregion
-
-        private LanguageDataViewModel _langDataVM;
-
-        private TilesVM _staticTilesVM;
-
-        private List<PaymentVM> _listPayment;
-        private List<TilesVM> _listSearchProducts;
-        private List<GiftCardsVM> _listGiftCards;
-        private List<CreditNotesVM> _listCreditNotes;
-        internal List<TilesVM> _listBongChangeProduct;
-        private WasteModel wasteModel;
-
-        #region EditProduct
-
-        private bool _isFirstEdit, _isPercentDiscountFirstEdit;
-        private bool _isQuantityChanging;
-        private string _strDiscount, _strEditProductPrice;
-
-        #endregion
-
         #region UpdatedProperties
-
-        /// <summary>
-        /// This bool is used for checking have we come to SalesPage through AddProducts from tiles, otherwise we scan any item then one item show in search result.
-        /// </summary>
-        public bool AddFromTiles { get; set; }
-
-        /// <summary>
-        /// This property stores the percentage discount on each product.
-        /// </summary>
-        public string ProductPercentageDiscount { get; set; }
-
-        /// <summary>
-        /// This property is used for the seller name on the UI
-        /// </summary>
-        public string SellerName { get; set; }
-
-        /// <summary>
-        /// This property is used for the seller id
-        /// </summary>
-        public int SellerId { get; set; }
-
-        /// <summary>
-        /// Boolean Property for Visibility of Remove Customer Button.
-        /// </summary>
-        public Visibility IsRemoveCustomerVisible { get; set; }
-
-        /// <summary>
-        /// This property is used to display the back button on the folder navigation panel
-        /// </summary>
-        public string IsVisibleFolderBackButton { get; set; }
-
-        /// <summary>
-        /// This property is used to display the upper title on the Folder Navigation Panel
-        /// </summary>
-        public string IsVisibleLabelFolderTitle { get; set; }
-        public string RoundOffVisibility { get; set; }
-        public string RemarksText { get; set; }
-        public string OrderReference { get; set; }
-
-        /// <summary>
-        /// Boolean Property for Visibility of Add Customer Button.
-        /// </summary>
-        public Visibility IsAddCustomerVisible { get; set; }
-
-        public decimal GiftCardAmount { get; set; }
-        public string PlaceTableButtonSource { get; set; }
-
-        public string TxtChangedPrice { get; set; }
-        public string LblNewPrice { get; set; }
-
-        public string LblDiscount { get; set; }
-
-        public string LblPrice { get; set; }
-
-        public string TxtChangedPriceValue { get; set; }
-
-        public string TxtQuantity { get; set; }
-
-        /// <summary>
-        /// This property is used for the text in the text box of search
-        /// </summary>
-        public string TxtSearch { get; set; }
-        public int SearchOverheadStart { get; set; }
-        public int SearchOverheadEnd { get; set; }
-        public string TxtDiscount { get; set; }
-        public string TxtDiscountValue { get; set; }
-
-        public string TxtPercentageDiscount { get; set; }
-
-        public string StringHoldOrderUuid { get; set; }
-
-        public string SwitchIsByttelapp { get; set; }
-
-        public string ReturnPaymentDescription { get; set; }
-
-        /// <summary>
-        /// This property is used to enable the customer box
-        /// </summary>
-        public bool IsEnableCustomerBox { get; set; }
-
-        public string ProductName { get; set; }
-
-        public SelectedBasketsViewModel SelectedBasketsViewModel { get; }
-
         private void AddFeeProductInCart(TilesVM tilesVm)
         {
             try
@@ -302,7 +185,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     SwitchIsByttelapp = _langDataVM.GetLangDictValue("Off", "Off");
                 }
 
-                SelnoVik.GoBackView();
+                PTWindowStack.GoBackView();
             }
             catch (Exception ex)
             {
