@@ -134,6 +134,11 @@ namespace RentaRa.Common
         public static VimConnectionServer VimConnectionServer { get; set; }
         public static IVimApi IntegratedVimApi { get; set; }
 
+        /// <summary>
+        /// The balance of the customer voucher on the back office, printed on the receipt of a voucher prefill.
+        /// </summary>
+        public static decimal ServerVoucherBalance { get; set; }
+
         #endregion Terminal
     }
 }

@@ -255,6 +255,22 @@ namespace RentaRa.Common
         }
 
         /// <summary>
+        /// True when the PayPoint terminal is connected and free, so that a receipt can be printed on it (Print'n Go).
+        /// </summary>
+        public static bool IsConnectionToTermialForPrintNGo()
+        {
+            try
+            {
+                return ApplicationVariables.PointObject != null && ApplicationVariables.PointObject.isOpen == 1 && ApplicationVariables.PointObject.isInBankMode == 0;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CoreHelper", "IsConnectionToTermialForPrintNGo", ex.ToString(), "");
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Opens and claims the OPOS cash drawer named in the POS settings (the OPOS default name when none).
         /// </summary>
         public static void ClaimDevice()

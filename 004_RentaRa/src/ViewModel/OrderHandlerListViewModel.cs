@@ -335,7 +335,7 @@ namespace RentaRa.ViewModel
                 }
                 else
                 {
-                    viewModelLocator.SelectedBasketsViewModel.SelectedBasket.ChangeOrderHandlingMode();
+                    viewModelLocator.SelectedBasketsViewModel.SelectedBasket.ChangeOrderHandlingMode(false);
                     var confrimInvalidOrderNumberDlg = new UcAlertMessageBox(_langDataVM.GetLangDictValue("msgInvalidOrderNum", "Please enter valid Order No."));
                     confrimInvalidOrderNumberDlg.ShowDialog();
                 }

@@ -26,6 +26,7 @@ namespace RentaRa.ViewModel
         private static SelectedBasketsViewModel _selectedBasketsViewModel;
         private static SplitTotalViewModel _splitTotalViewModel;
         private static WasteViewModel _wasteViewModel;
+        private static PrefillVoucherViewModel _prefillVoucherViewModel;
         private static DualScreen10ViewModel _dualScreen10ViewModel;
         private static SmartWavesSelectCampaignViewModel _smartWavesSelectCampaignViewModel;
 
@@ -112,6 +113,11 @@ namespace RentaRa.ViewModel
         public SmartWavesSelectCampaignViewModel SmartWavesSelectCampaignViewModel
         {
             get { return _smartWavesSelectCampaignViewModel ?? (_smartWavesSelectCampaignViewModel = new SmartWavesSelectCampaignViewModel()); }
+        }
+
+        public PrefillVoucherViewModel PrefillVoucherViewModel
+        {
+            get { return _prefillVoucherViewModel ?? (_prefillVoucherViewModel = new PrefillVoucherViewModel()); }
         }
 
         #endregion Public Properties
