@@ -5,9 +5,17 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using BBS.BAXI;
 using Newtonsoft.Json.Linq;
 using RentaRa.Common;
+using RentaRa.Common.Baxi;
+using RentaRa.Common.Vim;
+using RentaRa.Model.VM;
+using RentaRa.SmartWaves;
+using Verifone.Vim.Api;
+using Verifone.Vim.Api.Results;
 using RentaRa.VippsIntegration;
 using RentaRa.VippsIntegration.Models;
 using Xunit;
@@ -76,6 +84,120 @@ namespace SelviNix.Tests
         }
 
         #endregion Vipps
+
+        #region SmartWaves
+
+        [Fact]
+        public void SmartWavesFindsTheMemberCalculatesTheLoyaltyAndRegistersThatPurchaseOnce()
+        {
+            using (var server = new Server((method, path, body) =>
+            {
+                if (path.EndsWith("/Authorize/GetToken"))
+                    return (200, "\"token-1\"");
+                if (path.Contains("/Member/GetInfoByPhoneNumber/"))
+                    return (200, new JObject { ["Id"] = "client-9", ["StatusCode"] = "200", ["Data"] = new JObject { ["Member"] = new JObject { ["PhoneNumber"] = path.Split('/').Last() } } }.ToString());
+                var purchase = JObject.Parse(body);
+                decimal total = purchase["Products"].Sum(p => (decimal)p["Quantity"] * (decimal)p["UnitPriceInclVat"]);
+                if (path.Contains("/Purchase/CalculateLoyalty/"))
+                    return (200, new JObject { ["StatusCode"] = "200", ["Data"] = new JObject { ["ApplyLoyaltyCampaignIds"] = purchase["ApplyLoyaltyCampaignIds"], ["TotalAppliedLoyaltyDiscount"] = total / 10 } }.ToString());
+                return (200, new JObject { ["StatusCode"] = "200", ["Data"] = new JObject { ["TotalBonusPointsEarned"] = total } }.ToString());
+            }))
+            {
+                SmartWaves.ConfiguredUrl = server.Url;
+                var smartWaves = new SmartWaves("key", "secret");
+
+                var info = smartWaves.GetInfoByPhoneNumber(" 4790000000 ");
+                Assert.Equal("4790000000", info.Data.Member.PhoneNumber);
+                Assert.Equal("token-1", server.Headers[1]["APIToken"]);
+
+                var tiles = new List<TilesVM> { new TilesVM { ProductId = 5, ProductName = "Pizza", Quantity = 2, BillUnitProductPriceInclVat = 150M, VatRatePercent = 15M } };
+                var loyalty = smartWaves.CalculateLoyalty(info.Id, "campaign-3", tiles);
+                Assert.Equal(30M, loyalty.Data.TotalAppliedLoyaltyDiscount);
+                Assert.Equal("campaign-3", loyalty.Data.ApplyLoyaltyCampaignIds.Single());
+
+                Assert.Equal(300M, smartWaves.RegisterPurchase().Data.TotalBonusPointsEarned);
+                Assert.Equal("/api/v1/Purchase/RegisterPurchase/client-9", server.Paths.Last());
+                Assert.Null(smartWaves.RegisterPurchase());
+            }
+        }
+
+        [Fact]
+        public void SmartWavesErrorAnswersGiveNoMemberAndAnEmptyLoyalty()
+        {
+            using (var server = new Server((method, path, body) => path.EndsWith("/GetToken") ? (200, "\"token-2\"") : (500, "{\"StatusCode\":\"500\"}")))
+            {
+                SmartWaves.ConfiguredUrl = server.Url;
+                var smartWaves = new SmartWaves("key", "secret");
+
+                Assert.Null(smartWaves.GetInfoByPhoneNumber("4791111111"));
+                var loyalty = smartWaves.CalculateLoyalty("client-1", "campaign-1", new List<TilesVM>());
+                Assert.Null(loyalty.StatusCode);
+                Assert.Equal(0M, loyalty.Data.TotalAppliedLoyaltyDiscount);
+            }
+        }
+
+        #endregion SmartWaves
+
+        #region Terminals
+
+        [Fact]
+        public void VerifonePurchaseIsApprovedForTheAmountOrFailsWhenAborted()
+        {
+            PosHandler.PosId = 7;
+            var server = new VimConnectionServer();
+            IVimApi api = null;
+            string readySerial = null;
+            var ready = new ManualResetEventSlim();
+            server.TerminalApiReady += (sender, terminalApi, serial) => { api = terminalApi; readySerial = serial; ready.Set(); };
+            server.CreateTerminal("400-100-200", "127.0.0.1");
+            Assert.True(ready.Wait(5000));
+            Assert.Equal("400-100-200", readySerial);
+
+            TransactionResult approved = null;
+            TransactionFailureResult failed = null;
+            var done = new AutoResetEvent(false);
+            server.TransactionSuccess += (sender, result) => { approved = result; done.Set(); };
+            server.TransactionFailure += (sender, result) => { failed = result; done.Set(); };
+
+            server.StartPurchaseTransaction(api, 125.50M, out var purchase);
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(125.50M, approved.AuthorizedAmount);
+            Assert.Equal(purchase.ServiceId, approved.ServiceId);
+
+            server.StartPurchaseTransaction(api, 40M, out _);
+            server.Abort(api);
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(FailureErrorType.ABORTED, failed.Error);
+        }
+
+        [Fact]
+        public void BaxiPurchaseIsApprovedWithItsReceiptOrRejectedWhenAborted()
+        {
+            PosHandler.PointConnectionType = "TCP";
+            using (var baxi = new BaxiConnectionServer())
+            {
+                var results = new List<LocalModeEventArgs>();
+                string receipt = null;
+                var done = new AutoResetEvent(false);
+                baxi.InitializeControlObject();
+                baxi.OnPrinterText += (sender, args) => receipt = args.PrintText;
+                baxi.OnLocalModeEvent += (sender, args) => { results.Add(args); done.Set(); };
+                Assert.True(baxi.BaxiPrepareForTransaction());
+
+                Assert.True(baxi.BaxiPayment(99.90M));
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(0, results[0].Result);
+                Assert.Contains("kr 99,90", receipt);
+
+                Assert.True(baxi.BaxiReturn(20M));
+                Assert.True(baxi.BaxiAbortTransaction());
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(2, results[1].Result);
+                Assert.Equal("2:0", results[1].RejectionReason);
+            }
+        }
+
+        #endregion Terminals
 
         /// <summary>
         /// A server on 127.0.0.1 that answers each request with the status and text the test makes from it.
