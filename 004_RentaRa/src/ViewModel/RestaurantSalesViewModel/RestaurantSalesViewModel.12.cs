@@ -7,29 +7,16 @@ using System.Security.Cryptography;
 using RentaRa.Common;
 using RentaRa.Common.Enums;
 using RentaRa.Common.Helpers;
-using RentaRa.Common.Models;
-using RentaRa.Helpers;
 using RentaRa.Model.VM;
-using RentaRa.Model.WMModel;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
-using RentaRa.Views.UserControls.RestaurantSales;
-using Baxi.Restaurant.PointofSale.Entity;
 using GalaSoft.MvvmLight;
-using RentaRa.ViewModel.RestaurantSalesViewModel.BoldReport;
-using RentaRa.ViewModel.RestaurantSalesViewModel.Commands;
 using RentaRa.Views.UserControls;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
-using Xceed.Wpf.Toolkit;
 using WindowStyle = System.Windows.WindowStyle;
 using System.Windows;
 using Point = System.Windows.Point;
-using RentaRa.Views.DailyOrganising;
 using GalaSoft.MvvmLight.Helpers;
-using RentaRa.ViewModel.RestaurantSalesViewModel.Commands.GetReportPdf;
-using RentaRa.Service.SyncServices.DataPushMethods;
-using RentaRa.Service.SyncServices.Helper;
-using TelreVo.SyncHelpers;
 
 #endregion
 

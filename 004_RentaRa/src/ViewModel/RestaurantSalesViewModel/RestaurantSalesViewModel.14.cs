@@ -7,9 +7,6 @@ using System.Windows.Input;
 using Newtonsoft.Json;
 using System.Linq;
 using System.Windows.Media.Imaging;
-using Microsoft.PointOfService;
-using RentaRa.Printer;
-using RentaRa.Helpers;
 using RentaRa.Views;
 using RentaRa.ViewModel.Basket;
 using System.IO;
@@ -24,18 +21,10 @@ using System.Windows.Threading;
 using System.Timers;
 using System.Globalization;
 using RentaRa.Model;
-using RentaRa.Model.Entities;
 using RentaRa.Common.Enums;
-using RentaRa.LookUp;
-using RentaRa.Common.ConstantsData;
 using System.Windows.Automation;
 using RentaRa.Model.VM;
-using RentaRa.Local;
-using RentaRa.Model.Printer;
-using Baxi.BxMobile.Library;
-using RentaRa.BixolonPrinter;
 using Microsoft.Win32;
-using RentaRa.Model.Sales;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

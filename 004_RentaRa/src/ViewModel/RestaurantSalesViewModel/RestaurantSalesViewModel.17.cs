@@ -1,10 +1,7 @@
 using RentaRa.Common;
 using RentaRa.Common.Enums;
-using RentaRa.Model.DTO;
 using RentaRa.Model.VM;
-using RentaRa.Service.Components;
 using RentaRa.ViewModel.Basket;
-using RentaRa.ViewModel.RestaurantSalesViewModel.Commands;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using RentaRa.ViewModel.ViewModel;
 using RentaRa.Views;
@@ -30,12 +27,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Windows.Shell;
-using static RentaRa.Common.Enums.EnumClasses;
 using static RentaRa.ViewModel.ViewModel.LanguageDataViewModel;
 using System.Windows.Media.TextFormatting;
-using RentaRa.Model.SaleDTO.Components;
 using Microsoft.Win32;
-using RentaRa.Model.DTO_Test;
 
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel

@@ -8,7 +8,6 @@ using RentaRa.Model;
 using RentaRa.Model.VM;
 using RentaRa.Services;
 using RentaRa.Utils;
-using RentaRa.View;
 using RentaRa.ViewModel.Basket;
 using RentaRa.ViewModel.DialogProviders;
 using RentaRa.ViewModel.ViewModel;
@@ -24,20 +23,10 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using Adyen;
 using Newtonsoft.Json.Serialization;
-using RentaRa.Controllers;
-using RentaRa.ITaskBarUpdates;
-using RentaRa.Items;
-using RentaRa.Models;
 using RentaRa.SmartWaves;
-using RentaRa.Utils.WaitingContent;
-using RentaRa.Utils.Web_operations;
 using TelreVo.DTO;
-using BriraDor.Models;
-using RentaRa.Utils.UtilModels;
 using RentaRa.VippsIntegration;
 using RentaRa.VippsIntegration.Models;
-using RentaRa.Views.ReportsViews;
-using TelreVo.TransportModels;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

@@ -20,16 +20,9 @@ using RentaRa.Views.UserControls;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using RentaRa.Views.UserControls.RestaurantSales.Tickets;
 using TelreVo.DTO;
-using RentaRa.Asset;
-using RentaRa.Customer;
-using RentaRa.GiftCardManagement.Views.UserControls;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using BriraDor;
-using static RentaRa.GiftCardManagement.Views.UserControls.UcPrePaidGiftCards;
-using PTEntityFramework;
-using RentaRa.Events;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

@@ -3,41 +3,16 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
     #region Using Directives
     using Common;
     using Common.Enums;
-    using Common.springboard;
-    using Enumerations;
-    using EventArgsParameters;
-    using EventAggregator;
     using Helpers;
-    using Messages;
     using Model;
-    using Model.CartModel;
     using Model.VM;
     using BriraDor;
-    using BriraDor.DTO;
-    using RentaRa.ViewModel.PTDataVM;
     using SmartWaves;
-    using Springboard.SalesOrder;
-    using Springboard.WMS;
-    using Springboard.WMS.DTO;
-    using Springboard.WMS.RegisterStockRequest;
-    using sync;
     using Views;
-    using Views.Pages;
     using Views.UserControls;
-    using Views.UserControls.Customers;
-    using Views.Windows;
-    using Views.Windows.PromotionWonWindow;
-    using Views.Windows.RestaurantPriceChangeWindow;
-    using Views.Windows.ZReportWindow;
-    using Model.PrintModel;
-    using FillDataModel;
-    using Views.UserControls.Tasks;
 
     using System;
 
-    using SmartWaves.Args;
-    using SmartWaves.Services;
-    using SmartWaves.DTO;
     using System.Windows;
     using System.Collections.ObjectModel;
     using System.Collections.Generic;

@@ -7,7 +7,6 @@ using RentaRa.ViewModel.ViewModel;
 using RentaRa.ViewModel.Basket;
 using System.Linq;
 using System.Windows;
-using static RentaRa.Common.SettingsHandler;
 using System.Globalization;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel

@@ -3,17 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using RentaRa.Common;
-using RentaRa.Common.Filter;
 using RentaRa.Common.Enums;
-using RentaRa.Model.CartDiscounts;
 using RentaRa.Model.VM;
-using RentaRa.Validation;
-using RentaRa.View.Screens;
 using RentaRa.ViewModel.Basket;
-using RentaRa.Model.Application;
 using RentaRa.Model;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
-using RentaRa.Model.VendingModuleModel;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {

@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using RentaRa.Common;
 using RentaRa.Common.Enums;
-using RentaRa.Converter;
 using RentaRa.Model;
 using RentaRa.Model.VM;
 using RentaRa.ViewModel.Basket;

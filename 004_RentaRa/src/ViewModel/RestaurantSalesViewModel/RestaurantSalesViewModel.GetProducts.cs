@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using RentaRa.Common;
 using RentaRa.CustomKeyboard;
-using RentaRa.Helpers;
 using RentaRa.Model.VM;
-using RentaRa.NumPadA.ViewModel;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

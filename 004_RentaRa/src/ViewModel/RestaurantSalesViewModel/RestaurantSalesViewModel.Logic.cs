@@ -1,20 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
-using LSCustomKeyboard.ViewModel;
 using Microsoft.Win32;
-using Microsoft.Win32.TaskScheduler;
-using RentaRa.BoardManagement.Channels;
 using RentaRa.BoardManagement.Enums;
-using RentaRa.BoardManagement.Utility;
 using RentaRa.Common;
 using RentaRa.CustomKeyboard;
-using RentaRa.Helpers;
-using RentaRa.Models;
 using RentaRa.Model.VM;
-using RentaRa.NumPadA.ViewModel;
-using RentaRa.Replication;
-using RentaRa.Reports.PrintJobs;
 using RentaRa.Views;
-using BaxiApi;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Globalization;
@@ -24,21 +14,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using TelreVo.Handler;
-using TelreVo.Helpers;
-using TelreVo.Enums;
-using static IntegratedTerminals.IntegratedTerminalMethods;
 using ToolTip = System.Windows.Controls.ToolTip;
-using WK.Libraries.BetterFolderBrowserNS;
-using YourNameSpace;
-using Xceed.Wpf.Toolkit;
-using static RentaRa.Common.CRMHelperClass;
 using RentaRa.Common.Enums;
-using RentaRa.Models.Request;
 using System.Windows.Threading;
-using TelreVo.LocalEndpoint.DataModels;
-using RentaRa.Models.ResponsModels.ResponsIntegratedTerminals;
-using RentaRa.Gateways;
 
 namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {
