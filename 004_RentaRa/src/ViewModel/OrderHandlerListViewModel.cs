@@ -263,7 +263,7 @@ namespace RentaRa.ViewModel
                             }
                             else
                             {
-                                var tDto = new TilesModel().GetProductById(orderDetail.productId);
+                                var tDto = new TilesModel().GetProductById(orderDetail.productId, false);
                                 productPriceExclVat = tDto.BillUnitProductPriceExclVat;
                                 productPriceInclVat = tDto.BillUnitProductPriceInclVat;
                             }
@@ -335,7 +335,7 @@ namespace RentaRa.ViewModel
                 }
                 else
                 {
-                    viewModelLocator.SelectedBasketsViewModel.SelectedBasket.ChangeOrderHandlingMode();
+                    viewModelLocator.SelectedBasketsViewModel.SelectedBasket.ChangeOrderHandlingMode(false);
                     var confrimInvalidOrderNumberDlg = new UcAlertMessageBox(_langDataVM.GetLangDictValue("msgInvalidOrderNum", "Please enter valid Order No."));
                     confrimInvalidOrderNumberDlg.ShowDialog();
                 }

@@ -8,18 +8,12 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using Newtonsoft.Json;
 using RentaRa.Common;
-using RentaRa.Common.AppModuleHandler;
+using RentaRa.Common.Extensions;
 using RentaRa.Model;
 using RentaRa.Model.VM;
 using TelreVo;
-using TelreVo.CouchDB.DataSyncParameters;
-using RentaRa.View;
-using RentaRa.View.Order;
-using RentaRa.ViewModel.Base;
-using RentaRa.ViewModel.Commands;
 using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using BriraDor;
-using Spark;
 
 namespace RentaRa.ViewModel
 {
@@ -37,7 +31,7 @@ namespace RentaRa.ViewModel
         /// <param name="discountValue">Percentage Value Convert into decimal</param>
         private void ApplyDiscountForTile(TilesVM tile, decimal discountValue)
         {
-            var pCategory = this.GetTileCategory(tile);
+            var pCategory = tile.GetTileCategory();
 
             //if the tile is gift card or prefill voucher, then its category should not get any discount
             if (tile.IsGiftCard == false && tile.IsPrefillVoucher == false)

@@ -1,3 +1,4 @@
+using RentaRa.ViewModel.Basket;
 using RentaRa.ViewModel.PinCode;
 using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
 
@@ -14,6 +15,20 @@ namespace RentaRa.ViewModel
 
         private static SalesViewModel _restaurantSalesViewModel;
         private static PinCodeViewModel _pinCodeViewModel;
+        private static CustomKeyBoardViewModel _customKeyBoardViewModel;
+        private static HoldOrdersViewModel _holdOrdersViewModel;
+        private static DepartmentStockViewModel _departmentStockViewModel;
+        private static UseGiftCardsViewModel _useGiftCardsViewModel;
+        private static UseCreditNotesViewModel _useCreditNotesViewModel;
+        private static AddCustomersViewModel _addCustomersViewModel;
+        private static SearchCustomersViewModel _searchCustomersViewModel;
+        private static SwitchUsersViewModel _switchUsersViewModel;
+        private static SelectedBasketsViewModel _selectedBasketsViewModel;
+        private static SplitTotalViewModel _splitTotalViewModel;
+        private static WasteViewModel _wasteViewModel;
+        private static PrefillVoucherViewModel _prefillVoucherViewModel;
+        private static DualScreen10ViewModel _dualScreen10ViewModel;
+        private static SmartWavesSelectCampaignViewModel _smartWavesSelectCampaignViewModel;
 
         #endregion Private Fields
 
@@ -33,6 +48,76 @@ namespace RentaRa.ViewModel
         public PinCodeViewModel PinCodeViewModel
         {
             get { return _pinCodeViewModel ?? (_pinCodeViewModel = new PinCodeViewModel()); }
+        }
+
+        public HoldOrdersViewModel HoldOrdersViewModel
+        {
+            get { return _holdOrdersViewModel ?? (_holdOrdersViewModel = new HoldOrdersViewModel()); }
+        }
+
+        public DepartmentStockViewModel DepartmentStockViewModel
+        {
+            get { return _departmentStockViewModel ?? (_departmentStockViewModel = new DepartmentStockViewModel()); }
+        }
+
+        public UseGiftCardsViewModel UseGiftCardsViewModel
+        {
+            get { return _useGiftCardsViewModel ?? (_useGiftCardsViewModel = new UseGiftCardsViewModel()); }
+        }
+
+        public UseCreditNotesViewModel UseCreditNotesViewModel
+        {
+            get { return _useCreditNotesViewModel ?? (_useCreditNotesViewModel = new UseCreditNotesViewModel()); }
+        }
+
+        public AddCustomersViewModel AddCustomersViewModel
+        {
+            get { return _addCustomersViewModel ?? (_addCustomersViewModel = new AddCustomersViewModel()); }
+        }
+
+        public SearchCustomersViewModel SearchCustomersViewModel
+        {
+            get { return _searchCustomersViewModel ?? (_searchCustomersViewModel = new SearchCustomersViewModel()); }
+        }
+
+        public SwitchUsersViewModel SwitchUsersViewModel
+        {
+            get { return _switchUsersViewModel ?? (_switchUsersViewModel = new SwitchUsersViewModel()); }
+        }
+
+        public CustomKeyBoardViewModel CustomKeyBoardViewModel
+        {
+            get { return _customKeyBoardViewModel ?? (_customKeyBoardViewModel = new CustomKeyBoardViewModel()); }
+        }
+
+        public SelectedBasketsViewModel SelectedBasketsViewModel
+        {
+            get { return _selectedBasketsViewModel ?? (_selectedBasketsViewModel = new SelectedBasketsViewModel()); }
+        }
+
+        public SplitTotalViewModel SplitTotalViewModel
+        {
+            get { return _splitTotalViewModel ?? (_splitTotalViewModel = new SplitTotalViewModel()); }
+        }
+
+        public WasteViewModel WasteViewModel
+        {
+            get { return _wasteViewModel ?? (_wasteViewModel = new WasteViewModel()); }
+        }
+
+        public DualScreen10ViewModel DualScreen10ViewModel
+        {
+            get { return _dualScreen10ViewModel ?? (_dualScreen10ViewModel = new DualScreen10ViewModel()); }
+        }
+
+        public SmartWavesSelectCampaignViewModel SmartWavesSelectCampaignViewModel
+        {
+            get { return _smartWavesSelectCampaignViewModel ?? (_smartWavesSelectCampaignViewModel = new SmartWavesSelectCampaignViewModel()); }
+        }
+
+        public PrefillVoucherViewModel PrefillVoucherViewModel
+        {
+            get { return _prefillVoucherViewModel ?? (_prefillVoucherViewModel = new PrefillVoucherViewModel()); }
         }
 
         #endregion Public Properties
