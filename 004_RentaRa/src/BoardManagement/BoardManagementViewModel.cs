@@ -1202,9 +1202,9 @@ namespace RentaRa.BoardManagement
             return successfullyLocked;
         }
 
-        public bool TrySetImmutableLockForTable(int boardId, bool isImmutableLock, bool isLockAfterPayment = false)
+        public bool TrySetImmutableLockForTable(int boardId, bool lockImmutably = true, bool isLockAfterPayment = false)
         {
-            return TryLockBoard(boardId, isImmutableLock, isLockAfterPayment);
+            return TryLockBoard(boardId, lockImmutably, isLockAfterPayment);
         }
 
         private void TryLockLatestBoard(string message)
