@@ -52,9 +52,9 @@ namespace RentaRa
                         return false;
                     }
 
+                    ModulesHandler.Load(baseDA.PTDB.Modules.Where(m => m.IsActive).Select(m => m.ModuleCode).ToList());
                     PosHandler.Load(posSettings, baseDA.PTDB.PosDetails.FirstOrDefault(p => p.PosId == posId));
                     DepartmentHandler.Load(baseDA.PTDB.DepartmentDetails.FirstOrDefault(), baseDA.PTDB.ClientDetails.FirstOrDefault());
-                    ModulesHandler.Load(baseDA.PTDB.Modules.Where(m => m.IsActive).Select(m => m.ModuleCode).ToList());
                     ApplicationVariables.staticListPaymentMethods = baseDA.PTDB.PaymentMethods.ToList();
                     PaymentTypesHandler.Load(ApplicationVariables.staticListPaymentMethods);
                 }

@@ -34,9 +34,9 @@ namespace RentaRa.Common
             Write("ERROR", message);
         }
 
-        public static void Error(string className, string methodName, string message, string details = "")
+        public static void Error(string sClassName, string sMethodName, string sErrorMessage, string details = "")
         {
-            Write("ERROR", className + "." + methodName + ": " + message + (string.IsNullOrEmpty(details) ? "" : " " + details));
+            Write("ERROR", sClassName + "." + sMethodName + ": " + sErrorMessage + (string.IsNullOrEmpty(details) ? "" : " " + details));
         }
 
         #endregion Public Methods

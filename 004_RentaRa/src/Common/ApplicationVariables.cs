@@ -110,6 +110,16 @@ namespace RentaRa.Common
         /// </summary>
         public static readonly string CustomerVoucherCode = "CV";
 
+        /// <summary>
+        /// The OrderMisc type of a gift card sold or paid with.
+        /// </summary>
+        public static readonly string GiftCardCode = "GC";
+
+        /// <summary>
+        /// The OrderMisc type of a credit note issued or paid with.
+        /// </summary>
+        public static readonly string CreditNotesCode = "CN";
+
         #endregion Order misc codes
 
         #region Journal and counters
@@ -138,6 +148,11 @@ namespace RentaRa.Common
         /// The balance of the customer voucher on the back office, printed on the receipt of a voucher prefill.
         /// </summary>
         public static decimal ServerVoucherBalance { get; set; }
+
+        /// <summary>
+        /// The last receipt sent to the Verifone terminal's printer, kept for a copy.
+        /// </summary>
+        public static Verifone.Vim.Api.Parameters.PrintParameters LastVerifoneReceipt { get; set; }
 
         #endregion Terminal
     }

@@ -1,6 +1,10 @@
 using RentaRa.Common.Enums;
+using RentaRa.Model.VM;
+using RentaRa.ViewModel;
+using RentaRa.Views;
 using RentaRa.Print.ESCPOSPrintingVariables;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
@@ -320,7 +324,78 @@ namespace RentaRa.Common
 
         #endregion Cash drawer
 
+        #region Secondary screen
+
+        /// <summary>
+        /// Shows the customer's screen on the second monitor: 1 the logo, 2 and 4 the order, 3 the payments and what is left to pay,
+        /// 5 the change (then it locks for a while). Nothing happens on a POS with one monitor.
+        /// </summary>
+        public static void OpenSecondaryScreen(int displayMode, List<PaymentVM> listPayment = null, string toPay = "", string total = "")
+        {
+            try
+            {
+                System.Windows.Forms.Screen secondScreen = System.Windows.Forms.Screen.AllScreens.FirstOrDefault(s => !s.Primary);
+                if (secondScreen == null || Application.Current == null)
+                {
+                    return;
+                }
+
+                DualScreen10ViewModel dualScreenViewModel = new ViewModelLocator().DualScreen10ViewModel;
+                dualScreenViewModel.DisplayMode = displayMode;
+                dualScreenViewModel.ListPaymentObject = listPayment;
+                dualScreenViewModel.LeftAmount = toPay;
+                dualScreenViewModel.SumAmount = total;
+
+                DualScreen10Window secondaryScreen = Application.Current.Windows.OfType<DualScreen10Window>().FirstOrDefault();
+                if (secondaryScreen == null)
+                {
+                    secondaryScreen = new DualScreen10Window
+                    {
+                        WindowStartupLocation = WindowStartupLocation.Manual,
+                        Left = secondScreen.Bounds.Left,
+                        Top = secondScreen.Bounds.Top,
+                        Width = secondScreen.Bounds.Width,
+                        Height = secondScreen.Bounds.Height
+                    };
+                    secondaryScreen.Show();
+                }
+                else
+                {
+                    secondaryScreen.SendMsgForInitializeComponent();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CoreHelper", "OpenSecondaryScreen", ex.ToString(), "");
+            }
+        }
+
+        #endregion Secondary screen
+
         #region Style
+
+        /// <summary>
+        /// Lays the payment method buttons of the sales screen out for the screen as it is now: one row on a landscape screen,
+        /// two on a portrait one.
+        /// </summary>
+        public static void SetPaymentButtonsStyle()
+        {
+            try
+            {
+                if (!(Application.Current?.MainWindow is RestaurantSalesView salesView))
+                {
+                    return;
+                }
+
+                int buttons = Math.Max(1, salesView.ufgPaymentMethods.Children.Count);
+                bool isLandscape = SystemParameters.PrimaryScreenWidth >= SystemParameters.PrimaryScreenHeight;
+                salesView.ufgPaymentMethods.Columns = isLandscape ? buttons : (buttons + 1) / 2;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CoreHelper", "SetPaymentButtonsStyle", ex.ToString(), "");
+            }
+        }
 
         /// <summary>
         /// Puts the skin of the POS theme (PosHandler.PosTheme) into the application's resources.

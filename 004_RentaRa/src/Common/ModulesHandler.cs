@@ -43,6 +43,7 @@ namespace RentaRa.Common
         public static bool IsActiveMultipleBaskets => IsActive(EnumModules.multiple_baskets_with_seller);
         public static bool IsActiveVippsIntegrated => IsActive(EnumModules.vipps_integrated);
         public static bool IsActiveVippsPaymentsViaBOHandling => IsActive(EnumModules.vipps_payments_via_bo_handling);
+        public static bool IsActiveCheckInOut => IsActive(EnumModules.check_in_out);
 
         #endregion Public Properties
 

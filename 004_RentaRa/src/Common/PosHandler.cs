@@ -2,6 +2,7 @@ using BriraDor;
 using RentaRa.Common.Enums;
 using RentaRa.Model.AdyenTerminal;
 using System;
+using System.Collections.Generic;
 
 namespace RentaRa.Common
 {
@@ -71,6 +72,16 @@ namespace RentaRa.Common
         /// </summary>
         public static Version PreviousAppVersion { get; set; } = typeof(PosHandler).Assembly.GetName().Version;
 
+        /// <summary>
+        /// The one queue of prints for the integrated Verifone terminal's printer.
+        /// </summary>
+        public static VerifonePrintingService VerifonePrintingService { get; } = new VerifonePrintingService();
+
+        /// <summary>
+        /// The terminals of the multipayment module, from the POS settings.
+        /// </summary>
+        public static List<MultipaymentTerminalInfo> MultipaymentTerminalList { get; set; } = new List<MultipaymentTerminalInfo>();
+
         #endregion Public Properties
 
         #region Public Methods
@@ -132,6 +143,7 @@ namespace RentaRa.Common
             IsTipsIntegratedTerminalEnabled = settings.IsTipsIntegratedTerminalEnabled;
             IsTipsVippsIntegratedEnabled = settings.IsTipsVippsIntegratedEnabled;
             IsVippsIntegratedEnabled = settings.IsVippsIntegratedEnabled;
+            MultipaymentTerminalList = MultipaymentTerminalInfo.FillMultipaymentTerminalList(settings);
         }
 
         #endregion Public Methods

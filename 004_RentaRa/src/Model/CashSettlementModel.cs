@@ -13,7 +13,7 @@ namespace RentaRa.Model
         /// <summary>
         /// Adds count and value to the counter of counterCode (a counter the database lacks is started).
         /// </summary>
-        public void InsertZReportCounters(string counterCode, int count, int userId, decimal value)
+        public void InsertZReportCounters(string counterCode, int count, int userId, decimal value = 0)
         {
             try
             {

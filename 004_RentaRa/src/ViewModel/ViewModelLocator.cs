@@ -1,3 +1,4 @@
+using RentaRa.BoardManagement;
 using RentaRa.ViewModel.Basket;
 using RentaRa.ViewModel.PinCode;
 using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
@@ -29,6 +30,12 @@ namespace RentaRa.ViewModel
         private static PrefillVoucherViewModel _prefillVoucherViewModel;
         private static DualScreen10ViewModel _dualScreen10ViewModel;
         private static SmartWavesSelectCampaignViewModel _smartWavesSelectCampaignViewModel;
+        private static SplitBillViewModel _splitBillViewModel;
+        private static UseCustomerVoucherViewModel _useCustomerVoucherViewModel;
+        private static PrefillVoucherAmountViewModel _prefillVoucherAmountViewModel;
+        private static BoardManagementViewModel _boardManagementViewModel;
+        private static MasterPageViewModel _masterPageViewModel;
+        private static CheckInCheckOutViewModel _checkInCheckOutViewModel;
 
         #endregion Private Fields
 
@@ -118,6 +125,36 @@ namespace RentaRa.ViewModel
         public PrefillVoucherViewModel PrefillVoucherViewModel
         {
             get { return _prefillVoucherViewModel ?? (_prefillVoucherViewModel = new PrefillVoucherViewModel()); }
+        }
+
+        public SplitBillViewModel SplitBillViewModel
+        {
+            get { return _splitBillViewModel ?? (_splitBillViewModel = new SplitBillViewModel()); }
+        }
+
+        public UseCustomerVoucherViewModel UseCustomerVoucherViewModel
+        {
+            get { return _useCustomerVoucherViewModel ?? (_useCustomerVoucherViewModel = new UseCustomerVoucherViewModel()); }
+        }
+
+        public PrefillVoucherAmountViewModel PrefillVoucherAmountViewModel
+        {
+            get { return _prefillVoucherAmountViewModel ?? (_prefillVoucherAmountViewModel = new PrefillVoucherAmountViewModel()); }
+        }
+
+        public BoardManagementViewModel BoardManagementViewModel
+        {
+            get { return _boardManagementViewModel ?? (_boardManagementViewModel = new BoardManagementViewModel()); }
+        }
+
+        public MasterPageViewModel MasterPageViewModel
+        {
+            get { return _masterPageViewModel ?? (_masterPageViewModel = new MasterPageViewModel()); }
+        }
+
+        public CheckInCheckOutViewModel CheckInCheckOutViewModel
+        {
+            get { return _checkInCheckOutViewModel ?? (_checkInCheckOutViewModel = new CheckInCheckOutViewModel()); }
         }
 
         #endregion Public Properties

@@ -64,7 +64,7 @@ namespace RentaRa.Model.VM
         public Guid CartIndexUuid { get; set; }
         public string WeightUnit { get; set; }
         public string ProductComment { get; set; }
-        public int PriceRuleId { get; set; }
+        public int? PriceRuleId { get; set; }
         public string PriceRuleName { get; set; }
         public bool IsProductDefective { get; set; }
         public WasteVM WasteData { get; set; }

@@ -139,7 +139,7 @@ namespace RentaRa.Model.VM
         public decimal TotalDiscount { get; set; }
         public decimal TotalProductPriceInclVat { get; set; }
         public decimal TotalTakeAwayPriceInclVat { get; set; }
-        public int PriceRuleId { get; set; }
+        public int? PriceRuleId { get; set; }
         public string PriceRuleName { get; set; }
         public bool IsStackOfPriceRulesDiscounts { get; set; }
         public string ProductComment { get; set; }

@@ -1,8 +1,0 @@
-using GalaSoft.MvvmLight;
-
-namespace RentaRa.ViewModel.RestaurantSalesViewModel
-{
-    public partial class RestaurantSalesViewModel : ViewModelBase
-    {
-    }
-}
