@@ -78,6 +78,27 @@ namespace SelviNix.Tests
         }
 
         [Fact]
+        public void OrderFieldsAreSetOnlyWhenThereIsSomethingToSet()
+        {
+            var order = new RentaRa.Model.VM.OrderVM();
+            order.AddReturnOrderInfoToOrder(" ");
+            order.AddOrderHandlingInfoToOrder(null);
+            Assert.False(order.IsReturn);
+            Assert.Null(order.OrderHandlingReceiptNumber);
+
+            order.AddReturnOrderInfoToOrder("R-1001");
+            Assert.True(order.IsReturn);
+            Assert.Equal("R-1001", order.ReturnOrderNumber);
+
+            // a terminal receipt of an offline transaction: BAXI prints the customer's copy, the others the cardholder's copy
+            PosHandler.TerminalOperator = EnumTerminalOperators.baxi.ToString();
+            order.AddIsOfflineStateToOrder(new List<string> { "KORTHOLDERS KOPI" });
+            Assert.False(order.IsOfflineTransaction);
+            order.AddIsOfflineStateToOrder(new List<string> { "BankAxept", "KUNDE-EKSEMPLAR" });
+            Assert.True(order.IsOfflineTransaction);
+        }
+
+        [Fact]
         public void PaymentTypesAreFoundByTheirCodeAndCountedWhenActive()
         {
             var methods = new List<PaymentMethods>
