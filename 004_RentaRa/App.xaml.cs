@@ -59,6 +59,8 @@ namespace RentaRa
                     PaymentTypesHandler.Load(ApplicationVariables.staticListPaymentMethods);
                 }
 
+                TerminalStarter.Start();
+
                 CommonSettings.GetServerDateTimeOnStartup();
                 if (CoreHelper.IsInternetAccessAvailable(false))
                 {
