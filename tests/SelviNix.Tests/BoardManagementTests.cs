@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
+using RentaRa.BoardManagement;
 using RentaRa.BoardManagement.Models;
 using RentaRa.BoardManagement.Models.VisualElements;
 using RentaRa.BoardManagement.ViewModels;
@@ -14,7 +19,8 @@ namespace SelviNix.Tests
 {
     /// <summary>
     /// Board management: the products of a basket parked on a board, the rooms and boards of the plan, the board lock.
-    /// (BoardsViewModel holds a WPF CompositeCollection, which Mono cannot load; its boards are tested as BoardVisualElement.)
+    /// Mono has no WPF: BoardsViewModel holds a CompositeCollection, so its boards are tested as BoardVisualElement, and
+    /// TrySetImmutableLockForTable asks its questions in windows, so the lock rule is tested where no window is shown.
     /// </summary>
     public class BoardManagementTests
     {
@@ -83,6 +89,66 @@ namespace SelviNix.Tests
             Assert.Equal(20, new BoardVisualElement { Width = 64, Height = 300 }.TableNumberFontSize);
             Assert.Equal(new[] { 32, 14, 21, 19, 24 },
                 new[] { board.TableNumberFontSize, board.CustomerNameFontSize, board.NumberOfGuestsFontSize, board.BoardTotalPriceFontSize, board.LastModifiedFontSize });
+        }
+
+        [Fact]
+        public void BoardIsOursOnlyWhenTheBackOfficeLocksItForThisPos()
+        {
+            var holders = new Dictionary<string, string> { { "1", null }, { "2", "POS-2" } }; // board 2 is held by another POS
+            using (var backOffice = new BackOffice(request =>
+            {
+                string[] path = request.Url.AbsolutePath.Split('/'); // /api/v1/tables/{id}/{action}
+                if (path.Last() == "login") return new { code = 200, status = true, token = "t" };
+                if (!holders.ContainsKey(path[4])) return new { code = 500, status = false, message = "no such board" };
+                if (path.Last() == "vippslock" && holders[path[4]] == null) holders[path[4]] = request.QueryString["status"];
+                return new { code = 200, status = true, data = new { locked = holders[path[4]] != null, posNumber = holders[path[4]] } };
+            }))
+            {
+                PosHandler.PosNumber = "POS-1";
+                ApplicationVariables.ApiUrl = backOffice.Url;
+                var boards = new BoardManagementViewModel();
+
+                Assert.True(boards.LockPOSByVippsOrderGenerator(1, PosHandler.PosNumber));
+                Assert.True(boards.IsBoardInteractionCanBeDone(1));
+                Assert.False(boards.LockPOSByVippsOrderGenerator(2, PosHandler.PosNumber));
+                Assert.False(boards.IsBoardInteractionCanBeDone(3));
+                Assert.Equal("POS-2", holders["2"]);
+            }
+        }
+
+        /// <summary>
+        /// A back office on 127.0.0.1 answering each request with the JSON the test makes from it.
+        /// </summary>
+        private sealed class BackOffice : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly string Url;
+
+            public BackOffice(Func<HttpListenerRequest, object> answer)
+            {
+                var tcp = new TcpListener(IPAddress.Loopback, 0);
+                tcp.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
+                tcp.Stop();
+                _listener.Prefixes.Add(Url);
+                _listener.Start();
+                Task.Run(() =>
+                {
+                    while (_listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = _listener.GetContext(); } catch (Exception) { return; }
+                        byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer(context.Request)));
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose()
+            {
+                _listener.Close();
+            }
         }
     }
 }
