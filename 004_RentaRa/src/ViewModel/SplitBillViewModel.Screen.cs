@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -24,10 +25,16 @@ namespace RentaRa.ViewModel
         {
             _salesOrderModel = new SalesOrderModel();
             CloseCommand = new RelayCommand<object>(e => PTWindowStack.GoBackView());
+            MoveProductsToTableCommand = new RelayCommand<Window>(MoveProductsToTable);
             Messenger.Default.Register<string>(nameof(SplitBillViewModel), nameof(SplitBillViewModel), CleanUpExecute);
         }
 
         public ICommand CloseCommand { get; }
+
+        /// <summary>
+        /// Moves the products of the right basket to another board: opens the board plan, which then waits for the target board.
+        /// </summary>
+        public ICommand MoveProductsToTableCommand { get; }
 
         public RestaurantSalesView m_rsView { get; set; }
 
@@ -68,6 +75,12 @@ namespace RentaRa.ViewModel
         public string UsedCustomerVoucherCode { get; set; }
 
         public decimal GiftCardRestAmount { get; set; }
+
+        private void MoveProductsToTable(Window splitBillWindow)
+        {
+            PTWindowStack.OpenAnotherWindowAndHideOld(new BoardManagementView(), splitBillWindow);
+            Messenger.Default.Send(BoardManagementConstants.MoveProductsToTableMessage, "BoardManagementViewModel");
+        }
 
         private void CleanUpExecute(string message)
         {
