@@ -57,6 +57,7 @@ namespace RentaRa
                     DepartmentHandler.Load(baseDA.PTDB.DepartmentDetails.FirstOrDefault(), baseDA.PTDB.ClientDetails.FirstOrDefault());
                     ApplicationVariables.staticListPaymentMethods = baseDA.PTDB.PaymentMethods.ToList();
                     PaymentTypesHandler.Load(ApplicationVariables.staticListPaymentMethods);
+                    CommonSettings.LoadPriceRules(baseDA.PTDB);
                 }
 
                 TerminalStarter.Start();
@@ -65,6 +66,10 @@ namespace RentaRa
                 if (CoreHelper.IsInternetAccessAvailable(false))
                 {
                     CommonSettings.GetAccessToken();
+                    if (ApplicationVariables.staticListPaymentMethods.Any(p => p.PaymentTypeId == PaymentTypesHandler.VippsIntegratedPaymentTypeId && p.IsActive))
+                    {
+                        CommonSettings.GetMerchantSerialNumberForVipps();
+                    }
                 }
 
                 return true;

@@ -7,7 +7,7 @@ using System;
 namespace TelreVo
 {
     /// <summary>
-    /// Back-office calls of the sales screen: vouchers, orders, returns, order handling and SmartWaves customers.
+    /// Back-office calls of the sales screen: vouchers, orders, returns, order handling, SmartWaves customers and the Vipps settings.
     /// Each call goes to the API address it is given, with the access token in the given header.
     /// </summary>
     public class TelreVoClass
@@ -84,6 +84,15 @@ namespace TelreVo
                 AppLog.Error("TelreVoClass", "QuickSendCustomerToSmartWaves", "error code - " + response.code + " || error - " + response.message, "");
             }
             return new MethodResponse { Status = response.status, Code = response.code, Message = response.message, IsUnauthorized = response.isUnauthorized };
+        }
+
+        #endregion
+
+        #region Vipps
+
+        public ApiBOVippsSettingsResponse ReceiveVippsSettings(string accessToken, string apiUrl, string headerName, string headerValuePrefix)
+        {
+            return Get<ApiBOVippsSettingsResponse>("api/v1/vipps/settings", accessToken, apiUrl, headerName, headerValuePrefix);
         }
 
         #endregion

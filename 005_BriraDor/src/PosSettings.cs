@@ -37,6 +37,7 @@ namespace BriraDor
         public string PosTheme { get; set; }
         public string SystemLanguage { get; set; }
         public bool WeightMachineAvailable { get; set; }
+        public string WeightMachineComPort { get; set; }
         public string IdleTimeForAutoClearCart { get; set; }
         public string DrawerConnectionType { get; set; }
         public string CashDrawerName { get; set; }

@@ -66,6 +66,8 @@ namespace BriraDor
         public virtual DbSet<Payments> Payments { get; set; }
         public virtual DbSet<PaymentMethodTurnover> PaymentMethodTurnover { get; set; }
         public virtual DbSet<PriceRules> PriceRules { get; set; }
+        public virtual DbSet<PriceRuleDetails> PriceRuleDetails { get; set; }
+        public virtual DbSet<PriceRuleTimeTableDetails> PriceRuleTimeTableDetails { get; set; }
         public virtual DbSet<Products> Products { get; set; }
         public virtual DbSet<ProductsCondiment> ProductsCondiment { get; set; }
         public virtual DbSet<ReturnVatTurnover> ReturnVatTurnover { get; set; }

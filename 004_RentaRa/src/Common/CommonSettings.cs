@@ -1,3 +1,4 @@
+using BriraDor;
 using Newtonsoft.Json;
 using RentaRa.Model.VM;
 using System;
@@ -6,12 +7,13 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using TelreVo;
 using TelreVo.DTO.BoardManagement;
 
 namespace RentaRa.Common
 {
     /// <summary>
-    /// Settings the program fetches while it runs: the back-office access token, the server time, the price rules.
+    /// Settings the program fetches while it runs: the back-office access token, the server time, the price rules, the Vipps merchant serial number.
     /// </summary>
     public static class CommonSettings
     {
@@ -89,6 +91,62 @@ namespace RentaRa.Common
             catch (Exception ex)
             {
                 AppLog.Error("CommonSettings", "GetServerDateTimeOnStartup", ex.ToString(), "");
+            }
+        }
+
+        /// <summary>
+        /// Reads the active price rules, with the products and the time table of each, into _listPriceRules.
+        /// </summary>
+        public static void LoadPriceRules(SelviNixEntities db)
+        {
+            try
+            {
+                var details = db.PriceRuleDetails.ToList();
+                var timeTables = db.PriceRuleTimeTableDetails.ToList();
+                _listPriceRules = db.PriceRules.Where(r => r.IsActive && !r.IsDeleted).ToList().Select(r => new PriceRulesVM
+                {
+                    PriceRuleId = r.PriceRuleId,
+                    Name = r.Name,
+                    StartAt = r.StartAt,
+                    EndAt = r.EndAt,
+                    Priority = r.Priority,
+                    IsActive = r.IsActive,
+                    PurchaseQuantity = r.PurchaseQuantity,
+                    DiscountQuantity = r.DiscountQuantity,
+                    DiscountPercent = r.DiscountPercent,
+                    IsTimeTable = r.IsTimeTable,
+                    ListPriceRuleDetails = details.Where(d => d.PriceRuleId == r.PriceRuleId)
+                        .Select(d => new PriceRuleDetailsVM { Id = d.Id, PriceRuleId = d.PriceRuleId, ProductId = d.ProductId }).ToList(),
+                    ListPriceRuleTimeTableDetails = timeTables.Where(t => t.PriceRuleId == r.PriceRuleId)
+                        .Select(t => new PriceRuleTimeTableDetailsVM { Id = t.Id, PriceRuleId = t.PriceRuleId, Day = t.Day, FromTime = t.FromTime, ToTime = t.ToTime }).ToList()
+                }).ToList();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CommonSettings", "LoadPriceRules", ex.ToString(), "");
+            }
+        }
+
+        /// <summary>
+        /// Reads the merchant serial number of the Vipps payments from the back office into ApplicationVariables.MerchantSerialNumberForVipps.
+        /// </summary>
+        public static void GetMerchantSerialNumberForVipps()
+        {
+            try
+            {
+                var response = new TelreVoClass().ReceiveVippsSettings(ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix);
+                if (response.status && !string.IsNullOrEmpty(response.Data?.MerchantSerialNumber))
+                {
+                    ApplicationVariables.MerchantSerialNumberForVipps = response.Data.MerchantSerialNumber;
+                }
+                else
+                {
+                    AppLog.Error("CommonSettings", "GetMerchantSerialNumberForVipps", "error code - " + response.code + " || error - " + response.message, "");
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("CommonSettings", "GetMerchantSerialNumberForVipps", ex.ToString(), "");
             }
         }
 

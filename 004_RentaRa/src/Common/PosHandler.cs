@@ -51,6 +51,7 @@ namespace RentaRa.Common
         public static bool IsAccumulateNumber { get; set; }
         public static bool IsProductCondiment { get; set; }
         public static bool IsWeightMachineAvailable { get; set; }
+        public static string WeightMachineComPort { get; set; }
         public static bool GiftCardIsGlobal { get; set; }
         public static bool IsLogOutUserAfterSaleSettingActive { get; set; }
         public static string QuickPayMethod { get; set; }
@@ -128,6 +129,7 @@ namespace RentaRa.Common
             IsAccumulateNumber = settings.IsAccumulateNumber;
             IsProductCondiment = settings.IsProductCondiment;
             IsWeightMachineAvailable = settings.WeightMachineAvailable;
+            WeightMachineComPort = settings.WeightMachineComPort;
             GiftCardIsGlobal = settings.GiftCardIsGlobal;
             IsLogOutUserAfterSaleSettingActive = settings.IsLogOutUserAfterSaleSettingActive;
             QuickPayMethod = settings.QuickPayMethod;

@@ -519,6 +519,7 @@ namespace RentaRa.Common.Vim
         {
             int lineLength = result.TerminalPrinterLineLength;
             AppLog.Info("Terminal line length :" + lineLength);
+            ApplicationVariables.IntegratedVerifonePrinterLength = lineLength;
             LoginSuccess?.Invoke(this, result);
         }
 

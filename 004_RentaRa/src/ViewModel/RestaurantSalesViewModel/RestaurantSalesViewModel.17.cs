@@ -504,6 +504,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     newLine.BillProductVatRateMultiplier = 1;
                     newLine.LineNumber = TileHelper.GetNextLineNumber(newLine, SelectedBasketsViewModel.SelectedBasket.ListTileProduct);
                     SelectedBasketsViewModel.AddTile(newLine);
+                    ApplicationVariables.ServerVoucherBalance = _voucherValue + prefillVoucherAmount;
 
                     UpdateRestaurantVisuals();
 

@@ -38,10 +38,10 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         {
             try
             {
-                var portName = SerialPort.GetPortNames().FirstOrDefault(p => p != PosHandler.CustomerDisplayName?.Trim());
-                if (portName == null)
+                var portName = PosHandler.WeightMachineComPort?.Trim();
+                if (string.IsNullOrEmpty(portName))
                 {
-                    AppLog.Error("RestaurantSalesViewModel", "SetWeightCom", "No serial port for the scales", "");
+                    AppLog.Error("RestaurantSalesViewModel", "SetWeightCom", "No serial port for the scales (PosSettings.WeightMachineComPort)", "");
                     return;
                 }
 

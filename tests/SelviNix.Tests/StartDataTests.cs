@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using RentaRa.Common;
+using RentaRa.Common.Vim;
+using RentaRa.Model.VM;
+using RentaRa.VippsIntegration;
+using RentaRa.VippsIntegration.Models;
+using Verifone.Vim.Api;
+using Xunit;
+
+namespace SelviNix.Tests
+{
+    /// <summary>
+    /// Values the program takes at its start or when a job runs: the Vipps merchant serial number from the back office
+    /// (on 127.0.0.1), the line length of the Verifone terminal's printer from its login.
+    /// </summary>
+    public class StartDataTests
+    {
+        [Fact]
+        public void VippsMerchantSerialNumberFromTheBackOfficeGoesWithThePayment()
+        {
+            using (var server = new Server(path => path.EndsWith("/api/v1/vipps/settings")
+                ? "{\"code\":200,\"status\":true,\"data\":{\"merchant-serial-number\":\"212345\"}}"
+                : new JObject { ["orderId"] = "order-1", ["url"] = "https://vipps" }.ToString()))
+            {
+                ApplicationVariables.ApiUrl = server.Url;
+                ApplicationVariables.MerchantSerialNumberForVipps = null;
+                Vipps.ApiUrl = server.Url + "vipps/";
+
+                CommonSettings.GetMerchantSerialNumberForVipps();
+                Assert.IsType<VippsPaymentInitiateResponse>(Vipps.StartPayment(new VippsPOSData("4791234567", 100M)));
+
+                Assert.Equal("/vipps/ecomm/v2/payments", server.Paths[1]);
+                Assert.Equal("212345", server.Headers[1]["Merchant-Serial-Number"]);
+                Assert.Equal("212345", (string)JObject.Parse(server.Bodies[1])["merchantInfo"]["merchantSerialNumber"]);
+            }
+        }
+
+        [Fact]
+        public void ReceiptForTheVerifoneTerminalKeepsItsProductNamesAfterTheLogin()
+        {
+            PosHandler.PosId = 7;
+            ApplicationVariables.IntegratedVerifonePrinterLength = 0;
+            var server = new VimConnectionServer();
+            IVimApi api = null;
+            var ready = new ManualResetEventSlim();
+            var loggedIn = new ManualResetEventSlim();
+            server.TerminalApiReady += (sender, terminalApi, serial) => { api = terminalApi; ready.Set(); };
+            server.LoginSuccess += (sender, result) => loggedIn.Set();
+            server.CreateTerminal("400-100-300", "127.0.0.1");
+            Assert.True(ready.Wait(5000));
+            server.Login(api, "7");
+            Assert.True(loggedIn.Wait(5000));
+
+            var receipt = new Receipt(new List<TilesVM> { new TilesVM { ProductName = "Burger", Quantity = 2, CartTotalProductPriceInclVat = 250m, CartTotalProductPriceExclVat = 200m, VatRatePercent = 25 } }, 1);
+            receipt.AddOrder(new OrderVM { ReceiptNumber = "1000124090007", OrderDateTime = new DateTime(2024, 3, 1, 12, 5, 0), TotalPay = 250m });
+            var printout = receipt.GetReceiptForV400mTerminal().Elements.Select(e => e.Text).ToList();
+
+            // the stand-in terminal's printer has 32 characters a line
+            Assert.Contains(printout, line => line.StartsWith("2 x Burger ") && line.Length == 32);
+        }
+
+        /// <summary>
+        /// A back office (and Vipps) on 127.0.0.1 that answers each request with the text made from its path.
+        /// </summary>
+        private sealed class Server : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly string Url;
+            public readonly List<string> Paths = new List<string>();
+            public readonly List<string> Bodies = new List<string>();
+            public readonly List<System.Collections.Specialized.NameValueCollection> Headers = new List<System.Collections.Specialized.NameValueCollection>();
+
+            public Server(Func<string, string> answer)
+            {
+                var tcp = new TcpListener(IPAddress.Loopback, 0);
+                tcp.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
+                tcp.Stop();
+                _listener.Prefixes.Add(Url);
+                _listener.Start();
+                Task.Run(() =>
+                {
+                    while (_listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = _listener.GetContext(); } catch (Exception) { return; }
+                        string path = context.Request.Url.AbsolutePath;
+                        lock (Paths) { Paths.Add(path); Bodies.Add(new StreamReader(context.Request.InputStream).ReadToEnd()); Headers.Add(context.Request.Headers); }
+                        byte[] bytes = Encoding.UTF8.GetBytes(answer(path));
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose()
+            {
+                _listener.Close();
+            }
+        }
+    }
+}
