@@ -5,8 +5,10 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using RentaRa.BoardManagement;
+using RentaRa.Common;
 using RentaRa.Model;
 using RentaRa.ViewModel.Basket;
+using RentaRa.ViewModel.RestaurantSalesViewModel.Helpers;
 using RentaRa.Views;
 
 namespace RentaRa.ViewModel
@@ -14,18 +16,25 @@ namespace RentaRa.ViewModel
     /// <summary>
     /// The split bill screen: the products of the sale (LeftBasket) and the part paid now (RightBasket), with the
     /// customer, voucher, gift card and tips of that part. "Clean" (sent when the screen opens) starts it from the sale's basket.
+    /// The right basket is paid on the sales screen, whose basket takes its lines; once that sale is saved, the rest goes back
+    /// to the table it came from, or else to the sales screen's basket.
     /// </summary>
     public partial class SplitBillViewModel
     {
         private string _customerName;
         private string _isAddCustomerVisible = "Visible";
         private string _isRemoveCustomerVisible = "Collapsed";
+        private bool _isPayingPart;
+        private bool _isSaleFromTable;
 
         public SplitBillViewModel()
         {
             _salesOrderModel = new SalesOrderModel();
             CloseCommand = new RelayCommand<object>(e => PTWindowStack.GoBackView());
             MoveProductsToTableCommand = new RelayCommand<Window>(MoveProductsToTable);
+            MoveRightCommand = new RelayCommand<object>(e => MoveSelectedTile(LeftBasket, RightBasket));
+            MoveLeftCommand = new RelayCommand<object>(e => MoveSelectedTile(RightBasket, LeftBasket));
+            PayCommand = new RelayCommand<object>(e => PayRightBasket());
             Messenger.Default.Register<string>(nameof(SplitBillViewModel), nameof(SplitBillViewModel), CleanUpExecute);
         }
 
@@ -35,6 +44,21 @@ namespace RentaRa.ViewModel
         /// Moves the products of the right basket to another board: opens the board plan, which then waits for the target board.
         /// </summary>
         public ICommand MoveProductsToTableCommand { get; }
+
+        /// <summary>
+        /// Moves a unit of the line selected in the left basket (with its condiments) to the right basket.
+        /// </summary>
+        public ICommand MoveRightCommand { get; }
+
+        /// <summary>
+        /// Moves a unit of the line selected in the right basket back to the left basket.
+        /// </summary>
+        public ICommand MoveLeftCommand { get; }
+
+        /// <summary>
+        /// Pays the right basket on the sales screen.
+        /// </summary>
+        public ICommand PayCommand { get; }
 
         public RestaurantSalesView m_rsView { get; set; }
 
@@ -76,8 +100,85 @@ namespace RentaRa.ViewModel
 
         public decimal GiftCardRestAmount { get; set; }
 
+        /// <summary>
+        /// A sale saved on the sales screen, before its basket is cleared.
+        /// </summary>
+        public void SaleSaved(BasketViewModel sale)
+        {
+            _isSaleFromTable = sale.CartTableObject != null;
+        }
+
+        /// <summary>
+        /// After the sale of the right basket is saved and the sales screen cleared: the rest of a sale that came from no table
+        /// comes back into the sales screen's basket; the left basket keeps it and the right basket is empty.
+        /// </summary>
+        public void ReturnRestToSale()
+        {
+            if (!_isPayingPart)
+            {
+                return;
+            }
+
+            _isPayingPart = false;
+            var baskets = new ViewModelLocator().SelectedBasketsViewModel;
+            if (!_isSaleFromTable)
+            {
+                baskets.SelectedBasket.TakeLinesOf(LeftBasket);
+                baskets.RiseBasketChanged();
+            }
+
+            RightBasket = new BasketViewModel();
+            RaisePropertyChanged(nameof(RightBasket));
+        }
+
+        private void MoveSelectedTile(BasketViewModel from, BasketViewModel to)
+        {
+            try
+            {
+                if (from.SelectedTile == null)
+                {
+                    return;
+                }
+
+                from.MoveTile(to, from.SelectedTile, 1);
+                foreach (var tile in to.ListTileProduct.Where(t => !t.IsCondiment).ToList())
+                {
+                    UpdateTileCondimentsValue(tile, to.ListTileProduct);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("SplitBillViewModel", "MoveSelectedTile", ex.ToString(), "");
+            }
+        }
+
+        private void PayRightBasket()
+        {
+            if (RightBasket.ListTileProduct.Count == 0)
+            {
+                return;
+            }
+
+            var locator = new ViewModelLocator();
+            _isPayingPart = true;
+            locator.SelectedBasketsViewModel.SelectedBasket.TakeLinesOf(RightBasket);
+            locator.SelectedBasketsViewModel.RiseBasketChanged();
+            PTWindowStack.GoBackView();
+            if (boardManagementView != null)
+            {
+                PTWindowStack.GoBackView();
+            }
+
+            locator.RestaurantSalesViewModel.PaymentCommand.Execute(null);
+        }
+
         private void MoveProductsToTable(Window splitBillWindow)
         {
+            if (new ViewModelLocator().SelectedBasketsViewModel.SelectedBasket.CartTableObject == null)
+            {
+                return;
+            }
+
             PTWindowStack.OpenAnotherWindowAndHideOld(new BoardManagementView(), splitBillWindow);
             Messenger.Default.Send(BoardManagementConstants.MoveProductsToTableMessage, "BoardManagementViewModel");
         }
@@ -86,12 +187,15 @@ namespace RentaRa.ViewModel
         {
             var saleBasket = new ViewModelLocator().SelectedBasketsViewModel.SelectedBasket;
             LeftBasket = new BasketViewModel();
-            LeftBasket.RefreshCurrentBasketTiles(saleBasket.ListTileProduct.ToList(), saleBasket.ListComboProduct.ToList());
+            LeftBasket.TakeLinesOf(saleBasket);
             RightBasket = new BasketViewModel();
+            RightBasket.ChangeTakeAwayMode(saleBasket.IsActiveTakeAwayMode);
+            RightBasket.SetCustomer(saleBasket.CustomerUuid, saleBasket.CustomerName, saleBasket.CustomerVoucherCode);
             RaisePropertyChanged(nameof(LeftBasket));
             RaisePropertyChanged(nameof(RightBasket));
 
-            IsActiveTakeAwayMode = false;
+            _isPayingPart = false;
+            IsActiveTakeAwayMode = saleBasket.IsActiveTakeAwayMode;
             TipsAmount = 0;
             CustomerVoucherPaidAmount = 0;
             CustomerVoucherRestAmount = 0;

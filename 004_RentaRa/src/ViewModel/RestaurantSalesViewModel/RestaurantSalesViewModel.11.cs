@@ -219,7 +219,9 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     }
                     finally
                     {
+                        new ViewModelLocator().SplitBillViewModel.SaleSaved(SelectedBasketsViewModel.SelectedBasket);
                         ClearAndRefreshRestaurantView();
+                        new ViewModelLocator().SplitBillViewModel.ReturnRestToSale();
 
                         if (PosHandler.IsLogOutUserAfterSaleSettingActive)
                         {

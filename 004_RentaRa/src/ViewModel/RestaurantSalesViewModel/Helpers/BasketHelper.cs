@@ -200,5 +200,60 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel.Helpers
                 AppLog.Error(nameof(RestaurantSalesViewModel), nameof(RemoveComboFromBongList), exception.ToString(), "");
             }
         }
+
+        /// <summary>
+        /// Split bill: moves a quantity of a line (a combo line whole, with its combo products) and of its condiments to another basket.
+        /// The lines keep their unit prices and discount; there the line of the same cart index takes the quantity, else a copy of the line.
+        /// </summary>
+        public static void MoveTile(this BasketViewModel from, BasketViewModel to, TilesVM tile, decimal quantity)
+        {
+            quantity = tile.IsCombo ? tile.Quantity : Math.Min(quantity, tile.Quantity);
+            foreach (var line in from.ListTileProduct.Where(t => t == tile || (t.IsCondiment && t.CondimentParentCartIndexGuid == tile.CartIndexGuid)).ToList())
+            {
+                decimal moved = Math.Min(quantity, line.Quantity);
+                var there = to.ListTileProduct.FirstOrDefault(t => t.CartIndexGuid == line.CartIndexGuid && t.ProductId == line.ProductId);
+                if (there == null)
+                {
+                    there = (TilesVM)line.Clone();
+                    there.RowNumberUuid = moved == line.Quantity ? line.RowNumberUuid : Guid.NewGuid();
+                    there.Quantity = 0;
+                    to.ListTileProduct.Add(there);
+                }
+
+                there.SetQuantity(there.Quantity + moved, there.BillUnitProductPriceInclVat, there.BillUnitProductPriceExclVat, there.UnitProductDiscount, there.ProductComment);
+                line.SetQuantity(line.Quantity - moved, line.BillUnitProductPriceInclVat, line.BillUnitProductPriceExclVat, line.UnitProductDiscount, line.ProductComment);
+                if (line.Quantity == 0)
+                {
+                    from.ListTileProduct.Remove(line);
+                }
+            }
+
+            var comboLines = tile.IsCombo ? from.ListComboProduct.Where(c => c.CartIndexGuid == tile.CartIndexGuid).ToList() : new List<TilesVM>();
+            from.ListComboProduct.RemoveAll(comboLines.Contains);
+            to.ListComboProduct.AddRange(comboLines);
+            from.RefreshBasket();
+            to.RefreshBasket();
+        }
+
+        /// <summary>
+        /// Split bill: the basket takes copies of the lines of another, with its take-away mode and customer; changing the lines of one leaves the other's as they are.
+        /// </summary>
+        public static void TakeLinesOf(this BasketViewModel basket, BasketViewModel source)
+        {
+            basket.RefreshCurrentBasketTiles(source.ListTileProduct.Select(t => (TilesVM)t.Clone()).ToList(), source.ListComboProduct.Select(t => (TilesVM)t.Clone()).ToList());
+            basket.ChangeTakeAwayMode(source.IsActiveTakeAwayMode);
+            basket.SetCustomer(source.CustomerUuid, source.CustomerName, source.CustomerVoucherCode);
+            basket.RefreshBasket();
+        }
+
+        /// <summary>
+        /// Split by persons: the total in as many parts, to the cent, whose sum is the total; the cents left over go to the first parts.
+        /// </summary>
+        public static List<decimal> DivideTotal(decimal total, int persons)
+        {
+            decimal part = Math.Truncate(total * 100 / persons) / 100;
+            int centsLeft = (int)((total - part * persons) * 100);
+            return Enumerable.Range(0, persons).Select(i => part + (i < centsLeft ? 0.01m : 0)).ToList();
+        }
     }
 }
