@@ -106,6 +106,7 @@ namespace RentaRa.ViewModel
         public void SaleSaved(BasketViewModel sale)
         {
             _isSaleFromTable = sale.CartTableObject != null;
+            new ViewModelLocator().SplitTotalViewModel.PersonsLeft = 0;
         }
 
         /// <summary>

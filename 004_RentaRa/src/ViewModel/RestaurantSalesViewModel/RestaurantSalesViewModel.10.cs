@@ -567,7 +567,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 if (this._leftToPay > 0)
                 {
                     this.ToPay = this._leftToPay.ToString("N", System.Globalization.CultureInfo.CurrentCulture);
-                    this.TxtAmount = this._leftToPay;
+                    this.TxtAmount = new ViewModelLocator().SplitTotalViewModel.NextPart(this._leftToPay);
 
                     this.BtnBackToTilesVisibility = "Hidden";
                     if (PosHandler.UseCustomerDisplay)
