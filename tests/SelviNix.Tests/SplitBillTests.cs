@@ -10,6 +10,8 @@ namespace SelviNix.Tests
     /// <summary>
     /// Split bill: the lines moved between the baskets of the split (BasketHelper.MoveTile), the part paid and the rest
     /// (TakeLinesOf, as the sales screen's basket takes the right basket and after the sale the rest), the total divided by persons.
+    /// Marking a table's order paid (BoardManagementViewModel.MarkAsPaidAfterPayment) is not tested: it reads the split view models,
+    /// whose views Mono cannot load.
     /// </summary>
     public class SplitBillTests
     {

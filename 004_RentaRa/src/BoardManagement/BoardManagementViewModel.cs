@@ -392,6 +392,30 @@ namespace RentaRa.BoardManagement
             TryEditParkedProducts(true, false, boardId, rightBasket);
         }
 
+        /// <summary>
+        /// A sale saved on the sales screen: the order of the table it came from is marked paid; when only a part of it was paid
+        /// (the right basket of the split bill), that part is marked paid and the rest is parked back on the table.
+        /// </summary>
+        public void SaleSaved(BasketViewModel sale, bool isPartPaid)
+        {
+            var board = sale.CartTableObject;
+            if (board == null)
+            {
+                return;
+            }
+
+            if (isPartPaid)
+            {
+                board.BoardOption = BoardOptions.SplitByProducts;
+            }
+
+            MarkAsPaidAfterPayment(board, sale);
+            if (isPartPaid)
+            {
+                ParkRestAfterPartlyPayToBoard(board);
+            }
+        }
+
         public void ParkRestAfterPartlyPayToBoard(TablesVM board)
         {
             if (!CheckOnIsInternetAvailable())

@@ -101,12 +101,21 @@ namespace RentaRa.ViewModel
         public decimal GiftCardRestAmount { get; set; }
 
         /// <summary>
-        /// A sale saved on the sales screen, before its basket is cleared.
+        /// A sale saved on the sales screen, before its basket is cleared: the table it came from is told that its order,
+        /// or the part of the split, is paid.
         /// </summary>
         public void SaleSaved(BasketViewModel sale)
         {
-            _isSaleFromTable = sale.CartTableObject != null;
-            new ViewModelLocator().SplitTotalViewModel.PersonsLeft = 0;
+            try
+            {
+                _isSaleFromTable = sale.CartTableObject != null;
+                new ViewModelLocator().SplitTotalViewModel.PersonsLeft = 0;
+                new ViewModelLocator().BoardManagementViewModel.SaleSaved(sale, _isPayingPart);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("SplitBillViewModel", "SaleSaved", ex.ToString(), "");
+            }
         }
 
         /// <summary>

@@ -75,6 +75,11 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                                        paymentInfo.CartTableObject, paymentInfo.ComboProductList, paymentInfo.StringHoldOrderUuid, false, 0, paymentInfo.PrefillVoucherVMList,
                                                        basketElementsBackup: basket))
                 {
+                    if (basket != null)
+                    {
+                        new ViewModelLocator().BoardManagementViewModel.SaleSaved(basket, false);
+                    }
+
                     foreach (PaymentVM payment in paymentInfo.PaymentsList)
                     {
                         if (payment.PaymentTypeId == PaymentTypesHandler.CashPaymentTypeId)
