@@ -145,15 +145,17 @@ namespace RentaRa.ViewModel
         {
             try
             {
-                if (from.SelectedTile == null)
+                var tile = from.SelectedTile;
+                if (tile == null)
                 {
                     return;
                 }
 
-                from.MoveTile(to, from.SelectedTile, 1);
-                foreach (var tile in to.ListTileProduct.Where(t => !t.IsCondiment).ToList())
+                from.MoveTile(to, tile, 1);
+                from.SelectedTile = from.ListTileProduct.Contains(tile) ? tile : null;
+                foreach (var line in to.ListTileProduct.Where(t => !t.IsCondiment).ToList())
                 {
-                    UpdateTileCondimentsValue(tile, to.ListTileProduct);
+                    UpdateTileCondimentsValue(line, to.ListTileProduct);
                 }
             }
             catch (Exception ex)
