@@ -33,6 +33,7 @@ namespace SelviNix.Tests
             SetManifestTokenResolver(new ManifestTokenResolver());
             SetDatabaseInitializer<SelviNixDbContext>(null);
             AddInterceptor(new PriceRulesTable());
+            AddInterceptor(new TestDatabase.Interceptor());
         }
 
         private class ManifestTokenResolver : IManifestTokenResolver

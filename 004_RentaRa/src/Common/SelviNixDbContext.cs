@@ -1,4 +1,6 @@
 using System;
+using System.Data.Entity;
+using System.Linq;
 using System.Data.Entity.Infrastructure;
 using System.Data.SqlTypes;
 using BriraDor;
@@ -15,7 +17,7 @@ namespace RentaRa.Common
 
         private void UpdateDates()
         {
-            foreach (var item in ChangeTracker.Entries())
+            foreach (var item in ChangeTracker.Entries().Where(e => e.State != EntityState.Deleted))
             {
                 DbPropertyValues values = item.CurrentValues;
                 foreach (string propertyName in values.PropertyNames)
