@@ -166,7 +166,7 @@ namespace RentaRa.ViewModel
                 }
                 else if (DisplayMode == 2)
                 {
-                    DisplayCartView(_listTileProduct);
+                    DisplayCartView(GetProductsList.ToList());
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";
@@ -180,7 +180,7 @@ namespace RentaRa.ViewModel
                 }
                 else if (DisplayMode == 4)
                 {
-                    DisplayCartView(_listTileProduct);
+                    DisplayCartView(GetProductsList.ToList());
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";

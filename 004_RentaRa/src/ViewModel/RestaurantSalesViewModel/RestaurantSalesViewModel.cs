@@ -955,6 +955,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         private void RefreshSecondaryScreen(int displayMode)
         {
             UserInfoDTO.DualScreenCartDetails = SelectedBasketsViewModel.SelectedBasket.BuildTotalString();
+            new ViewModelLocator().DualScreen10ViewModel.GetProductsList = new System.Collections.ObjectModel.ObservableCollection<TilesVM>(SelectedBasketsViewModel.SelectedBasket.ListTileProduct);
             CoreHelper.OpenSecondaryScreen(displayMode, null, "", "");
         }
 
