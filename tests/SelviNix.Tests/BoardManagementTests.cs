@@ -43,14 +43,9 @@ namespace SelviNix.Tests
             };
 
             IList<TelreVo.DTO.ParkedOrderDTO> orders;
-            TestDbConfiguration.MixMatchPriceRuleIds = new HashSet<int>(); // the database stand-in: the customer query fails at once, as without a server
-            try
+            using (TestDatabase.Use()) // the sale has no customer
             {
                 orders = new ParkedOrdersModel().GetParkedOrderDTOsFromTiles(12, new List<TilesVM> { burger, cheese, menu }, comboTiles, true, false);
-            }
-            finally
-            {
-                TestDbConfiguration.MixMatchPriceRuleIds = null;
             }
 
             Assert.Equal(new[] { 1, 2, 7, 20 }, orders.Select(o => o.productId));

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using System.Data.Entity.Infrastructure.Interception;
 using System.Data.Entity.SqlServer;
 using System.Linq;
 using RentaRa.Common;
@@ -19,77 +17,22 @@ using Xunit;
 namespace SelviNix.Tests
 {
     /// <summary>
-    /// The test's stand-in for SQL Server under Entity Framework (named in App.config): on the thread of a test that
-    /// turns it on, connections are not opened and each query of the PriceRules table is answered from the ids it asks
-    /// for; every other command fails as without a server.
+    /// The tests' Entity Framework configuration (named in App.config): SQL Server's provider, with TestDatabase answering
+    /// the commands of a test that uses it; every other command fails as without a server.
     /// </summary>
     public class TestDbConfiguration : DbConfiguration
     {
-        [ThreadStatic] public static HashSet<int> MixMatchPriceRuleIds;
-
         public TestDbConfiguration()
         {
             SetProviderServices(SqlProviderServices.ProviderInvariantName, SqlProviderServices.Instance);
             SetManifestTokenResolver(new ManifestTokenResolver());
             SetDatabaseInitializer<SelviNixDbContext>(null);
-            AddInterceptor(new PriceRulesTable());
             AddInterceptor(new TestDatabase.Interceptor());
         }
 
         private class ManifestTokenResolver : IManifestTokenResolver
         {
             public string ResolveManifestToken(DbConnection connection) => "2008";
-        }
-
-        private class PriceRulesTable : IDbConnectionInterceptor, IDbCommandInterceptor
-        {
-            public void Opening(DbConnection connection, DbConnectionInterceptionContext context)
-            {
-                if (MixMatchPriceRuleIds != null) context.SuppressExecution();
-            }
-
-            public void StateGetting(DbConnection connection, DbConnectionInterceptionContext<ConnectionState> context)
-            {
-                if (MixMatchPriceRuleIds != null) context.Result = ConnectionState.Open;
-            }
-
-            public void ReaderExecuting(DbCommand command, DbCommandInterceptionContext<DbDataReader> context)
-            {
-                if (MixMatchPriceRuleIds == null || !command.CommandText.Contains("[PriceRules]")) return;
-                var table = new DataTable();
-                table.Columns.Add("MixProductInPriceRule", typeof(bool));
-                int priceRuleId = Convert.ToInt32(command.Parameters.Cast<DbParameter>().Single().Value);
-                table.Rows.Add(MixMatchPriceRuleIds.Contains(priceRuleId));
-                context.Result = table.CreateDataReader();
-            }
-
-            public void Opened(DbConnection c, DbConnectionInterceptionContext i) { }
-            public void StateGot(DbConnection c, DbConnectionInterceptionContext<ConnectionState> i) { }
-            public void ReaderExecuted(DbCommand c, DbCommandInterceptionContext<DbDataReader> i) { }
-            public void NonQueryExecuting(DbCommand c, DbCommandInterceptionContext<int> i) { }
-            public void NonQueryExecuted(DbCommand c, DbCommandInterceptionContext<int> i) { }
-            public void ScalarExecuting(DbCommand c, DbCommandInterceptionContext<object> i) { }
-            public void ScalarExecuted(DbCommand c, DbCommandInterceptionContext<object> i) { }
-            public void BeginningTransaction(DbConnection c, BeginTransactionInterceptionContext i) { }
-            public void BeganTransaction(DbConnection c, BeginTransactionInterceptionContext i) { }
-            public void Closing(DbConnection c, DbConnectionInterceptionContext i) { }
-            public void Closed(DbConnection c, DbConnectionInterceptionContext i) { }
-            public void ConnectionStringGetting(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void ConnectionStringGot(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void ConnectionStringSetting(DbConnection c, DbConnectionPropertyInterceptionContext<string> i) { }
-            public void ConnectionStringSet(DbConnection c, DbConnectionPropertyInterceptionContext<string> i) { }
-            public void ConnectionTimeoutGetting(DbConnection c, DbConnectionInterceptionContext<int> i) { }
-            public void ConnectionTimeoutGot(DbConnection c, DbConnectionInterceptionContext<int> i) { }
-            public void DatabaseGetting(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void DatabaseGot(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void DataSourceGetting(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void DataSourceGot(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void Disposing(DbConnection c, DbConnectionInterceptionContext i) { }
-            public void Disposed(DbConnection c, DbConnectionInterceptionContext i) { }
-            public void EnlistingTransaction(DbConnection c, EnlistTransactionInterceptionContext i) { }
-            public void EnlistedTransaction(DbConnection c, EnlistTransactionInterceptionContext i) { }
-            public void ServerVersionGetting(DbConnection c, DbConnectionInterceptionContext<string> i) { }
-            public void ServerVersionGot(DbConnection c, DbConnectionInterceptionContext<string> i) { }
         }
     }
 
@@ -185,14 +128,9 @@ namespace SelviNix.Tests
             ModulesHandler.Load(new[] { "price_rules" });
             ApplicationVariables.ServerDateTime = DateTime.Now;
             CommonSettings._listPriceRules = new List<PriceRulesVM> { rule };
-            TestDbConfiguration.MixMatchPriceRuleIds = new HashSet<int>(mixMatchRuleIds);
-            try
+            using (TestDatabase.Use(mixMatchRuleIds.Select(id => new BriraDor.PriceRules { PriceRuleId = id, MixProductInPriceRule = true }).ToArray()))
             {
                 return new PriceRulesModel().CheckForPriceRules(tiles);
-            }
-            finally
-            {
-                TestDbConfiguration.MixMatchPriceRuleIds = null;
             }
         }
 
