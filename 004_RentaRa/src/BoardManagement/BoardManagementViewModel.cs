@@ -398,21 +398,28 @@ namespace RentaRa.BoardManagement
         /// </summary>
         public void SaleSaved(BasketViewModel sale, bool isPartPaid)
         {
-            var board = sale.CartTableObject;
-            if (board == null)
+            try
             {
-                return;
-            }
+                var board = sale.CartTableObject;
+                if (board == null)
+                {
+                    return;
+                }
 
-            if (isPartPaid)
-            {
-                board.BoardOption = BoardOptions.SplitByProducts;
-            }
+                if (isPartPaid)
+                {
+                    board.BoardOption = BoardOptions.SplitByProducts;
+                }
 
-            MarkAsPaidAfterPayment(board, sale);
-            if (isPartPaid)
+                MarkAsPaidAfterPayment(board, sale);
+                if (isPartPaid)
+                {
+                    ParkRestAfterPartlyPayToBoard(board);
+                }
+            }
+            catch (Exception ex)
             {
-                ParkRestAfterPartlyPayToBoard(board);
+                AppLog.Error("BoardManagementViewModel", "SaleSaved", ex.ToString(), "");
             }
         }
 
