@@ -108,6 +108,7 @@ namespace RentaRa.ViewModel
         {
             try
             {
+                _isPayingPart = _isPayingPart && sale.Total == RightBasket.Total && sale.ListTileProduct.Count == RightBasket.ListTileProduct.Count; // else the part's payment was left
                 _isSaleFromTable = sale.CartTableObject != null;
                 new ViewModelLocator().SplitTotalViewModel.PersonsLeft = 0;
                 new ViewModelLocator().BoardManagementViewModel.SaleSaved(sale, _isPayingPart);
