@@ -7,8 +7,10 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using BriraDor;
 using Newtonsoft.Json.Linq;
 using RentaRa.Common;
+using RentaRa.Model;
 using RentaRa.Common.Vim;
 using RentaRa.Model.VM;
 using RentaRa.VippsIntegration;
@@ -19,11 +21,39 @@ using Xunit;
 namespace SelviNix.Tests
 {
     /// <summary>
-    /// Values the program takes at its start or when a job runs: the Vipps merchant serial number from the back office
-    /// (on 127.0.0.1), the line length of the Verifone terminal's printer from its login.
+    /// Values the program takes at its start or when a job runs: the price rules from the database (the tests' stand-in),
+    /// the Vipps merchant serial number from the back office (on 127.0.0.1), the line length of the Verifone terminal's printer from its login.
     /// </summary>
     public class StartDataTests
     {
+        [Fact]
+        public void PriceRuleLoadedAtTheStartIsAppliedToTheBasket()
+        {
+            var rules = new object[]
+            {
+                new PriceRules { PriceRuleId = 1, Name = "Second at half price", StartAt = DateTime.Now.AddDays(-1), EndAt = DateTime.Now.AddDays(1), PurchaseQuantity = 2, DiscountQuantity = 1, DiscountPercent = 50, IsActive = true },
+                new PriceRules { PriceRuleId = 2, Name = "Switched off", StartAt = DateTime.Now.AddDays(-1), EndAt = DateTime.Now.AddDays(1), Priority = 9, PurchaseQuantity = 2, DiscountQuantity = 1, DiscountPercent = 100 },
+                new PriceRuleDetails { Id = 1, PriceRuleId = 1, ProductId = 7 },
+                new PriceRuleDetails { Id = 2, PriceRuleId = 2, ProductId = 7 }
+            };
+            ModulesHandler.Load(new[] { "price_rules" });
+            ApplicationVariables.ServerDateTime = DateTime.Now;
+            var tile = new TilesVM { ProductId = 7, ProductName = "Pizza", CartIndexGuid = Guid.NewGuid(), ProductPriceInclVat = 100m, ProductPriceExclVat = 80m, BillProductVatRateMultiplier = 1.25 };
+            tile.SetQuantity(2, 100m, 80m, 0, null);
+
+            List<TilesVM> basket;
+            using (TestDatabase.Use(rules))
+            using (var baseDA = new BaseDA())
+            {
+                CommonSettings.LoadPriceRules(baseDA.PTDB);
+                basket = new PriceRulesModel().CheckForPriceRules(new List<TilesVM> { tile });
+            }
+
+            Assert.Equal(new[] { 1 }, CommonSettings._listPriceRules.Select(r => r.PriceRuleId));
+            Assert.Equal(50m, basket.Single(t => t.PriceRuleId == 1).CartTotalProductPriceInclVat);
+            Assert.Equal(150m, basket.Sum(t => t.CartTotalProductPriceInclVat));
+        }
+
         [Fact]
         public void VippsMerchantSerialNumberFromTheBackOfficeGoesWithThePayment()
         {
