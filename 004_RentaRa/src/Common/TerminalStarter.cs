@@ -69,6 +69,7 @@ namespace RentaRa.Common
                     ApplicationVariables.IntegratedVimApi = terminalApi;
                     ApplicationVariables.IntegratedEcrSerial = ecrSerial;
                     vimConnectionServer.IntegratedVerifoneStatus = EnumTerminalStatus.Ready;
+                    vimConnectionServer.Login(terminalApi, ecrSerial);
                 };
                 ApplicationVariables.VimConnectionServer = vimConnectionServer;
                 vimConnectionServer.InitialiseVim();
