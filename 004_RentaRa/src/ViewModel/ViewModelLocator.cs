@@ -36,6 +36,9 @@ namespace RentaRa.ViewModel
         private static BoardManagementViewModel _boardManagementViewModel;
         private static MasterPageViewModel _masterPageViewModel;
         private static CheckInCheckOutViewModel _checkInCheckOutViewModel;
+        private static CondimentListViewModel _condimentListViewModel;
+        private static OrderHandlerListViewModel _orderHandlerListViewModel;
+        private static TipsModuleViewModel _tipsModuleViewModel;
 
         #endregion Private Fields
 
@@ -155,6 +158,21 @@ namespace RentaRa.ViewModel
         public CheckInCheckOutViewModel CheckInCheckOutViewModel
         {
             get { return _checkInCheckOutViewModel ?? (_checkInCheckOutViewModel = new CheckInCheckOutViewModel()); }
+        }
+
+        public CondimentListViewModel CondimentListViewModel
+        {
+            get { return _condimentListViewModel ?? (_condimentListViewModel = new CondimentListViewModel()); }
+        }
+
+        public OrderHandlerListViewModel OrderHandlerListViewModel
+        {
+            get { return _orderHandlerListViewModel ?? (_orderHandlerListViewModel = new OrderHandlerListViewModel()); }
+        }
+
+        public TipsModuleViewModel TipsModuleViewModel
+        {
+            get { return _tipsModuleViewModel ?? (_tipsModuleViewModel = new TipsModuleViewModel()); }
         }
 
         #endregion Public Properties

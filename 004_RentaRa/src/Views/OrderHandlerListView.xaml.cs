@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using RentaRa.ViewModel;
 
 namespace RentaRa.Views
 {
@@ -18,6 +19,11 @@ namespace RentaRa.Views
             Messenger.Default.Send(this, "OrderHandlerListViewModel");
             PTWindowStack.setWindow = OrderHandlerListViewWindow;
             PTWindowStack.HideWaitCursor();
+        }
+
+        private void dgOrderHandler_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((OrderHandlerListViewModel)DataContext).SelectionChangedCommand.Execute(sender);
         }
     }
 }
