@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
+using RentaRa.ViewModel;
 
 namespace RentaRa.Views
 {
@@ -18,6 +19,13 @@ namespace RentaRa.Views
             Messenger.Default.Send(this, "UseCustomerVoucherViewModel");
             PTWindowStack.setWindow = UseCustomerVoucherIfCustomerWindow;
             PTWindowStack.HideWaitCursor();
+        }
+
+        private void txtHowMuchToUse_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            var viewModel = (UseCustomerVoucherViewModel)DataContext;
+            viewModel.HowMuchToUseText = txtHowMuchToUse.Text;
+            viewModel.HowMuchToUseChangedCommand.Execute(null);
         }
     }
 }
