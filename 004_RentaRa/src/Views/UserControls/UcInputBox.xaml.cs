@@ -17,7 +17,7 @@ namespace RentaRa.Views.UserControls
     }
 
     /// <summary>
-    /// Interaction logic for UcInputBox.xaml: asks for one answer. OkText is "ok" or "skip" by the button that closed it, Answer the text typed.
+    /// Interaction logic for UcInputBox.xaml: asks for one answer. OkText is "ok" or "skip" by the button that closed it ("skip" also for a skip button that bears the OK text), Answer the text typed.
     /// </summary>
     public partial class UcInputBox : Window
     {
@@ -58,6 +58,13 @@ namespace RentaRa.Views.UserControls
             btnDialogOk.Content = _langDataVM.GetLangDictValue("btnOk", "OK");
             btnCancel.Content = _langDataVM.GetLangDictValue("btnCancel", "Cancel");
             btnCancel.Visibility = isCancelButtonVisible ? Visibility.Visible : Visibility.Collapsed;
+
+            // A skip button that bears the OK text is the box's confirm button: its callers read "skip" as the answer confirmed.
+            if (isSkipButtonVisible && textSkip == _langDataVM.GetLangDictValue("Ok", "OK"))
+            {
+                btnDialogOk.Visibility = Visibility.Collapsed;
+                btnSkip.IsDefault = true;
+            }
         }
 
         public string Answer
