@@ -14,15 +14,34 @@ namespace RentaRa.Views
         #region Private Fields
 
         private static readonly Stack<Window> _hiddenWindows = new Stack<Window>();
+        private static Window _setWindow;
 
         #endregion Private Fields
 
         #region Public Properties
 
         /// <summary>
-        /// The window shown now; each view sets itself here when it opens.
+        /// The window shown now; each view sets itself here when it opens. When it closes, the window under it is current again.
         /// </summary>
-        public static Window setWindow { get; set; }
+        public static Window setWindow
+        {
+            get { return _setWindow; }
+            set
+            {
+                Window under = _setWindow;
+                _setWindow = value;
+                if (value != null && under != null && !ReferenceEquals(value, under))
+                {
+                    value.Closed += (sender, e) =>
+                    {
+                        if (ReferenceEquals(_setWindow, value))
+                        {
+                            _setWindow = under;
+                        }
+                    };
+                }
+            }
+        }
 
         #endregion Public Properties
 
@@ -65,7 +84,7 @@ namespace RentaRa.Views
 
                 Window current = setWindow;
                 Window previous = _hiddenWindows.Pop();
-                setWindow = previous;
+                _setWindow = previous;
                 previous.Show();
                 previous.Activate();
                 if (current != null && !ReferenceEquals(current, previous))
