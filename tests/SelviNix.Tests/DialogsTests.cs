@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using BriraDor;
 using Newtonsoft.Json;
 using RentaRa.Common;
 using RentaRa.Model;
@@ -17,6 +18,30 @@ namespace SelviNix.Tests
     /// </summary>
     public class DialogsTests
     {
+        [Fact]
+        public void CondimentDialogOffersTheProductsOwnCondimentsWithNameAndPriceElseAllActiveCondimentsByName()
+        {
+            using (TestDatabase.Use(
+                new ProductsCondiment { Id = 1, ParentProduct = 10, ChildProduct = 20 },
+                new ProductsCondiment { Id = 2, ParentProduct = 10, ChildProduct = 21, IsDeleted = true },
+                new ProductsCondiment { Id = 3, ParentProduct = 11, ChildProduct = 21 },
+                new Products { ProductId = 20, ProductName = "Bacon", PriceInclVat = 15m },
+                new Products { ProductId = 21, ProductName = "Cheese", PriceInclVat = 12m },
+                new Condiment { CondimentId = 1, CondimentName = "Salt", IsActive = true },
+                new Condiment { CondimentId = 2, CondimentName = "Garlic", IsActive = true },
+                new Condiment { CondimentId = 3, CondimentName = "Chili", IsActive = false },
+                new Condiment { CondimentId = 4, CondimentName = "Mayo", IsActive = true, IsDeleted = true }))
+            {
+                var helper = new ProductCondimentDBHelper();
+                var offered = helper.GetCondimentNameList(helper.GetProductCondiment(10)).Single();
+
+                Assert.Equal(20, offered.childProduct);
+                Assert.Equal("Bacon", offered.CondimentName);
+                Assert.Equal(15m, offered.priceInclVat);
+                Assert.Equal(new[] { "Garlic", "Salt" }, new CondimentModel().GetAllCondiments().Select(c => c.CondimentName));
+            }
+        }
+
         [Fact]
         public void OrderHandlerListShowsEachOpenBackOfficeOrderWithItsCustomerAndTotal()
         {
