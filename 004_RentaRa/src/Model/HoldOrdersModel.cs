@@ -35,6 +35,35 @@ namespace RentaRa.Model
         }
 
         /// <summary>
+        /// The orders on hold at this POS, the newest first, with their customer and total.
+        /// </summary>
+        public List<HoldOrderVM> GetHoldOrders()
+        {
+            try
+            {
+                using (var baseDA = new BaseDA())
+                {
+                    var lines = baseDA.PTDB.HoldOrders.Where(h => h.PosId == PosHandler.PosId && h.IsActive && !h.IsDeleted && !h.IsPaymentDone).ToList();
+                    var customerIds = lines.Where(h => h.CustomerId.HasValue).Select(h => h.CustomerId.Value).Distinct().ToList();
+                    var customers = customerIds.Any() ? baseDA.PTDB.Customers.Where(c => customerIds.Contains(c.CustomerId)).ToList() : new List<Customers>();
+                    return lines.GroupBy(h => h.HoldOrderUuid).Select(g => new HoldOrderVM
+                    {
+                        HoldOrderUuid = g.Key,
+                        OrderReference = g.First().OrderReference,
+                        CreatedDateTime = g.Min(h => h.CreatedDateTime),
+                        CustomerName = customers.FirstOrDefault(c => c.CustomerId == g.First().CustomerId)?.CustomerName,
+                        Total = g.Where(h => h.ComboParentProductId == null || h.ComboParentProductId == 0 || h.IsCombo).Sum(h => h.SubTotal)
+                    }).OrderByDescending(h => h.CreatedDateTime).ToList();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("HoldOrdersModel", "GetHoldOrders", ex.ToString(), "");
+                return new List<HoldOrderVM>();
+            }
+        }
+
+        /// <summary>
         /// Puts the basket on hold. A new hold order gets orderReference as its reference and a new uuid (handed back in
         /// holdOrderUuid); an update (isUpdate, orderReference is then the uuid of the hold order) replaces its lines.
         /// </summary>

@@ -99,7 +99,7 @@ namespace RentaRa.Model
                         });
                     }
 
-                    foreach (var giftCard in (giftCards ?? new List<GiftCardsVM>()).Where(g => g.IsNewGiftCard))
+                    foreach (var giftCard in (giftCards ?? new List<GiftCardsVM>()).Where(g => g.IsNewGiftCard || g.IsProductGiftCard || g.IsReturnToGiftCard))
                     {
                         baseDA.PTDB.GiftCards.Add(new GiftCards
                         {
@@ -130,6 +130,24 @@ namespace RentaRa.Model
                             CreatedDateTime = dbOrder.CreatedDateTime,
                             CreatedBy = UserInfoDTO.SellerId
                         });
+                    }
+
+                    foreach (var number in (giftCards ?? new List<GiftCardsVM>()).Where(g => !g.IsNewGiftCard && !g.IsProductGiftCard && !g.IsReturnToGiftCard).Select(g => g.GiftCardNumber).Distinct())
+                    {
+                        var usedGiftCard = baseDA.PTDB.GiftCards.FirstOrDefault(g => g.GiftCardNumber == number);
+                        if (usedGiftCard != null)
+                        {
+                            usedGiftCard.RestAmount -= PaidWith(payments, number, PaymentTypesHandler.GiftVoucherPaymentTypeId);
+                        }
+                    }
+
+                    foreach (var number in (creditNotes ?? new List<CreditNotesVM>()).Where(c => !c.IsNewCreditNote).Select(c => c.CreditNoteNumber).Distinct())
+                    {
+                        var usedCreditNote = baseDA.PTDB.CreditNotes.FirstOrDefault(c => c.CreditNoteNumber == number);
+                        if (usedCreditNote != null)
+                        {
+                            usedCreditNote.RestAmount -= PaidWith(payments, number, PaymentTypesHandler.CreditNotePaymentTypeId);
+                        }
                     }
 
                     foreach (var misc in orderMisc ?? new List<OrderMiscVM>())
@@ -197,6 +215,14 @@ namespace RentaRa.Model
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// What the payments of the given type took from the gift card or credit note of the number (a rest given as cash included).
+        /// </summary>
+        private static decimal PaidWith(List<PaymentVM> payments, string number, int paymentTypeId)
+        {
+            return (payments ?? new List<PaymentVM>()).Where(p => p.ReferenceNumber == number && p.PaymentTypeId == paymentTypeId).Sum(p => p.PaidAmount);
         }
 
         private static OrderDetails NewOrderDetails(int orderId, OrderVM line)
@@ -466,6 +492,56 @@ namespace RentaRa.Model
             {
                 AppLog.Error("SalesOrderModel", "IsGiftCardNumberExists", ex.ToString(), "");
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// The gift card (or, with isCreditNote, the credit note) of the number as a payment of at most amountToPay (0: no limit):
+        /// its values, GiftCardPaidAmount what it pays (at most its rest) and RestAmount what is left after it. Null, with the
+        /// message in refusal, when the number is unknown, already used in this sale (usedNumbers) or has nothing left.
+        /// </summary>
+        public GiftCardsVM GetCardForPayment(string number, bool isCreditNote, decimal amountToPay, List<string> usedNumbers, out string refusal)
+        {
+            refusal = null;
+            var language = new ViewModel.ViewModel.LanguageDataViewModel();
+            try
+            {
+                number = (number ?? string.Empty).Trim();
+                GiftCardsVM card;
+                using (var baseDA = new BaseDA())
+                {
+                    card = isCreditNote
+                        ? baseDA.PTDB.CreditNotes.Where(c => c.CreditNoteNumber == number).Select(c => new GiftCardsVM { GiftCardNumber = c.CreditNoteNumber, OriginalAmount = c.OriginalAmount, RestAmount = c.RestAmount, ExpiryDate = c.ExpiryDate }).FirstOrDefault()
+                        : baseDA.PTDB.GiftCards.Where(g => g.GiftCardNumber == number).Select(g => new GiftCardsVM { GiftCardNumber = g.GiftCardNumber, OriginalAmount = g.OriginalAmount, RestAmount = g.RestAmount, ExpiryDate = g.ExpiryDate, Comment = g.Comment, IsGlobal = g.IsGlobal }).FirstOrDefault();
+                }
+
+                if (card == null)
+                {
+                    refusal = isCreditNote ? language.GetLangDictValue("msgCreditNoteNotExists", "No credit note exists with this number.") : language.GetLangDictValue("msgGiftCardNotExists", "No gift card exists with this number.");
+                }
+                else if (usedNumbers != null && usedNumbers.Contains(card.GiftCardNumber))
+                {
+                    refusal = language.GetLangDictValue("msgCardAlreadyUsed", "This number is already used in this sale.");
+                }
+                else if (card.RestAmount <= 0)
+                {
+                    refusal = isCreditNote ? language.GetLangDictValue("CreditNoteNoValue", "Credit note has no rest value") : language.GetLangDictValue("GiftCardNoValue", "Gift Card has no rest value");
+                }
+
+                if (refusal != null)
+                {
+                    return null;
+                }
+
+                card.GiftCardPaidAmount = amountToPay > 0 ? Math.Min(card.RestAmount, amountToPay) : 0;
+                card.RestAmount -= card.GiftCardPaidAmount;
+                return card;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("SalesOrderModel", "GetCardForPayment", ex.ToString(), "");
+                refusal = language.GetLangDictValue("msgSomethingWentWrong", "Something went wrong.");
+                return null;
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Windows;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace RentaRa.Views
 {
@@ -11,6 +12,7 @@ namespace RentaRa.Views
         {
             PTWindowStack.ShowWaitCursor();
             InitializeComponent();
+            Messenger.Default.Send("Clean", "HoldOrdersViewModel");
             PTWindowStack.HideWaitCursor();
         }
     }
