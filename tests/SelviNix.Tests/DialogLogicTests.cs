@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BriraDor;
+using RentaRa.Common;
+using RentaRa.Model;
+using RentaRa.Model.VM;
+using RentaRa.ViewModel.Basket;
+using Xunit;
+
+namespace SelviNix.Tests
+{
+    /// <summary>
+    /// The jobs of the sales screen's dialogs, through the models their view models call: a held order taken back, a gift card
+    /// paying part of a sale, a card refused, a customer found and put on the sale.
+    /// </summary>
+    public class DialogLogicTests
+    {
+        [Fact]
+        public void HeldOrderIsListedAndTakenBackWithItsLinesAndCustomer()
+        {
+            PosHandler.PosId = 5;
+            var holdUuid = Guid.NewGuid();
+            var customerUuid = Guid.NewGuid();
+            using (TestDatabase.Use(
+                new Customers { CustomerId = 8, CustomerUuid = customerUuid, CustomerName = "Kari", IsActive = true },
+                new HoldOrders { HoldOrderId = 1, HoldOrderUuid = holdUuid, OrderReference = "Table 4", LineNumber = 1, ProductId = 10, ProductName = "Pizza", Quantity = 2, ProductPriceInclVat = 150, SubTotal = 300, VatRateMultiplier = 1.25, CustomerId = 8, PosId = 5, IsActive = true },
+                new HoldOrders { HoldOrderId = 2, HoldOrderUuid = holdUuid, OrderReference = "Table 4", LineNumber = 2, ProductId = 11, ProductName = "Cola", Quantity = 1, ProductPriceInclVat = 40, SubTotal = 40, VatRateMultiplier = 1.25, CustomerId = 8, PosId = 5, IsActive = true },
+                new HoldOrders { HoldOrderId = 3, HoldOrderUuid = Guid.NewGuid(), OrderReference = "Paid", LineNumber = 1, ProductId = 10, Quantity = 1, SubTotal = 150, PosId = 5, IsActive = true, IsPaymentDone = true }))
+            {
+                var held = Assert.Single(new HoldOrdersModel().GetHoldOrders());
+                Assert.Equal("Table 4", held.OrderReference);
+                Assert.Equal(340m, held.Total);
+                Assert.Equal("Kari", held.CustomerName);
+
+                var lines = new TilesModel().GetHoldOrderProducts(held.HoldOrderUuid.ToString());
+
+                Assert.Equal(new[] { "Pizza", "Cola" }, lines.Select(l => l.ProductName));
+                Assert.Equal(new[] { 2m, 1m }, lines.Select(l => l.Quantity));
+                Assert.All(lines, l => Assert.Equal(customerUuid, l.CustomerUuid));
+            }
+        }
+
+        [Fact]
+        public void GiftCardPaysAtMostTheRestOfTheSaleAndAtMostItsOwnRest()
+        {
+            var model = new SalesOrderModel();
+            using (TestDatabase.Use(new GiftCards { GiftCardId = 1, GiftCardNumber = "11000100000001", OriginalAmount = 500, RestAmount = 100 }))
+            {
+                var partOfTheSale = model.GetCardForPayment(" 11000100000001", false, 40, new List<string>(), out string refusal);
+                var wholeCard = model.GetCardForPayment("11000100000001", false, 150, new List<string>(), out _);
+
+                Assert.Null(refusal);
+                Assert.Equal(new[] { 40m, 60m, 500m }, new[] { partOfTheSale.GiftCardPaidAmount, partOfTheSale.RestAmount, partOfTheSale.OriginalAmount });
+                Assert.Equal(new[] { 100m, 0m }, new[] { wholeCard.GiftCardPaidAmount, wholeCard.RestAmount });
+            }
+        }
+
+        [Fact]
+        public void UnknownUsedOrEmptyCardIsRefused()
+        {
+            var model = new SalesOrderModel();
+            using (TestDatabase.Use(
+                new GiftCards { GiftCardId = 1, GiftCardNumber = "11000100000001", RestAmount = 100 },
+                new GiftCards { GiftCardId = 2, GiftCardNumber = "11000100000002", RestAmount = 0 }))
+            {
+                Assert.Null(model.GetCardForPayment("11000100000009", false, 40, new List<string>(), out string unknown));
+                Assert.Null(model.GetCardForPayment("11000100000001", false, 40, new List<string> { "11000100000001" }, out string used));
+                Assert.Null(model.GetCardForPayment("11000100000002", false, 40, new List<string>(), out string empty));
+                Assert.All(new[] { unknown, used, empty }, Assert.NotNull);
+            }
+        }
+
+        [Fact]
+        public void CustomerFoundByPhoneGoesOntoTheSale()
+        {
+            var basket = new BasketViewModel();
+            using (TestDatabase.Use(
+                new Customers { CustomerId = 1, CustomerUuid = Guid.NewGuid(), CustomerName = "Ola", PhoneNumber = "4791111111", IsActive = true },
+                new Customers { CustomerId = 2, CustomerUuid = Guid.NewGuid(), CustomerName = "Kari", PhoneNumber = "4792222222", IsActive = true }))
+            {
+                var customer = Assert.Single(new SearchCustomersModel().SearchCustomers("4792222222"));
+                basket.SetCustomer(customer.CustomerUuid, customer.CustomerName);
+
+                Assert.Equal("Kari", basket.CustomerName);
+                Assert.Equal(TestDatabase.Rows<Customers>()[1].CustomerUuid, basket.CustomerUuid);
+            }
+        }
+    }
+}
