@@ -241,13 +241,14 @@ namespace RentaRa.ViewModel
 
     /// <summary>
     /// Adds or edits a customer (CustomerUuid; empty for a new one), also for an invoice payment, which needs the e-mail and address;
-    /// the customer saved goes on the sale. IsCancelClick tells the caller it was cancelled since the window opened.
+    /// the customer saved goes on the sale. IsCancelClick tells the caller it was cancelled in this opening.
     /// </summary>
     public class AddCustomersViewModel : ViewModelBase
     {
         private readonly LanguageDataViewModel _langDataVM = new LanguageDataViewModel();
         private CustomersVM _customer = new CustomersVM();
         private string _messageText;
+        private Guid _customerUuid;
 
         public AddCustomersViewModel()
         {
@@ -264,7 +265,18 @@ namespace RentaRa.ViewModel
 
         public ICommand SaveCommand { get; }
 
-        public Guid CustomerUuid { get; set; }
+        /// <summary>
+        /// The customer to edit, set by the caller before each opening (which starts as not cancelled).
+        /// </summary>
+        public Guid CustomerUuid
+        {
+            get => _customerUuid;
+            set
+            {
+                _customerUuid = value;
+                IsCancelClick = false;
+            }
+        }
 
         public bool IsInvoicePayment { get; set; }
 
@@ -320,7 +332,6 @@ namespace RentaRa.ViewModel
 
                 Customer.CustomerUuid = customerUuid;
                 CustomerUuid = customerUuid;
-                IsCancelClick = false;
                 SearchCustomersViewModel.PutOnSale(Customer);
                 window?.Close();
             }
@@ -441,7 +452,6 @@ namespace RentaRa.ViewModel
                 PutOnSale(SelectedCustomer);
                 locator.RestaurantSalesViewModel._isCustomerAddedFromSearchCustomer = true;
                 locator.AddCustomersViewModel.CustomerUuid = SelectedCustomer.CustomerUuid;
-                locator.AddCustomersViewModel.IsCancelClick = false;
                 window?.Close();
             }
             catch (Exception ex)
