@@ -12,7 +12,7 @@ namespace SelviNix.Tests
 {
     /// <summary>
     /// The jobs of the sales screen's dialogs, through the models their view models call: a held order taken back, a gift card
-    /// paying part of a sale, a card refused, a customer found and put on the sale.
+    /// paying part of a sale, a card refused, a customer found and put on the sale, a customer added or edited.
     /// </summary>
     public class DialogLogicTests
     {
@@ -84,6 +84,24 @@ namespace SelviNix.Tests
 
                 Assert.Equal("Kari", basket.CustomerName);
                 Assert.Equal(TestDatabase.Rows<Customers>()[1].CustomerUuid, basket.CustomerUuid);
+            }
+        }
+
+        [Fact]
+        public void CustomerSavedIsAddedWhenNewAndChangedWhenNamed()
+        {
+            var known = Guid.NewGuid();
+            using (TestDatabase.Use(new Customers { CustomerId = 1, CustomerUuid = known, CustomerName = "Ola", IsActive = true }))
+            {
+                var model = new AddCustomerModel();
+                Assert.Equal(known, model.SaveCustomer(new CustomersVM { CustomerUuid = known, CustomerName = "Ola Nordmann", Email = "ola@example.com" }));
+                Guid added = model.SaveCustomer(new CustomersVM { CustomerName = "Kari", PhoneNumber = "4792222222" });
+
+                var rows = TestDatabase.Rows<Customers>();
+                Assert.Equal(new[] { "Ola Nordmann", "Kari" }, rows.Select(c => c.CustomerName));
+                Assert.Equal("ola@example.com", rows[0].Email);
+                Assert.NotEqual(Guid.Empty, added);
+                Assert.Equal(added, rows[1].CustomerUuid);
             }
         }
     }
