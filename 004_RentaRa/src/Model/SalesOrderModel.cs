@@ -496,7 +496,7 @@ namespace RentaRa.Model
         }
 
         /// <summary>
-        /// The gift card (or, with isCreditNote, the credit note) of the number as a payment of at most amountToPay (0: no limit):
+        /// The gift card (or, with isCreditNote, the credit note) of the number as a payment of at most amountToPay (0: only its value, nothing paid):
         /// its values, GiftCardPaidAmount what it pays (at most its rest) and RestAmount what is left after it. Null, with the
         /// message in refusal, when the number is unknown, already used in this sale (usedNumbers) or has nothing left.
         /// </summary>
