@@ -12,7 +12,7 @@ namespace SelviNix.Tests
 {
     /// <summary>
     /// The jobs of the sales screen's dialogs, through the models their view models call: a held order taken back, a gift card
-    /// paying part of a sale, a card refused, a customer found and put on the sale, a customer added or edited.
+    /// paying part of a sale and its rest lowered when the sale is saved, a card refused, a customer found and put on the sale, a customer added or edited.
     /// </summary>
     public class DialogLogicTests
     {
@@ -53,6 +53,33 @@ namespace SelviNix.Tests
                 Assert.Null(refusal);
                 Assert.Equal(new[] { 40m, 60m, 500m }, new[] { partOfTheSale.GiftCardPaidAmount, partOfTheSale.RestAmount, partOfTheSale.OriginalAmount });
                 Assert.Equal(new[] { 100m, 0m }, new[] { wholeCard.GiftCardPaidAmount, wholeCard.RestAmount });
+            }
+        }
+
+        [Fact]
+        public void SaleSavedLowersTheRestOfTheGiftCardItUsedAndStoresTheGiftCardItSold()
+        {
+            PaymentTypesHandler.Load(new[] { new PaymentMethods { PaymentTypeId = 1, PaymentMethodCode = "cash" }, new PaymentMethods { PaymentTypeId = 4, PaymentMethodCode = "giftcard" } });
+            ApplicationVariables.ServerDateTime = new DateTime(2024, 3, 1, 12, 0, 0);
+            var order = new OrderVM { PosId = 5, OrderDateTime = ApplicationVariables.ServerDateTime, TotalPriceInclVat = 240, TotalPay = 240 };
+            var payments = new List<PaymentVM>
+            {
+                new PaymentVM { PaymentTypeId = 4, Amount = 40, PaidAmount = 40, ReferenceNumber = "11000100000001" },
+                new PaymentVM { PaymentTypeId = 1, Amount = 200, PaidAmount = 200 }
+            };
+            var giftCards = new List<GiftCardsVM>
+            {
+                new GiftCardsVM { GiftCardNumber = "11000100000001", GiftCardPaidAmount = 40 },
+                new GiftCardsVM { GiftCardNumber = "11000100000002", OriginalAmount = 200, RestAmount = 200, IsProductGiftCard = true, LineNumber = 1 }
+            };
+            using (TestDatabase.Use(new GiftCards { GiftCardId = 1, GiftCardNumber = "11000100000001", OriginalAmount = 500, RestAmount = 100 }))
+            {
+                Assert.True(new SalesOrderModel().FinishTransaction(order, new List<OrderVM>(), payments, giftCards, null, null, null, null, null, true, 0, null));
+
+                var cards = TestDatabase.Rows<GiftCards>();
+                Assert.Equal(new[] { 60m, 200m }, cards.Select(c => c.RestAmount));
+                Assert.Equal(order.OrderId, cards[1].OrderId);
+                Assert.Equal(2, TestDatabase.Rows<Payments>().Count(p => p.OrderId == order.OrderId));
             }
         }
 

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Data.SqlClient;
 using System.Data.Entity.Infrastructure.Interception;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
-using System.Transactions;
 using BriraDor;
 
 namespace SelviNix.Tests
@@ -25,7 +27,7 @@ namespace SelviNix.Tests
         public static IDisposable Use(params object[] rows)
         {
             tables = rows.GroupBy(r => r.GetType().Name).ToDictionary(g => g.Key, g => g.ToList());
-            return new Session(new TransactionScope(TransactionScopeOption.RequiresNew));
+            return new Session();
         }
 
         public static List<T> Rows<T>() => Table(typeof(T).Name).Cast<T>().ToList();
@@ -38,9 +40,7 @@ namespace SelviNix.Tests
 
         private class Session : IDisposable
         {
-            private readonly TransactionScope scope;
-            public Session(TransactionScope scope) { this.scope = scope; }
-            public void Dispose() { scope.Dispose(); tables = null; }
+            public void Dispose() { tables = null; }
         }
 
         #region SQL
@@ -228,7 +228,7 @@ namespace SelviNix.Tests
 
             private object Comparison()
             {
-                object left = Operand();
+                object left = Additive();
                 string op = Peek;
                 if (op == "IS")
                 {
@@ -251,7 +251,7 @@ namespace SelviNix.Tests
                 }
                 if (!new[] { "=", "<>", "!=", "<", ">", "<=", ">=" }.Contains(op)) return left;
                 p++;
-                object right = Operand();
+                object right = Additive();
                 if (left == null || right == null) return false;
                 int c = Compare(left, right);
                 switch (op)
@@ -263,6 +263,19 @@ namespace SelviNix.Tests
                     case ">=": return c >= 0;
                     default: return c != 0;
                 }
+            }
+
+            private object Additive()
+            {
+                object left = Operand();
+                while (Peek == "+" || Peek == "-")
+                {
+                    bool plus = t[p++] == "+";
+                    object right = Operand();
+                    left = left == null || right == null ? null : left is string || right is string ? string.Concat(left, right)
+                        : (object)(Convert.ToDecimal(left) + (plus ? 1 : -1) * Convert.ToDecimal(right));
+                }
+                return left;
             }
 
             private bool In(object left)
@@ -328,6 +341,18 @@ namespace SelviNix.Tests
                     if (values.Count == 0) return null;
                     if (upper == "SUM") return Convert.ChangeType(values.Select(Convert.ToDecimal).Sum(), values[0].GetType());
                     return upper == "MAX" ? values.Max(v => (IComparable)v) : values.Min(v => (IComparable)v);
+                }
+                if (upper == "SUBSTRING")
+                {
+                    p++;
+                    object text = Additive();
+                    p++;
+                    int from = Convert.ToInt32(Additive()) - 1;
+                    p++;
+                    int length = Convert.ToInt32(Additive());
+                    p++;
+                    string value = Convert.ToString(text);
+                    return text == null ? null : from >= value.Length ? string.Empty : value.Substring(from, Math.Min(length, value.Length - from));
                 }
                 if (upper == "NULL") return null;
                 if (token.StartsWith("@")) return parameters[token.TrimStart('@')];
@@ -437,14 +462,40 @@ namespace SelviNix.Tests
         #endregion
 
         /// <summary>The interceptor that answers the program's commands while a test uses the tables.</summary>
-        public class Interceptor : IDbConnectionInterceptor, IDbCommandInterceptor
+        public class Interceptor : IDbConnectionInterceptor, IDbCommandInterceptor, IDbTransactionInterceptor
         {
+            private static readonly ConditionalWeakTable<DbTransaction, DbConnection> Transactions = new ConditionalWeakTable<DbTransaction, DbConnection>();
+
+            public void BeginningTransaction(DbConnection connection, BeginTransactionInterceptionContext context)
+            {
+                if (tables == null) return;
+                var transaction = (SqlTransaction)FormatterServices.GetUninitializedObject(typeof(SqlTransaction));
+                // a transaction of the connection, open (its internal transaction pending), that never reaches a server
+                foreach (FieldInfo field in typeof(SqlTransaction).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                {
+                    if (field.FieldType == typeof(SqlConnection)) field.SetValue(transaction, connection);
+                    else if (field.FieldType.Name == "SqlInternalTransaction") field.SetValue(transaction, FormatterServices.GetUninitializedObject(field.FieldType));
+                }
+                Transactions.Add(transaction, connection);
+                context.Result = transaction;
+            }
+
+            public void Committing(DbTransaction transaction, DbTransactionInterceptionContext context) { if (Transactions.TryGetValue(transaction, out _)) context.SuppressExecution(); }
+            public void Disposing(DbTransaction transaction, DbTransactionInterceptionContext context) { if (Transactions.TryGetValue(transaction, out _)) context.SuppressExecution(); }
+            public void RollingBack(DbTransaction transaction, DbTransactionInterceptionContext context) { if (Transactions.TryGetValue(transaction, out _)) context.SuppressExecution(); }
+            public void ConnectionGetting(DbTransaction t, DbTransactionInterceptionContext<DbConnection> i) { }
+            public void ConnectionGot(DbTransaction t, DbTransactionInterceptionContext<DbConnection> i) { }
+            public void IsolationLevelGetting(DbTransaction t, DbTransactionInterceptionContext<IsolationLevel> i) { }
+            public void IsolationLevelGot(DbTransaction t, DbTransactionInterceptionContext<IsolationLevel> i) { }
+            public void Committed(DbTransaction t, DbTransactionInterceptionContext i) { }
+            public void Disposed(DbTransaction t, DbTransactionInterceptionContext i) { }
+            public void RolledBack(DbTransaction t, DbTransactionInterceptionContext i) { }
+
             private static Dictionary<string, object> Parameters(DbCommand command) =>
                 command.Parameters.Cast<DbParameter>().ToDictionary(x => x.ParameterName.TrimStart('@'), x => x.Value == DBNull.Value ? null : x.Value);
 
             public void Opening(DbConnection connection, DbConnectionInterceptionContext context) { if (tables != null) context.SuppressExecution(); }
             public void StateGetting(DbConnection connection, DbConnectionInterceptionContext<ConnectionState> context) { if (tables != null) context.Result = ConnectionState.Open; }
-            public void EnlistingTransaction(DbConnection c, EnlistTransactionInterceptionContext context) { if (tables != null) context.SuppressExecution(); }
 
             public void ReaderExecuting(DbCommand command, DbCommandInterceptionContext<DbDataReader> context)
             {
@@ -473,7 +524,7 @@ namespace SelviNix.Tests
             public void ReaderExecuted(DbCommand c, DbCommandInterceptionContext<DbDataReader> i) { }
             public void NonQueryExecuted(DbCommand c, DbCommandInterceptionContext<int> i) { }
             public void ScalarExecuted(DbCommand c, DbCommandInterceptionContext<object> i) { }
-            public void BeginningTransaction(DbConnection c, BeginTransactionInterceptionContext i) { }
+            public void EnlistingTransaction(DbConnection c, EnlistTransactionInterceptionContext i) { }
             public void BeganTransaction(DbConnection c, BeginTransactionInterceptionContext i) { }
             public void Closing(DbConnection c, DbConnectionInterceptionContext i) { }
             public void Closed(DbConnection c, DbConnectionInterceptionContext i) { }
