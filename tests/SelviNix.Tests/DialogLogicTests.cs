@@ -11,7 +11,7 @@ using Xunit;
 namespace SelviNix.Tests
 {
     /// <summary>
-    /// The jobs of the sales screen's dialogs, through the models their view models call: a held order taken back, a gift card
+    /// The jobs of the sales screen's dialogs, through the models their view models call: a held order taken back or held again, a gift card
     /// paying part of a sale and its rest lowered when the sale is saved, a card refused, a customer found and put on the sale, a customer added or edited.
     /// </summary>
     public class DialogLogicTests
@@ -38,6 +38,22 @@ namespace SelviNix.Tests
                 Assert.Equal(new[] { "Pizza", "Cola" }, lines.Select(l => l.ProductName));
                 Assert.Equal(new[] { 2m, 1m }, lines.Select(l => l.Quantity));
                 Assert.All(lines, l => Assert.Equal(customerUuid, l.CustomerUuid));
+            }
+        }
+
+        [Fact]
+        public void OrderHeldAgainKeepsItsReferenceAndHasOnlyItsNewLines()
+        {
+            var holdUuid = Guid.NewGuid();
+            using (TestDatabase.Use(new HoldOrders { HoldOrderId = 1, HoldOrderUuid = holdUuid, OrderReference = "Table 4", ProductId = 10, ProductName = "Pizza", Quantity = 2, IsActive = true }))
+            {
+                Guid uuid = Guid.Empty;
+                var tiles = new List<TilesVM> { new TilesVM { ProductId = 11, ProductName = "Cola", Quantity = 3, LineNumber = 1, BillProductVatRateMultiplier = 1.25 } };
+
+                Assert.True(new HoldOrdersModel().HoldOrder(holdUuid.ToString(), tiles, ref uuid, null, false, null, true, false));
+
+                var line = Assert.Single(TestDatabase.Rows<HoldOrders>());
+                Assert.Equal(new object[] { holdUuid, "Table 4", "Cola", 3m }, new object[] { uuid, line.OrderReference, line.ProductName, line.Quantity });
             }
         }
 
