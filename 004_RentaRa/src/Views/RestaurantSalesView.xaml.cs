@@ -1,5 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
+using System.Windows.Controls;
+using SalesViewModel = RentaRa.ViewModel.RestaurantSalesViewModel.RestaurantSalesViewModel;
 
 namespace RentaRa.Views
 {
@@ -13,8 +15,19 @@ namespace RentaRa.Views
             PTWindowStack.ShowWaitCursor();
             InitializeComponent();
             Messenger.Default.Send(this, "RestaurantSalesViewModel");
+            Messenger.Default.Send("Clean", "RestaurantSalesViewModel");
             PTWindowStack.setWindow = RestaurantSalesWindow;
             PTWindowStack.HideWaitCursor();
+        }
+
+        private void OnCategoriesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((SalesViewModel)DataContext).CategorySelectionChangedCommand.Execute(cmbCategories.SelectedItem);
+        }
+
+        private void OnSearchResultsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((SalesViewModel)DataContext).SearchSelectionChangedCommand.Execute(dgSearchResults.SelectedItem);
         }
     }
 }

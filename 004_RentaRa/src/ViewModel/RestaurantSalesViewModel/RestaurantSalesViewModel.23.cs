@@ -489,6 +489,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             if (PosHandler.IsProductCondiment)
             {
+                _staticTilesVM.ProductCondiments ??= new List<ProductCondimentModel>();
                 if (!IsCondimentsForProductAlreadyInCart(_staticTilesVM, SelectedBasketsViewModel.SelectedBasket.ListTileProduct))
                 {
                     AddCondimentsForTile(_staticTilesVM);

@@ -141,6 +141,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 }
                 try
                 {
+                    SetupDBValuesFirstTime();
                     DrawGroups();
                     DrawFoldersNew(_selectedGroupId);
                     DrawProductTilesNew(_selectedGroupId);

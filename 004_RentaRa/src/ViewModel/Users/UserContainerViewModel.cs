@@ -8,7 +8,8 @@ using RentaRa.Views.UserControls;
 namespace RentaRa.ViewModel.Users
 {
     /// <summary>
-    /// The user of the selected basket; ChangeUserCommand takes another user by the pin code entered.
+    /// The user of the selected basket; ChangeUserCommand takes another user by the pin code entered,
+    /// asking again on a wrong pin, and until a pin is right while there is no user yet.
     /// </summary>
     public class UserContainerViewModel : ObservableObject
     {
@@ -30,16 +31,25 @@ namespace RentaRa.ViewModel.Users
 
         private void ChangeUserCommandExecute()
         {
-            var pinCodeBox = new UcInputPasswordBox(_langDataVM.GetLangDictValue("ApplicationTitle", "SelviNix"), _langDataVM.GetLangDictValue("PleaseEnterPinCode", "Please enter your pin code"));
-            if (pinCodeBox.ShowDialog() != true)
+            while (true)
             {
-                return;
-            }
+                var pinCodeBox = new UcInputPasswordBox(_langDataVM.GetLangDictValue("ApplicationTitle", "SelviNix"), _langDataVM.GetLangDictValue("PleaseEnterPinCode", "Please enter your pin code"));
+                if (pinCodeBox.ShowDialog() != true)
+                {
+                    if (CurrentUserViewModel != null)
+                    {
+                        return;
+                    }
 
-            var user = new UsersService().GetUserFromPinCode(pinCodeBox.Password.Trim());
-            if (user != null)
-            {
-                CurrentUserViewModel = user;
+                    continue;
+                }
+
+                var user = new UsersService().GetUserFromPinCode(pinCodeBox.Password.Trim());
+                if (user != null)
+                {
+                    CurrentUserViewModel = user;
+                    return;
+                }
             }
         }
     }
