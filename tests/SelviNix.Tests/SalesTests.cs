@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using BriraDor;
+using RentaRa.Model;
 using System.Linq;
 using RentaRa.Model.VM;
 using RentaRa.ViewModel.Basket;
@@ -9,10 +11,27 @@ using Xunit;
 namespace SelviNix.Tests
 {
     /// <summary>
-    /// The sales rules of the sales screen's helpers (BasketHelper, ComboProductsHelper).
+    /// The sales rules of the sales screen's helpers (BasketHelper, ComboProductsHelper) and the products of its tiles.
     /// </summary>
     public class SalesTests
     {
+        [Fact]
+        public void TilesShowTheActiveProductsPlacedOnThemAtTheTakeAwayPriceWhenTakeAway()
+        {
+            using (TestDatabase.Use(
+                new VatRate { VatRateId = 1, VatRateMultiplier = 1.25 }, new VatRate { VatRateId = 2, VatRateMultiplier = 1.15 },
+                new Products { ProductId = 10, ProductName = "Pizza", PriceInclVat = 150, TakeAwayPriceInclVat = 130, VatRateId = 1, TakeAwayVatRateId = 2, IsTakeAway = true, IsActive = true },
+                new Products { ProductId = 11, ProductName = "Old pizza", PriceInclVat = 99, VatRateId = 1, IsActive = false },
+                new TileProducts { TileProductsId = 1, TileId = 3, ProductId = 10 },
+                new TileProducts { TileProductsId = 2, TileId = 4, ProductId = 11 },
+                new TileProducts { TileProductsId = 3, TileId = 5, ProductId = 10, IsDeleted = true }))
+            {
+                var tile = Assert.Single(new TilesModel().GetTileProducts(true));
+
+                Assert.Equal(new object[] { 3, "Pizza", 130m, 1.15 }, new object[] { tile.TileId, tile.ProductName, tile.BillUnitProductPriceInclVat, tile.BillProductVatRateMultiplier });
+            }
+        }
+
         private static OrderDetailsDTO Line(int productId, decimal quantity, decimal price, bool isCombo = false, int? comboParentProductId = null)
         {
             return new OrderDetailsDTO

@@ -16,9 +16,9 @@ namespace SelviNix.Tests
 {
     /// <summary>
     /// The tests' stand-in for the SelviNix tables under Entity Framework (registered by TestDbConfiguration). On the thread of
-    /// a test inside Use(rows), the program's SelviNixEntities queries of one table read these rows, with their WHERE filters,
+    /// a test inside Use(rows), the program's SelviNixEntities queries read these rows, with their INNER and LEFT OUTER JOINs, WHERE filters,
     /// TOP, ORDER BY, COUNT/SUM/MAX/MIN and EXISTS applied; SaveChanges' inserts, updates and deletes change them. A query it can't
-    /// answer (a join) throws NotSupportedException with its SQL. The connection is never opened.
+    /// answer (a subquery of another table) throws NotSupportedException with its SQL. The connection is never opened.
     /// </summary>
     public static class TestDatabase
     {
@@ -46,26 +46,50 @@ namespace SelviNix.Tests
         #region SQL
 
         private static readonly Regex TokenPattern = new Regex(@"\s*(N?'(?:[^']|'')*'|\[[^\]]*\]|@@?\w+|\d+(?:\.\d+)?|<>|!=|<=|>=|\w+|\S)");
-        private static readonly Regex FromTable = new Regex(@"FROM \[dbo\]\.\[(\w+)\] AS \[(\w+)\]");
+        private static readonly Regex FromTable = new Regex(@"FROM\s+\[dbo\]\.\[(\w+)\] AS \[(\w+)\]");
+        private static readonly Regex JoinTable = new Regex(@"(INNER|LEFT OUTER) JOIN\s+\[dbo\]\.\[(\w+)\] AS \[(\w+)\] ON");
+
+        /// <summary>A row of a query: the row of each table of its FROM and JOINs by alias (null where a LEFT OUTER JOIN found none).</summary>
+        private class JoinedRow : Dictionary<string, object> { }
 
         private static object Property(object row, string column) => row.GetType().GetProperty(column)?.GetValue(row);
 
         private static DbDataReader Query(string sql, Dictionary<string, object> parameters)
         {
-            var from = FromTable.Matches(sql).Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
-            if (from.Count > 1 || sql.Contains(" JOIN ")) throw new NotSupportedException(sql);
+            var from = FromTable.Matches(sql).Cast<Match>().ToList();
+            if (from.Select(m => m.Groups[1].Value).Distinct().Count() > 1 || Regex.Matches(sql, " JOIN ").Count != JoinTable.Matches(sql).Count) throw new NotSupportedException(sql);
             var tokens = TokenPattern.Matches(sql).Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             var aliases = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < tokens.Count; i++)
             {
-                if (tokens[i].Equals("AS", StringComparison.OrdinalIgnoreCase) && i + 1 < tokens.Count && tokens[i + 1].StartsWith("[") && !aliases.ContainsKey(tokens[i + 1]))
+                if (tokens[i].Equals("AS", StringComparison.OrdinalIgnoreCase) && i + 1 < tokens.Count && tokens[i + 1].StartsWith("["))
                 {
                     int start = ExpressionStart(tokens, i);
                     aliases[Name(tokens[i + 1])] = tokens.GetRange(start, i - start);
                 }
             }
             var sql2 = new Evaluator(tokens, parameters, aliases);
-            IEnumerable<object> rows = from.Count == 0 ? new List<object>() : Table(from[0]);
+            IEnumerable<object> rows = from.Count == 0 ? new List<object>()
+                : Table(from[0].Groups[1].Value).Select(r => (object)new JoinedRow { [from[0].Groups[2].Value] = r }).ToList();
+            foreach (Match join in JoinTable.Matches(sql))
+            {
+                int on = Enumerable.Range(0, tokens.Count - 1).First(i => tokens[i] == "[" + join.Groups[3].Value + "]" && tokens[i + 1] == "ON") + 2;
+                rows = rows.SelectMany(r =>
+                {
+                    var matches = Table(join.Groups[2].Value).Select(j => new JoinedRow { [join.Groups[3].Value] = j }).Where(j =>
+                    {
+                        foreach (var pair in (JoinedRow)r) j[pair.Key] = pair.Value;
+                        return sql2.Filter(new object[] { j }, on).Any();
+                    }).ToList();
+                    if (matches.Count == 0 && join.Groups[1].Value == "LEFT OUTER")
+                    {
+                        var none = new JoinedRow { [join.Groups[3].Value] = null };
+                        foreach (var pair in (JoinedRow)r) none[pair.Key] = pair.Value;
+                        matches.Add(none);
+                    }
+                    return matches;
+                }).ToList();
+            }
             for (int i = 0; i < tokens.Count; i++)
             {
                 if (tokens[i] == "WHERE" && !tokens[i + 1].StartsWith("@@")) rows = sql2.Filter(rows, i + 1);
@@ -361,9 +385,15 @@ namespace SelviNix.Tests
                 if (token == "-") return -Convert.ToDecimal(Operand());
                 if (token.StartsWith("["))
                 {
-                    string column = Name(token);
-                    if (Peek == ".") { p++; column = Name(Peek); p++; }
-                    if (row != null && row.GetType().GetProperty(column) != null) return Property(row, column);
+                    string column = Name(token), table = null;
+                    if (Peek == ".") { p++; table = column; column = Name(Peek); p++; }
+                    if (row is JoinedRow joined)
+                    {
+                        if (table != null && joined.TryGetValue(table, out object tableRow)) return tableRow == null ? null : Property(tableRow, column);
+                        object owner = joined.Values.FirstOrDefault(r => r?.GetType().GetProperty(column) != null);
+                        if (owner != null) return Property(owner, column);
+                    }
+                    else if (row != null && row.GetType().GetProperty(column) != null) return Property(row, column);
                     if (aliases.TryGetValue(column, out var inner)) return Sub(inner, 0, row);
                     throw new NotSupportedException("column " + column + " in " + string.Join(" ", tokens));
                 }
