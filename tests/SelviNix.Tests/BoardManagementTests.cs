@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using RentaRa.BoardManagement;
 using RentaRa.BoardManagement.Models;
@@ -90,7 +86,7 @@ namespace SelviNix.Tests
         public void BoardIsOursOnlyWhenTheBackOfficeLocksItForThisPos()
         {
             var holders = new Dictionary<string, string> { { "1", null }, { "2", "POS-2" } }; // board 2 is held by another POS
-            using (var backOffice = new BackOffice(request =>
+            using (var backOffice = TestServer.Json((request, body) =>
             {
                 string[] path = request.Url.AbsolutePath.Split('/'); // /api/v1/tables/{id}/{action}
                 if (path.Last() == "login") return new { code = 200, status = true, token = "t" };
@@ -108,41 +104,6 @@ namespace SelviNix.Tests
                 Assert.False(boards.LockPOSByVippsOrderGenerator(2, PosHandler.PosNumber));
                 Assert.False(boards.IsBoardInteractionCanBeDone(3));
                 Assert.Equal("POS-2", holders["2"]);
-            }
-        }
-
-        /// <summary>
-        /// A back office on 127.0.0.1 answering each request with the JSON the test makes from it.
-        /// </summary>
-        private sealed class BackOffice : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-
-            public BackOffice(Func<HttpListenerRequest, object> answer)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer(context.Request)));
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
             }
         }
     }

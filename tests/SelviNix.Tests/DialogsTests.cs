@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using BriraDor;
-using Newtonsoft.Json;
 using RentaRa.Common;
 using RentaRa.Model;
 using Xunit;
@@ -46,7 +41,7 @@ namespace SelviNix.Tests
         public void OrderHandlerListShowsEachOpenBackOfficeOrderWithItsCustomerAndTotal()
         {
             var created = new DateTime(2026, 3, 1, 12, 30, 0);
-            using (var backOffice = new BackOffice(request => new
+            using (var backOffice = TestServer.Json((request, body) => new
             {
                 code = 200, status = true,
                 order_handling_list = new[]
@@ -64,44 +59,7 @@ namespace SelviNix.Tests
                 Assert.Equal(created, order.OrderDate);
                 Assert.Equal("Kari", order.CustomerName);
                 Assert.Equal(109m.ToString("0.00"), order.Amount);
-                Assert.Equal("?page_size=100&is_handled=false", backOffice.Query);
-            }
-        }
-
-        /// <summary>
-        /// A back office on 127.0.0.1 answering each request with the JSON the test makes from it.
-        /// </summary>
-        private sealed class BackOffice : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-            public string Query;
-
-            public BackOffice(Func<HttpListenerRequest, object> answer)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        Query = context.Request.Url.Query;
-                        byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer(context.Request)));
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
+                Assert.Equal("?page_size=100&is_handled=false", backOffice.Received.Last().Url.Query);
             }
         }
     }

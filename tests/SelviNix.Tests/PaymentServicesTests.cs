@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using BBS.BAXI;
 using Newtonsoft.Json.Linq;
 using RentaRa.Common;
@@ -33,7 +28,7 @@ namespace SelviNix.Tests
         public void VippsPaymentIsStartedFollowedAndRefundedInOre()
         {
             ApplicationVariables.MerchantSerialNumberForVipps = "212345";
-            using (var server = new Server((method, path, body) =>
+            using (var server = Server((method, path, body) =>
             {
                 var json = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
                 if (method == "POST" && path.EndsWith("/ecomm/v2/payments"))
@@ -52,7 +47,7 @@ namespace SelviNix.Tests
                 var request = JObject.Parse(server.Bodies[0]);
                 Assert.Equal(12550, (int)request["transaction"]["amount"]);
                 Assert.Equal("4791234567", (string)request["customerInfo"]["mobileNumber"]);
-                Assert.Equal("212345", server.Headers[0]["Merchant-Serial-Number"]);
+                Assert.Equal("212345", server.Received[0].Headers["Merchant-Serial-Number"]);
 
                 var details = Assert.IsType<VippsTransactionDetailsResponse>(Vipps.GetOrderDetails(started));
                 Assert.Equal(started.OrderId, details.OrderId);
@@ -67,7 +62,7 @@ namespace SelviNix.Tests
         [Fact]
         public void VippsErrorAnswersGiveTheVippsErrorsOrTheServicesMessage()
         {
-            using (var server = new Server((method, path, body) => path.EndsWith("/cancel")
+            using (var server = Server((method, path, body) => path.EndsWith("/cancel")
                 ? (402, "[{\"errorGroup\":\"Payment\",\"errorCode\":\"42\",\"errorMessage\":\"Refused by issuer\"}]")
                 : (500, "{\"responseInfo\":{\"responseCode\":500,\"responseMessage\":\"Vipps token missing\"}}")))
             {
@@ -90,7 +85,7 @@ namespace SelviNix.Tests
         [Fact]
         public void SmartWavesFindsTheMemberCalculatesTheLoyaltyAndRegistersThatPurchaseOnce()
         {
-            using (var server = new Server((method, path, body) =>
+            using (var server = Server((method, path, body) =>
             {
                 if (path.EndsWith("/Authorize/GetToken"))
                     return (200, "\"token-1\"");
@@ -108,7 +103,7 @@ namespace SelviNix.Tests
 
                 var info = smartWaves.GetInfoByPhoneNumber(" 4790000000 ");
                 Assert.Equal("4790000000", info.Data.Member.PhoneNumber);
-                Assert.Equal("token-1", server.Headers[1]["APIToken"]);
+                Assert.Equal("token-1", server.Received[1].Headers["APIToken"]);
 
                 var tiles = new List<TilesVM> { new TilesVM { ProductId = 5, ProductName = "Pizza", Quantity = 2, BillUnitProductPriceInclVat = 150M, VatRatePercent = 15M } };
                 var loyalty = smartWaves.CalculateLoyalty(info.Id, "campaign-3", tiles);
@@ -124,7 +119,7 @@ namespace SelviNix.Tests
         [Fact]
         public void SmartWavesErrorAnswersGiveNoMemberAndAnEmptyLoyalty()
         {
-            using (var server = new Server((method, path, body) => path.EndsWith("/GetToken") ? (200, "\"token-2\"") : (500, "{\"StatusCode\":\"500\"}")))
+            using (var server = Server((method, path, body) => path.EndsWith("/GetToken") ? (200, "\"token-2\"") : (500, "{\"StatusCode\":\"500\"}")))
             {
                 SmartWaves.ConfiguredUrl = server.Url;
                 var smartWaves = new SmartWaves("key", "secret");
@@ -200,46 +195,11 @@ namespace SelviNix.Tests
         #endregion Terminals
 
         /// <summary>
-        /// A server on 127.0.0.1 that answers each request with the status and text the test makes from it.
+        /// A server on 127.0.0.1 answering each request with the status and text the test makes from its method, path and body.
         /// </summary>
-        private sealed class Server : IDisposable
+        private static TestServer Server(Func<string, string, string, (int, string)> answer)
         {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-            public readonly List<string> Paths = new List<string>();
-            public readonly List<string> Bodies = new List<string>();
-            public readonly List<System.Collections.Specialized.NameValueCollection> Headers = new List<System.Collections.Specialized.NameValueCollection>();
-
-            public Server(Func<string, string, string, (int, string)> answer)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                        string path = context.Request.Url.AbsolutePath;
-                        lock (Paths) { Paths.Add(path); Bodies.Add(body); Headers.Add(context.Request.Headers); }
-                        var (status, text) = answer(context.Request.HttpMethod, path, body);
-                        context.Response.StatusCode = status;
-                        byte[] bytes = Encoding.UTF8.GetBytes(text);
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+            return new TestServer((request, body) => answer(request.HttpMethod, request.Url.AbsolutePath, body));
         }
     }
 }

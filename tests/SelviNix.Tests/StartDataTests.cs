@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using BriraDor;
 using Newtonsoft.Json.Linq;
 using RentaRa.Common;
@@ -57,7 +52,7 @@ namespace SelviNix.Tests
         [Fact]
         public void VippsMerchantSerialNumberFromTheBackOfficeGoesWithThePayment()
         {
-            using (var server = new Server(path => path.EndsWith("/api/v1/vipps/settings")
+            using (var server = Server(path => path.EndsWith("/api/v1/vipps/settings")
                 ? "{\"code\":200,\"status\":true,\"data\":{\"merchant-serial-number\":\"212345\"}}"
                 : new JObject { ["orderId"] = "order-1", ["url"] = "https://vipps" }.ToString()))
             {
@@ -69,7 +64,7 @@ namespace SelviNix.Tests
                 Assert.IsType<VippsPaymentInitiateResponse>(Vipps.StartPayment(new VippsPOSData("4791234567", 100M)));
 
                 Assert.Equal("/vipps/ecomm/v2/payments", server.Paths[1]);
-                Assert.Equal("212345", server.Headers[1]["Merchant-Serial-Number"]);
+                Assert.Equal("212345", server.Received[1].Headers["Merchant-Serial-Number"]);
                 Assert.Equal("212345", (string)JObject.Parse(server.Bodies[1])["merchantInfo"]["merchantSerialNumber"]);
             }
         }
@@ -101,41 +96,9 @@ namespace SelviNix.Tests
         /// <summary>
         /// A back office (and Vipps) on 127.0.0.1 that answers each request with the text made from its path.
         /// </summary>
-        private sealed class Server : IDisposable
+        private static TestServer Server(Func<string, string> answer)
         {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-            public readonly List<string> Paths = new List<string>();
-            public readonly List<string> Bodies = new List<string>();
-            public readonly List<System.Collections.Specialized.NameValueCollection> Headers = new List<System.Collections.Specialized.NameValueCollection>();
-
-            public Server(Func<string, string> answer)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        string path = context.Request.Url.AbsolutePath;
-                        lock (Paths) { Paths.Add(path); Bodies.Add(new StreamReader(context.Request.InputStream).ReadToEnd()); Headers.Add(context.Request.Headers); }
-                        byte[] bytes = Encoding.UTF8.GetBytes(answer(path));
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+            return new TestServer((request, body) => (200, answer(request.Url.AbsolutePath)));
         }
     }
 }

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using BriraDor;
 using Newtonsoft.Json;
 using RentaRa.Common;
@@ -186,7 +181,7 @@ namespace SelviNix.Tests
         [Fact]
         public void AccessTokenIsFetchedWithTheApiUserAndKept()
         {
-            using (var backOffice = new BackOffice(body =>
+            using (var backOffice = TestServer.Json((request, body) =>
             {
                 var login = JsonConvert.DeserializeAnonymousType(body, new { username = "", password = "" });
                 return login.password == "secret" ? new { code = 200, status = true, token = "token-of-" + login.username } : (object)new { code = 401, status = false, message = "Wrong user" };
@@ -210,7 +205,7 @@ namespace SelviNix.Tests
         public void InternetIsAvailableWhileTheBackOfficeAnswers()
         {
             string url;
-            using (var backOffice = new BackOffice(body => new { }))
+            using (var backOffice = TestServer.Json((request, body) => new { }))
             {
                 url = ApplicationVariables.ApiUrl = backOffice.Url;
                 Assert.True(CoreHelper.IsInternetAccessAvailable(false));
@@ -220,45 +215,6 @@ namespace SelviNix.Tests
             ApplicationVariables.ApiUrl = url;
             Assert.False(CoreHelper.IsInternetAccessAvailable(false));
             Assert.False(ApplicationVariables.IsInternetAvailable);
-        }
-
-        /// <summary>
-        /// A back office on 127.0.0.1 that answers each request with the object made from its body; stops when disposed.
-        /// </summary>
-        private sealed class BackOffice : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-            public readonly List<string> Paths = new List<string>();
-
-            public BackOffice(Func<string, object> answer)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-                tcp.Stop();
-
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                        lock (Paths) { Paths.Add(context.Request.Url.AbsolutePath); }
-                        byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer(body)));
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
         }
     }
 }

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TelreVo;
@@ -26,7 +22,7 @@ namespace SelviNix.Tests
         public void VoucherSearchSendsCodeAndCustomerAndReadsTheVoucherOfThatCustomer()
         {
             var customerUuid = Guid.NewGuid();
-            using (var backOffice = new BackOffice((request, body) => new
+            using (var backOffice = TestServer.Json((request, body) => new
             {
                 code = 200, status = true, voucherValue = 150.5m,
                 customer_info = new { customerUuid = request.QueryString["customerUuid"], name = "Kari", customer_vouchers = new[] { new { voucherCode = request.QueryString["voucherCode"] } } }
@@ -45,7 +41,7 @@ namespace SelviNix.Tests
         [Fact]
         public void OrderAndReturnsAreReadByReceiptNumberAndOrderIdAndAWrongTokenIsUnauthorized()
         {
-            using (var backOffice = new BackOffice((request, body) =>
+            using (var backOffice = BackOffice((request, body) =>
             {
                 string[] path = request.Url.AbsolutePath.Split('/');
                 if (path.Last() == "returns")
@@ -73,7 +69,7 @@ namespace SelviNix.Tests
         [Fact]
         public void OrderHandlingListAndOrderAreReadFromTheBackOffice()
         {
-            using (var backOffice = new BackOffice((request, body) => request.QueryString["page_size"] != null
+            using (var backOffice = TestServer.Json((request, body) => request.QueryString["page_size"] != null
                 ? (object)new { code = 200, status = true, order_handling_list = Enumerable.Range(1, int.Parse(request.QueryString["page_size"])).Select(i => new { receiptNumber = "H" + i }) }
                 : new { code = 200, status = true, order_handling_info = new { receiptNumber = request.Url.Segments.Last(), order_details = new[] { new { productId = 3, quantity = 2m } } } }))
             {
@@ -89,7 +85,7 @@ namespace SelviNix.Tests
         [Fact]
         public void SmartWavesCustomerIsPostedWithItsPhoneNumber()
         {
-            using (var backOffice = new BackOffice((request, body) => new { code = 200, status = JObject.Parse(body)["phoneNumber"].ToString() == "4790000000" }))
+            using (var backOffice = TestServer.Json((request, body) => new { code = 200, status = JObject.Parse(body)["phoneNumber"].ToString() == "4790000000" }))
             {
                 Assert.True(new TelreVoClass().QuickSendCustomerToSmartWaves("4790000000", "t", backOffice.Url, Header, Prefix).Status);
             }
@@ -99,7 +95,7 @@ namespace SelviNix.Tests
         public void BoardLockLogsInAndLogsInAgainWhenTheTokenIsRefused()
         {
             int logins = 0;
-            using (var backOffice = new BackOffice((request, body) => request.Url.AbsolutePath.EndsWith("/login")
+            using (var backOffice = BackOffice((request, body) => request.Url.AbsolutePath.EndsWith("/login")
                 ? (object)new { code = 200, status = true, token = "token" + ++logins }
                 : new { code = 200, status = true, data = new { locked = true, posNumber = request.QueryString["posNumber"], isImmutableLock = request.QueryString["isImmutableLock"] == "true" } },
                 "token2"))
@@ -120,7 +116,7 @@ namespace SelviNix.Tests
         [Fact]
         public void ParkedProductsAreSentToTheBoardAndTheBoardAnswersWithThem()
         {
-            using (var backOffice = new BackOffice((request, body) => request.Url.AbsolutePath.EndsWith("/login")
+            using (var backOffice = TestServer.Json((request, body) => request.Url.AbsolutePath.EndsWith("/login")
                 ? (object)new { code = 200, status = true, token = "t" }
                 : new { code = 200, status = true, data = new { tableId = int.Parse(request.Url.Segments[4].TrimEnd('/')), parkedOrders = JObject.Parse(body)["parkedOrderData"] } }))
             {
@@ -140,7 +136,7 @@ namespace SelviNix.Tests
         [Fact]
         public void NoBackOfficeGivesAFailedAnswerThatIsNotUnauthorized()
         {
-            string url = "http://127.0.0.1:" + BackOffice.FreePort() + "/";
+            string url = "http://127.0.0.1:" + TestServer.FreePort() + "/";
 
             var order = new TelreVoClass().ReceiveOrderInfo("R-1", "t", url, Header, Prefix);
             var unlock = new BoardManagementSyncClass("user", "secret", url, Header, Prefix).MakePostUnlockBoardRequest(1, "POS-1");
@@ -151,50 +147,12 @@ namespace SelviNix.Tests
         }
 
         /// <summary>
-        /// A back office on 127.0.0.1: answers each request with the JSON the test makes from it, or 401 when a token is required and another is sent.
+        /// A back office on 127.0.0.1: answers each request with the JSON the test makes from it, or 401 when another token than the one required is sent.
         /// </summary>
-        private sealed class BackOffice : IDisposable
+        private static TestServer BackOffice(Func<HttpListenerRequest, string, object> answer, string requiredToken)
         {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url = "http://127.0.0.1:" + FreePort() + "/";
-            public readonly List<HttpListenerRequest> Received = new List<HttpListenerRequest>();
-            public readonly List<string> Bodies = new List<string>();
-
-            public BackOffice(Func<HttpListenerRequest, string, object> answer, string requiredToken = null)
-            {
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch (Exception) { return; }
-                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                        Received.Add(context.Request);
-                        Bodies.Add(body);
-                        bool refused = requiredToken != null && !context.Request.Url.AbsolutePath.EndsWith("/login") && context.Request.Headers[Header] != Prefix + " " + requiredToken;
-                        context.Response.StatusCode = refused ? 401 : 200;
-                        byte[] bytes = Encoding.UTF8.GetBytes(refused ? "" : JsonConvert.SerializeObject(answer(context.Request, body)));
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public static int FreePort()
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-                tcp.Stop();
-                return port;
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+            return new TestServer((request, body) => !request.Url.AbsolutePath.EndsWith("/login") && request.Headers[Header] != Prefix + " " + requiredToken
+                ? (401, "") : (200, JsonConvert.SerializeObject(answer(request, body))));
         }
     }
 }
