@@ -29,5 +29,14 @@ namespace RentaRa.Views
         {
             ((SalesViewModel)DataContext).SearchSelectionChangedCommand.Execute(dgSearchResults.SelectedItem);
         }
+
+        private void OnBasketSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            object line = ((ListView)sender).SelectedItem;
+            if (line != null)
+            {
+                ((SalesViewModel)DataContext).SelectionChangedCommand.Execute(line);
+            }
+        }
     }
 }
