@@ -222,6 +222,8 @@ namespace BriraDor
         public bool? IsForce { get; set; }
         public bool? IsEditable { get; set; }
         public string WeightUnit { get; set; }
+        public bool IsProductCondiment { get; set; }
+        public int ProductCondimentParentProduct { get; set; }
     }
 
     public partial class Payments

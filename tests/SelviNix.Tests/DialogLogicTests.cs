@@ -42,18 +42,41 @@ namespace SelviNix.Tests
         }
 
         [Fact]
-        public void OrderHeldAgainKeepsItsReferenceAndHasOnlyItsNewLines()
+        public void OrderHeldAgainKeepsItsReferenceAndHasOnlyItsNewLinesAndComesBackTakeAwayWithItsCondimentOnItsLine()
         {
             var holdUuid = Guid.NewGuid();
             using (TestDatabase.Use(new HoldOrders { HoldOrderId = 1, HoldOrderUuid = holdUuid, OrderReference = "Table 4", ProductId = 10, ProductName = "Pizza", Quantity = 2, IsActive = true }))
             {
                 Guid uuid = Guid.Empty;
-                var tiles = new List<TilesVM> { new TilesVM { ProductId = 11, ProductName = "Cola", Quantity = 3, LineNumber = 1, BillProductVatRateMultiplier = 1.25 } };
+                var pizza = new TilesVM { ProductId = 10, ProductName = "Pizza", Quantity = 1, LineNumber = 2, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid() };
+                var tiles = new List<TilesVM>
+                {
+                    new TilesVM { ProductId = 11, ProductName = "Cola", Quantity = 3, LineNumber = 1, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid() },
+                    pizza,
+                    new TilesVM { ProductId = 12, ProductName = "Cheese", Quantity = 1, LineNumber = 3, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid(), IsCondiment = true, ProductCondimentParentProduct = 10, CondimentParentCartIndexGuid = pizza.CartIndexGuid }
+                };
 
-                Assert.True(new HoldOrdersModel().HoldOrder(holdUuid.ToString(), tiles, ref uuid, null, false, null, true, false));
+                Assert.True(new HoldOrdersModel().HoldOrder(holdUuid.ToString(), tiles, ref uuid, null, true, null, true, false));
 
-                var line = Assert.Single(TestDatabase.Rows<HoldOrders>());
-                Assert.Equal(new object[] { holdUuid, "Table 4", "Cola", 3m }, new object[] { uuid, line.OrderReference, line.ProductName, line.Quantity });
+                var rows = TestDatabase.Rows<HoldOrders>();
+                Assert.Equal(holdUuid, uuid);
+                Assert.All(rows, r => Assert.Equal("Table 4", r.OrderReference));
+                Assert.Equal(new[] { "Cola 3", "Pizza 1", "Cheese 1" }, rows.Select(r => r.ProductName + " " + r.Quantity.ToString("G29")));
+                Assert.Equal(new[] { false, false, true }, rows.Select(r => r.IsProductCondiment));
+                Assert.Equal(new[] { 0, 0, 10 }, rows.Select(r => r.ProductCondimentParentProduct));
+
+                var basket = new BasketViewModel();
+                foreach (var line in new TilesModel().GetHoldOrderProducts(uuid.ToString()))
+                {
+                    basket.ChangeTakeAwayMode(line.IsOrderTakeAway);
+                    basket.AddTile(line);
+                }
+
+                basket.FillHoldOrderWithCondiments();
+
+                Assert.True(basket.IsActiveTakeAwayMode);
+                Assert.Empty(basket.ListTileProduct[0].ProductCondiments);
+                Assert.Equal(12, Assert.Single(basket.ListTileProduct[1].ProductCondiments).childProduct);
             }
         }
 

@@ -143,7 +143,9 @@ namespace RentaRa.Model
                             IsPerUnit = tile.ConnectedProducts?.IsPerUnit,
                             IsForce = tile.ConnectedProducts?.IsForce,
                             IsEditable = tile.ConnectedProducts?.IsEditable,
-                            WeightUnit = tile.WeightUnit
+                            WeightUnit = tile.WeightUnit,
+                            IsProductCondiment = tile.IsCondiment,
+                            ProductCondimentParentProduct = tile.ProductCondimentParentProduct
                         });
                     }
 

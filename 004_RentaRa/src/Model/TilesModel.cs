@@ -254,7 +254,7 @@ namespace RentaRa.Model
                     var holdOrders = baseDA.PTDB.HoldOrders.Where(h => h.HoldOrderUuid == uuid && !h.IsDeleted).OrderBy(h => h.LineNumber).ToList();
                     var customerIds = holdOrders.Where(h => h.CustomerId.HasValue).Select(h => h.CustomerId.Value).Distinct().ToList();
                     var customers = baseDA.PTDB.Customers.Where(c => customerIds.Contains(c.CustomerId)).ToList();
-                    return holdOrders.Select(h =>
+                    var tiles = holdOrders.Select(h =>
                     {
                         var tile = new TilesVM
                         {
@@ -279,6 +279,7 @@ namespace RentaRa.Model
                             ProductTakeAwayPriceInclVat = h.TakeAwayPriceInclVat ?? h.ProductPriceInclVat,
                             ProductTakeAwayPriceExclVat = h.TakeAwayPriceExclVat ?? h.ProductPriceExclVat,
                             IsTakeAway = h.IsTakeAway,
+                            IsOrderTakeAway = h.IsTakeAway,
                             IsPriceChanged = h.IsPriceChanged,
                             IsLocked = h.IsLocked,
                             IsBonged = h.IsBonged,
@@ -292,6 +293,8 @@ namespace RentaRa.Model
                             IsConnectedProducts = h.IsConnectedProduct,
                             HasConnectedProducts = h.HasConnectedProduct,
                             WeightUnit = h.WeightUnit,
+                            IsCondiment = h.IsProductCondiment,
+                            ProductCondimentParentProduct = h.ProductCondimentParentProduct,
                             CustomerUuid = customers.FirstOrDefault(c => c.CustomerId == h.CustomerId)?.CustomerUuid ?? Guid.Empty
                         };
                         if (h.IsCampaign == true)
@@ -318,6 +321,13 @@ namespace RentaRa.Model
 
                         return tile;
                     }).ToList();
+                    foreach (var condiment in tiles.Where(t => t.IsCondiment))
+                    {
+                        condiment.CondimentParentCartIndexGuid = tiles.Take(tiles.IndexOf(condiment))
+                            .LastOrDefault(t => !t.IsCondiment && t.ProductId == condiment.ProductCondimentParentProduct)?.CartIndexGuid;
+                    }
+
+                    return tiles;
                 }
             }
             catch (Exception ex)
