@@ -361,7 +361,7 @@ namespace RentaRa.BoardManagement
             TryEditParkedProducts(false, false, basket.CartTableObject.TableId, basket);
         }
 
-        public void MarkAsPaidAfterPayment(TablesVM board, BasketViewModel basket)
+        public void MarkAsPaidAfterPayment(TablesVM board, BasketViewModel basket, BasketViewModel part = null)
         {
             if (!CheckOnIsInternetAvailable())
             {
@@ -388,15 +388,15 @@ namespace RentaRa.BoardManagement
                 return;
             }
 
-            var rightBasket = _locator.SplitBillViewModel.RightBasket;
+            var rightBasket = part ?? _locator.SplitBillViewModel.RightBasket;
             TryEditParkedProducts(true, false, boardId, rightBasket);
         }
 
         /// <summary>
         /// A sale saved on the sales screen: the order of the table it came from is marked paid; when only a part of it was paid
-        /// (the right basket of the split bill), that part is marked paid and the rest is parked back on the table.
+        /// (the right basket of the split bill, the left basket being the rest), that part is marked paid and the rest is parked back on the table.
         /// </summary>
-        public void SaleSaved(BasketViewModel sale, bool isPartPaid)
+        public void SaleSaved(BasketViewModel sale, BasketViewModel part, BasketViewModel rest)
         {
             try
             {
@@ -406,15 +406,15 @@ namespace RentaRa.BoardManagement
                     return;
                 }
 
-                if (isPartPaid)
+                if (part != null)
                 {
                     board.BoardOption = BoardOptions.SplitByProducts;
                 }
 
-                MarkAsPaidAfterPayment(board, sale);
-                if (isPartPaid)
+                MarkAsPaidAfterPayment(board, sale, part);
+                if (part != null)
                 {
-                    ParkRestAfterPartlyPayToBoard(board);
+                    ParkRestAfterPartlyPayToBoard(board, rest);
                 }
             }
             catch (Exception ex)
@@ -423,7 +423,7 @@ namespace RentaRa.BoardManagement
             }
         }
 
-        public void ParkRestAfterPartlyPayToBoard(TablesVM board)
+        public void ParkRestAfterPartlyPayToBoard(TablesVM board, BasketViewModel rest = null)
         {
             if (!CheckOnIsInternetAvailable())
             {
@@ -452,7 +452,7 @@ namespace RentaRa.BoardManagement
             }
             else if (boardOptionType == BoardOptions.SplitByProducts)
             {
-                var leftBasket = _locator.SplitBillViewModel.LeftBasket;
+                var leftBasket = rest ?? _locator.SplitBillViewModel.LeftBasket;
                 result = TryEditParkedProducts(false, false, boardId, leftBasket);
 
                 if (!result)

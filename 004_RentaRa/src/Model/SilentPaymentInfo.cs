@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RentaRa.Common.Vim;
 using RentaRa.Model.VM;
+using RentaRa.ViewModel.Basket;
 
 namespace RentaRa.Model
 {
@@ -51,5 +52,11 @@ namespace RentaRa.Model
         public List<TilesVM> BongChangeProductList { get; set; }
         public List<string> BankAxeptStrings { get; }
         public PaymentCardInfo CardInfo { get; set; }
+
+        /// <summary>
+        /// When the sale is the part of a split bill: the split's right basket (the part paid) and left basket (the rest); else null.
+        /// </summary>
+        public BasketViewModel SplitPart { get; set; }
+        public BasketViewModel SplitRest { get; set; }
     }
 }

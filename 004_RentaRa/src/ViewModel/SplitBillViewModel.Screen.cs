@@ -17,7 +17,7 @@ namespace RentaRa.ViewModel
     /// The split bill screen: the products of the sale (LeftBasket) and the part paid now (RightBasket), with the
     /// customer, voucher, gift card and tips of that part. "Clean" (sent when the screen opens) starts it from the sale's basket.
     /// The right basket is paid on the sales screen, whose basket takes its lines; once that sale is saved, the rest goes back
-    /// to the table it came from, or else to the sales screen's basket.
+    /// to the table it came from, or else to the sales screen's basket. When its payment is left, the sale gets back the lines it had before.
     /// </summary>
     public partial class SplitBillViewModel
     {
@@ -26,6 +26,7 @@ namespace RentaRa.ViewModel
         private string _isRemoveCustomerVisible = "Collapsed";
         private bool _isPayingPart;
         private bool _isSaleFromTable;
+        private BasketViewModel _saleBeforePay;
 
         public SplitBillViewModel()
         {
@@ -108,15 +109,44 @@ namespace RentaRa.ViewModel
         {
             try
             {
-                _isPayingPart = _isPayingPart && sale.Total == RightBasket.Total && sale.ListTileProduct.Count == RightBasket.ListTileProduct.Count; // else the part's payment was left
-                _isSaleFromTable = sale.CartTableObject != null;
+                var isPart = IsPart(sale);
                 new ViewModelLocator().SplitTotalViewModel.PersonsLeft = 0;
-                new ViewModelLocator().BoardManagementViewModel.SaleSaved(sale, _isPayingPart);
+                new ViewModelLocator().BoardManagementViewModel.SaleSaved(sale, isPart ? RightBasket : null, LeftBasket);
             }
             catch (Exception ex)
             {
                 AppLog.Error("SplitBillViewModel", "SaleSaved", ex.ToString(), "");
             }
+        }
+
+        /// <summary>
+        /// A sale sent to a multipayment terminal, before the sales screen is cleared: when it is the part of the split, the payment
+        /// keeps the split's baskets, so that once the terminal accepts it the table it came from is told of that part only and gets
+        /// the rest back. Once the screen is cleared, ReturnRestToSale brings the rest of a sale from no table back at once.
+        /// </summary>
+        public void SaleSentToTerminal(BasketViewModel sale, SilentPaymentInfo payment)
+        {
+            if (IsPart(sale))
+            {
+                payment.SplitPart = RightBasket;
+                payment.SplitRest = LeftBasket;
+            }
+        }
+
+        /// <summary>
+        /// The payment of the part was left (Back to tiles): the sale holds again the lines it had before Pay, and no part is paid.
+        /// </summary>
+        public void PaymentLeft()
+        {
+            if (!_isPayingPart)
+            {
+                return;
+            }
+
+            _isPayingPart = false;
+            var baskets = new ViewModelLocator().SelectedBasketsViewModel;
+            baskets.SelectedBasket.TakeLinesOf(_saleBeforePay);
+            baskets.RiseBasketChanged();
         }
 
         /// <summary>
@@ -140,6 +170,16 @@ namespace RentaRa.ViewModel
 
             RightBasket = new BasketViewModel();
             RaisePropertyChanged(nameof(RightBasket));
+        }
+
+        /// <summary>
+        /// Whether the sale saved or sent to a terminal is the part of the split (it holds the right basket's lines); notes whether it came from a table.
+        /// </summary>
+        private bool IsPart(BasketViewModel sale)
+        {
+            _isPayingPart = _isPayingPart && sale.Total == RightBasket.Total && sale.ListTileProduct.Count == RightBasket.ListTileProduct.Count; // else the part's payment was left
+            _isSaleFromTable = sale.CartTableObject != null;
+            return _isPayingPart;
         }
 
         private void MoveSelectedTile(BasketViewModel from, BasketViewModel to)
@@ -174,6 +214,8 @@ namespace RentaRa.ViewModel
 
             var locator = new ViewModelLocator();
             _isPayingPart = true;
+            _saleBeforePay = new BasketViewModel();
+            _saleBeforePay.TakeLinesOf(locator.SelectedBasketsViewModel.SelectedBasket);
             locator.SelectedBasketsViewModel.SelectedBasket.TakeLinesOf(RightBasket);
             locator.SelectedBasketsViewModel.RiseBasketChanged();
             PTWindowStack.GoBackView();

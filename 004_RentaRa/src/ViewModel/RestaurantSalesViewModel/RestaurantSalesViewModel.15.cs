@@ -250,6 +250,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
           ReturnState();
         }
 
+        new ViewModelLocator().SplitBillViewModel.PaymentLeft();
         TablesVM t = SelectedBasketsViewModel.SelectedBasket.CartTableObject;
         if (t != null && t.BoardOption.HasValue)
         {

@@ -77,7 +77,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 {
                     if (basket != null)
                     {
-                        new ViewModelLocator().BoardManagementViewModel.SaleSaved(basket, false);
+                        new ViewModelLocator().BoardManagementViewModel.SaleSaved(basket, paymentInfo.SplitPart, paymentInfo.SplitRest);
                     }
 
                     foreach (PaymentVM payment in paymentInfo.PaymentsList)

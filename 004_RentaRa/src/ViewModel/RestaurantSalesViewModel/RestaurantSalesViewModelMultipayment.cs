@@ -96,7 +96,10 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             _silentPaymentList.Add(paymentInfo);
 
+            var splitBill = new ViewModelLocator().SplitBillViewModel;
+            splitBill.SaleSentToTerminal(SelectedBasketsViewModel.SelectedBasket, paymentInfo);
             ClearAndRefreshRestaurantView(true, false);
+            splitBill.ReturnRestToSale();
             terminalInfo.StartTransaction(paymentInfo.TotalToPay);
         }
 
