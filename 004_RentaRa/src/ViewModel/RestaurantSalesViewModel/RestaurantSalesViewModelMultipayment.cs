@@ -399,7 +399,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 paymentInfo.OrderMiscList = orderMiscList;
 
                 paymentInfo.CartTableObject = SelectedBasketsViewModel.SelectedBasket.CartTableObject;
-                paymentInfo.ComboProductList = SelectedBasketsViewModel.SelectedBasket.ListComboProduct;
+                paymentInfo.ComboProductList = new List<TilesVM>(SelectedBasketsViewModel.SelectedBasket.ListComboProduct);
                 paymentInfo.StringHoldOrderUuid = StringHoldOrderUuid;
                 paymentInfo.PrefillVoucherVMList = prefillVoucherList;
                 paymentInfo.BongChangeProductList = _listBongChangeProduct;
