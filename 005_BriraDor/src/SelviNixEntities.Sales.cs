@@ -224,6 +224,7 @@ namespace BriraDor
         public string WeightUnit { get; set; }
         public bool IsProductCondiment { get; set; }
         public int ProductCondimentParentProduct { get; set; }
+        public Guid? ConnectedProductParentCartIndexGuid { get; set; }
     }
 
     public partial class Payments

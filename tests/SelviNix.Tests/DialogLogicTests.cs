@@ -42,18 +42,20 @@ namespace SelviNix.Tests
         }
 
         [Fact]
-        public void OrderHeldAgainKeepsItsReferenceAndHasOnlyItsNewLinesAndComesBackTakeAwayWithItsCondimentOnItsLine()
+        public void OrderHeldAgainKeepsItsReferenceAndHasOnlyItsNewLinesAndComesBackTakeAwayWithItsCondimentAndConnectedProductOnTheirLines()
         {
             var holdUuid = Guid.NewGuid();
             using (TestDatabase.Use(new HoldOrders { HoldOrderId = 1, HoldOrderUuid = holdUuid, OrderReference = "Table 4", ProductId = 10, ProductName = "Pizza", Quantity = 2, IsActive = true }))
             {
                 Guid uuid = Guid.Empty;
                 var pizza = new TilesVM { ProductId = 10, ProductName = "Pizza", Quantity = 1, LineNumber = 2, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid() };
+                var cola = new TilesVM { ProductId = 11, ProductName = "Cola", Quantity = 3, LineNumber = 1, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid() };
                 var tiles = new List<TilesVM>
                 {
-                    new TilesVM { ProductId = 11, ProductName = "Cola", Quantity = 3, LineNumber = 1, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid() },
+                    cola,
                     pizza,
-                    new TilesVM { ProductId = 12, ProductName = "Cheese", Quantity = 1, LineNumber = 3, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid(), IsCondiment = true, ProductCondimentParentProduct = 10, CondimentParentCartIndexGuid = pizza.CartIndexGuid }
+                    new TilesVM { ProductId = 12, ProductName = "Cheese", Quantity = 1, LineNumber = 3, BillProductVatRateMultiplier = 1.25, CartIndexGuid = Guid.NewGuid(), IsCondiment = true, ProductCondimentParentProduct = 10, CondimentParentCartIndexGuid = pizza.CartIndexGuid },
+                    new TilesVM { ProductId = 13, ProductName = "Deposit", Quantity = 3, LineNumber = 4, BillProductVatRateMultiplier = 1, CartIndexGuid = Guid.NewGuid(), IsConnectedProducts = true, ConnectedProducts = new ConnectedProductVM { ProductId = 13, ParentCartIndexGuid = cola.CartIndexGuid } }
                 };
 
                 Assert.True(new HoldOrdersModel().HoldOrder(holdUuid.ToString(), tiles, ref uuid, null, true, null, true, false));
@@ -61,12 +63,14 @@ namespace SelviNix.Tests
                 var rows = TestDatabase.Rows<HoldOrders>();
                 Assert.Equal(holdUuid, uuid);
                 Assert.All(rows, r => Assert.Equal("Table 4", r.OrderReference));
-                Assert.Equal(new[] { "Cola 3", "Pizza 1", "Cheese 1" }, rows.Select(r => r.ProductName + " " + r.Quantity.ToString("G29")));
-                Assert.Equal(new[] { false, false, true }, rows.Select(r => r.IsProductCondiment));
-                Assert.Equal(new[] { 0, 0, 10 }, rows.Select(r => r.ProductCondimentParentProduct));
+                Assert.Equal(new[] { "Cola 3", "Pizza 1", "Cheese 1", "Deposit 3" }, rows.Select(r => r.ProductName + " " + r.Quantity.ToString("G29")));
+                Assert.Equal(new[] { false, false, true, false }, rows.Select(r => r.IsProductCondiment));
+                Assert.Equal(new[] { 0, 0, 10, 0 }, rows.Select(r => r.ProductCondimentParentProduct));
 
+                var held = new TilesModel().GetHoldOrderProducts(uuid.ToString());
+                Assert.Equal(cola.CartIndexGuid, held.Single(l => l.ProductId == 13).ConnectedProducts.ParentCartIndexGuid);
                 var basket = new BasketViewModel();
-                foreach (var line in new TilesModel().GetHoldOrderProducts(uuid.ToString()))
+                foreach (var line in held)
                 {
                     basket.ChangeTakeAwayMode(line.IsOrderTakeAway);
                     basket.AddTile(line);

@@ -145,7 +145,8 @@ namespace RentaRa.Model
                             IsEditable = tile.ConnectedProducts?.IsEditable,
                             WeightUnit = tile.WeightUnit,
                             IsProductCondiment = tile.IsCondiment,
-                            ProductCondimentParentProduct = tile.ProductCondimentParentProduct
+                            ProductCondimentParentProduct = tile.ProductCondimentParentProduct,
+                            ConnectedProductParentCartIndexGuid = tile.ConnectedProducts?.ParentCartIndexGuid
                         });
                     }
 

@@ -315,7 +315,8 @@ namespace RentaRa.Model
                                 ProductId = h.ProductId,
                                 IsPerUnit = h.IsPerUnit == true,
                                 IsForce = h.IsForce == true,
-                                IsEditable = h.IsEditable == true
+                                IsEditable = h.IsEditable == true,
+                                ParentCartIndexGuid = h.ConnectedProductParentCartIndexGuid ?? Guid.Empty
                             };
                         }
 
