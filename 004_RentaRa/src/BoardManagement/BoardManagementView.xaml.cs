@@ -1,6 +1,7 @@
 using RentaRa.Common.Timers;
 using RentaRa.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
+using System;
 using System.Timers;
 using System.Windows;
 
@@ -10,6 +11,7 @@ namespace RentaRa.BoardManagement
     {
         private readonly TimerWithContainingData<string> _timerToUpdateBoardsView;
         private readonly ViewModelLocator _locator;
+        private volatile bool _isClosed;
 
         public static BoardManagementView Current { get; private set; }
 
@@ -28,6 +30,14 @@ namespace RentaRa.BoardManagement
             _timerToUpdateBoardsView.Start();
         }
 
+        protected override void OnClosed(EventArgs e)
+        {
+            _isClosed = true;
+            _timerToUpdateBoardsView.Elapsed -= TimerCallbackToRerenderView;
+            _timerToUpdateBoardsView.Stop();
+            base.OnClosed(e);
+        }
+
         private void TimerCallbackToRerenderView(object sender, ElapsedEventArgs args)
         {
             _timerToUpdateBoardsView.Stop();
@@ -43,7 +53,10 @@ namespace RentaRa.BoardManagement
             {
                 viewModel.RerenderRoomBoardsVisuals();
             }
-            _timerToUpdateBoardsView.Start();
+            if (!_isClosed)
+            {
+                _timerToUpdateBoardsView.Start();
+            }
         }
     }
 }
