@@ -946,8 +946,9 @@ namespace RentaRa.BoardManagement
                 {
                     var tilesModel = new TilesModel();
                     var customerVm = new CustomersVM();
-                    var customerName = tilesModel.GetCustomerName(fetchedTiles.Tiles[0].CustomerUuid, ref customerVm);
-                    var bong = new Bong(new List<TilesVM>(), boardInfo, customerName, fetchedTiles.Tiles[0].IsOrderTakeAway, null, tilesForBong);
+                    var firstTile = fetchedTiles.Tiles.Count > 0 ? fetchedTiles.Tiles[0] : fetchedTiles.ComboTiles[0];
+                    var customerName = tilesModel.GetCustomerName(firstTile.CustomerUuid, ref customerVm);
+                    var bong = new Bong(new List<TilesVM>(), boardInfo, customerName, firstTile.IsOrderTakeAway, null, tilesForBong);
                     bong.Print();
 
                     tilesForBong.Clear();
