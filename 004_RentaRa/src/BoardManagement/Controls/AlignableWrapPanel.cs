@@ -80,12 +80,12 @@ namespace RentaRa.BoardManagement.Controls
 
                     if (sz.Width > arrangeBounds.Width)
                     {
-                        ArrangeLine(accumulatedHeight, sz, arrangeBounds.Width, i, ++i);
+                        ArrangeLine(accumulatedHeight, sz, arrangeBounds.Width, i, i + 1);
                         accumulatedHeight += sz.Height;
                         curLineSize = new Size();
                     }
 
-                    firstInLine = i;
+                    firstInLine = sz.Width > arrangeBounds.Width ? i + 1 : i;
                 }
                 else
                 {
@@ -114,7 +114,7 @@ namespace RentaRa.BoardManagement.Controls
             {
                 x = boundsWidth - lineSize.Width;
             }
-            else if (HorizontalAlignment == HorizontalAlignment.Stretch)
+            else if (HorizontalContentAlignment == HorizontalAlignment.Stretch && (int) children[start].DesiredSize.Width > 0)
             {
                 double childWidth = children[start].DesiredSize.Width;
                 var itemsInLine = (int) boundsWidth/(int) childWidth;
