@@ -65,6 +65,7 @@ namespace RentaRa.BoardManagement.Controls
 
         private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            ResetAndRemoveTimer();
             _timer = new DispatcherTimer(DispatcherPriority.Normal, Dispatcher);
             _timer.Interval = TimeSpan.FromMilliseconds(MillisecondsToWait);
             _timer.Tick += Timer_Tick;
