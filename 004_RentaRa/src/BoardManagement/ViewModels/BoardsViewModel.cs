@@ -120,7 +120,7 @@ namespace RentaRa.BoardManagement.ViewModels
         {
             if(boardsToRender == null)
             {
-                return null;
+                return Enumerable.Empty<BoardVisualElement>();
             }
 
             return boardsToRender.Select(board =>
@@ -155,7 +155,7 @@ namespace RentaRa.BoardManagement.ViewModels
         {
             if(interiorItemsToRender == null)
             {
-                return null;
+                return Enumerable.Empty<InteriorItemVisualElement>();
             }
 
             return interiorItemsToRender.Select(interiorItem =>
@@ -181,7 +181,7 @@ namespace RentaRa.BoardManagement.ViewModels
         {
             if(backgroundItemsToRender == null)
             {
-                return null;
+                return Enumerable.Empty<BackgroundVisualElement>();
             }
 
             return backgroundItemsToRender.Select(backgroundItem =>
