@@ -53,7 +53,9 @@ namespace RentaRa.BoardManagement.ViewModels
                 Rooms.Add(targetRoom);
             }
 
-            SelectedRoom = lastAccessedRoomId == 0 ? Rooms.First() : Rooms.First(x => x.Id == lastAccessedRoomId);
+            var selectedRoom = lastAccessedRoomId == 0 ? Rooms.FirstOrDefault() : (Rooms.FirstOrDefault(x => x.Id == lastAccessedRoomId) ?? Rooms.FirstOrDefault());
+            if (selectedRoom != null)
+                SelectedRoom = selectedRoom;
         }
 
         public RoomViewModel SelectedRoom
