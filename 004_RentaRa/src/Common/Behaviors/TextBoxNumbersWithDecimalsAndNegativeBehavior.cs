@@ -29,7 +29,7 @@ namespace RentaRa.Common.Behaviors
             }
             else
             {
-                string text = target.Text.Insert(target.SelectionStart, e.Text);
+                string text = target.Text.Remove(target.SelectionStart, target.SelectionLength).Insert(target.SelectionStart, e.Text);
 
 
                 e.Handled = !Regex.IsMatch(text);
