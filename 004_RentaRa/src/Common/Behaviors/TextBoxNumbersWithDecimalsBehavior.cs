@@ -21,7 +21,7 @@ namespace RentaRa.Common.Behaviors
 
         private static void OnTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = !Regex.IsMatch((sender as TextBox).Text.Insert((sender as TextBox).SelectionStart, e.Text));
+            e.Handled = !Regex.IsMatch((sender as TextBox).Text.Remove((sender as TextBox).SelectionStart, (sender as TextBox).SelectionLength).Insert((sender as TextBox).SelectionStart, e.Text));
         }
     }
 }
