@@ -35,9 +35,10 @@ namespace RentaRa.Common
 
         /// <summary>
         /// Prints the bong on the kitchen printers; when none is set, on the receipt printer, unless the receipts
-        /// go to the payment terminal's Print'n Go (isConnectionToTermialForPrintNGo). The printed products are marked bonged.
+        /// go to the payment terminal's Print'n Go (isConnectionToTermialForPrintNGo). The printed products are marked bonged;
+        /// false when the bong was not printed, its products stay to bong.
         /// </summary>
-        public void Print(bool isConnectionToTermialForPrintNGo = false)
+        public bool Print(bool isConnectionToTermialForPrintNGo = false)
         {
             try
             {
@@ -53,7 +54,7 @@ namespace RentaRa.Common
                 var changedProducts = listBongChangeProduct.Where(t => !t.IsBonged).ToList();
                 if (newProducts.Count == 0 && changedProducts.Count == 0)
                 {
-                    return;
+                    return true;
                 }
 
                 var lines = GetBongLines(newProducts, changedProducts);
@@ -63,9 +64,14 @@ namespace RentaRa.Common
                 if (kitchenPrinters.Count > 0 && int.TryParse(PosHandler.KitchenPrinterPort, out port))
                 {
                     string text = PrintLinesLatest(lines, false);
+                    bool isSent = true;
                     foreach (var ip in kitchenPrinters)
                     {
-                        SendToKitchenPrinter(ip.Trim(), port, text);
+                        isSent = SendToKitchenPrinter(ip.Trim(), port, text) && isSent;
+                    }
+                    if (!isSent)
+                    {
+                        return false;
                     }
                 }
                 else if (!isConnectionToTermialForPrintNGo)
@@ -75,15 +81,17 @@ namespace RentaRa.Common
                 else
                 {
                     AppLog.Info("Bong: no kitchen printer is set and the receipts go to the terminal; the bong is not printed");
-                    return;
+                    return false;
                 }
 
                 newProducts.ForEach(t => t.IsBonged = true);
                 changedProducts.ForEach(t => t.IsBonged = true);
+                return true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("Bong", "Print", ex.ToString(), "");
+                return false;
             }
         }
 
@@ -138,7 +146,7 @@ namespace RentaRa.Common
             }
         }
 
-        private static void SendToKitchenPrinter(string ip, int port, string text)
+        private static bool SendToKitchenPrinter(string ip, int port, string text)
         {
             try
             {
@@ -148,15 +156,17 @@ namespace RentaRa.Common
                     if (!client.ConnectAsync(ip, port).Wait(5000))
                     {
                         AppLog.Error("Bong", "SendToKitchenPrinter", "No answer from the kitchen printer " + ip + ":" + port, "");
-                        return;
+                        return false;
                     }
                     byte[] data = Encoding.Default.GetBytes(text);
                     client.GetStream().Write(data, 0, data.Length);
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("Bong", "SendToKitchenPrinter", ex.ToString(), "");
+                return false;
             }
         }
 
