@@ -688,22 +688,18 @@ namespace RentaRa.Common
                 return;
             }
             builder.AddPrintElement(new TextPrintElement.Builder().TextAlignment(TextAlignment.Center).TextStyle(TextStyle.Bold).TextWidth(TextWidth.DoubleWide).TextHeight(TextHeight.Normal).Text("Kasseskuff").EndOfLineFlag(true).Build());
+            builder.AddPrintElement(new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).TextStyle(TextStyle.Bold).TextWidth(TextWidth.Normal).TextHeight(TextHeight.Normal).Text("Brukere/Dato".PadRight(16) + "Beløp".PadLeft(13)).EndOfLineFlag(true).Build());
             foreach (CashTransactions item in listCashTransactions)
             {
-                SetFont(8);
-                AddText("Kasseskuff" + CR(1));
+                string userName = CutStringToVerifonePrinterLine(item.Users.FirstName + " " + item.Users.LastName, 29);
+                builder.AddPrintElement(new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).TextStyle(TextStyle.Bold).TextWidth(TextWidth.Normal).TextHeight(TextHeight.Normal).Text(userName).EndOfLineFlag(true).Build());
 
-                AddText(FillString("Brukere", 17, 1, false) + FillString("Dato", 16, 1, false) + FillString("Beløp", PosHandler.ReceiptPrinter.Contains("HP H300") ? 14 : 12, 2, false) + CR(1));
-                SetFont(0);
+                builder.AddPrintElement(new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).TextStyle(TextStyle.Normal).TextWidth(TextWidth.Normal).TextHeight(TextHeight.Normal).Text(item.CreatedDateTime.ToString("dd'/'MM'/'yyyy HH:mm").Trim().PadRight(16) + Math.Round(item.Amount, 2).ToString("0.00").PadLeft(13)).EndOfLineFlag(true).Build());
 
-                string userName = item.Users.FirstName + " " + item.Users.LastName;
-                if (userName.Length > (PosHandler.ReceiptPrinter.Contains("HP H300") ? 15 : 17))
+                foreach (string descLine in TextLineBreakToVerifonePrinterLine("(" + item.Description + ")", 0))
                 {
-                    userName = userName.Substring(0, PosHandler.ReceiptPrinter.Contains("HP H300") ? 15 : 17);
+                    builder.AddPrintElement(new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).TextStyle(TextStyle.Normal).TextWidth(TextWidth.Normal).TextHeight(TextHeight.Normal).Text(descLine).EndOfLineFlag(true).Build());
                 }
-                AddText(FillString(userName, 17, 1, false) + FillString(item.CreatedDateTime.ToString("dd'/'MM'/'yyyy HH:mm").Trim(), 16, 1, false) + FillString(Math.Round(item.Amount, 2).ToString("0.00"), 12, 2, false) + CR(1));
-
-                AddText("(" + item.Description + ")" + CR(1));
             }
             LF(1);
         }
