@@ -54,7 +54,9 @@ namespace RentaRa.Common
             }
 
             value = value.Trim();
-            if (decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out decimal result)
+            if (decimal.TryParse(value, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out decimal result)
+                || decimal.TryParse(value, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)
+                || decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out result)
                 || decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
             {
                 return result;
