@@ -111,7 +111,7 @@ namespace RentaRa.Common
             {
                 if (this.TileVM.Quantity < 10)
                 {
-                    var tempWeight = Math.Round(this.TileVM.Quantity, 3, MidpointRounding.AwayFromZero).ToString(CultureInfo.CurrentCulture);
+                    var tempWeight = Math.Round(this.TileVM.Quantity, 3, MidpointRounding.AwayFromZero).ToString("F3", CultureInfo.CurrentCulture);
 
                     rawWeight = tempWeight.Replace(decimalSymbol, "");
 
@@ -119,14 +119,14 @@ namespace RentaRa.Common
                 }
                 else if (this.TileVM.Quantity < 100)
                 {
-                    var tempWeight = Math.Round(this.TileVM.Quantity, 2, MidpointRounding.AwayFromZero).ToString(CultureInfo.CurrentCulture);
+                    var tempWeight = Math.Round(this.TileVM.Quantity, 2, MidpointRounding.AwayFromZero).ToString("F2", CultureInfo.CurrentCulture);
 
                     rawWeight = tempWeight.Replace(decimalSymbol, "");
                     commaSeparation = "4";
                 }
                 else if (this.TileVM.Quantity < 1000)
                 {
-                    var tempWeight = Math.Round(this.TileVM.Quantity, 1, MidpointRounding.AwayFromZero).ToString(CultureInfo.CurrentCulture);
+                    var tempWeight = Math.Round(this.TileVM.Quantity, 1, MidpointRounding.AwayFromZero).ToString("F1", CultureInfo.CurrentCulture);
 
                     rawWeight = tempWeight.Replace(decimalSymbol, "");
                     commaSeparation = "5";
