@@ -71,12 +71,12 @@ namespace RentaRa.Common.Helpers
                 {
 
                     decimal quantity = isReturnMode
-                        ? (sameTile.Quantity - tileProduct.Quantity)
+                        ? (sameTile.Quantity + tileProduct.Quantity)
                         : (sameTile.Quantity + tileProduct.Quantity);
 
                     UpdateListTileProduct(sameTile, sameTile.UnitProductDiscount, sameTile.BillUnitProductPriceInclVat,
                         quantity, sameTile.ProductDiscountPercentage, true, true,
-                        sameTile.ProductComment, false, comboTiles, bongedTiles);
+                        sameTile.ProductComment, isTakeAway, comboTiles, bongedTiles);
 
                     // update connected products
                     cpModel.UpdateConnectedProductList(objListTiles, sameTile);
@@ -378,6 +378,7 @@ namespace RentaRa.Common.Helpers
             }
 
             return source.FirstOrDefault(p => p.ProductId == tileProduct.ProductId &&
+                                                    !tileProduct.IsPriceChanged &&
                                                     p.ConnectedProducts?.ConnectedProductId !=
                                                     tileProduct.ProductId &&
                                                     !p.IsTempPriceChanged &&
@@ -694,13 +695,13 @@ namespace RentaRa.Common.Helpers
             foreach (var item in comboTiles)
             {
                 var tempBongArrayItem = item;
-                if (tempBongArrayItem.ComboParentProductId == tilesVm.ProductId)
+                if (tempBongArrayItem.ComboParentProductId == tilesVm.ProductId && tempBongArrayItem.CartIndexGuid == tilesVm.CartIndexGuid)
                 {
                     ComboProductsHelper.SetComboBongQty(ref bongedTiles, ref tempBongArrayItem, quantity, tilesVm);
                 }
             }
 
-            comboTiles.Where(x => x.ComboParentProductId == tilesVm.ProductId).ToList()
+            comboTiles.Where(x => x.ComboParentProductId == tilesVm.ProductId && x.CartIndexGuid == tilesVm.CartIndexGuid).ToList()
                 .ForEach(i => i.ComboChildQuantity = i.Quantity * quantity);
 
             foreach (var item in comboTiles)
