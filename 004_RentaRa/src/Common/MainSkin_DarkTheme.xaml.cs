@@ -22,10 +22,10 @@ namespace RentaRa.Common
 
         private void MyWindow_SizeChanged(object sender, RoutedEventArgs e)
         {
-            var currWin = Application.Current.Windows[Application.Current.Windows.Count - 1];
+            var currWin = (Window)sender;
             AppLog.Info("currWin.Name" + currWin.Name + "currWin.Height " + currWin.Height + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenHeight);
             AppLog.Info("currWin.Width " + currWin.Width + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenWidth);
-            if (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth)
+            if (currWin.WindowState != WindowState.Maximized && (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth))
             {
                 currWin.WindowState = WindowState.Normal;
                 currWin.WindowState = WindowState.Maximized;
