@@ -374,10 +374,11 @@ namespace RentaRa.Common
                 paymentCardInfo.AuthorizedAmount = result.AuthorizedAmount;
                 paymentCardInfo.CashbackAmount = result.CashbackAmount;
                 paymentCardInfo.TipsAmount = result.TipAmount;
-                for (int i = 0; i < result.Receipts.First().Content.Text.FormattedTexts.Count; i++)
+                var formattedTexts = result.Receipts?.FirstOrDefault()?.Content.Text.FormattedTexts;
+                for (int i = 0; formattedTexts != null && i < formattedTexts.Count; i++)
                 {
                     if (i > 5)
-                        paymentCardInfo.ResultString += result.Receipts.First().Content.Text.FormattedTexts[i].Text;
+                        paymentCardInfo.ResultString += formattedTexts[i].Text;
                 }
                 TransactionSuccess?.Invoke(this, paymentCardInfo);
 
