@@ -396,7 +396,7 @@ namespace RentaRa.Common
             Print_header_PrintNGo();
             foreach (var line in lines)
             {
-                AddTextPrintNGo(FormatLine(line, tempSmallFontLimit), line.IsLarge || line.IsBold ? "bold" : "small");
+                AddTextPrintNGo(FormatLine(line, line.IsBold && !line.IsLarge ? tempLargeFontLimit : tempSmallFontLimit), line.IsLarge || line.IsBold ? "bold" : "small");
                 ManagePrintNGoLimit();
             }
             LFPrintNGo(2);
