@@ -72,8 +72,15 @@ namespace RentaRa.Common
 							PrintParameters parameters;
 							_queue.TryDequeue(out parameters);
 							AppLog.Info("Deque finished");
-							await PrintReceipt(parameters);
-							AppLog.Info("Print finished");
+							try
+							{
+								await PrintReceipt(parameters);
+								AppLog.Info("Print finished");
+							}
+							catch (Exception ex)
+							{
+								AppLog.Error("VerifonePrintingService", "WorkPrint", ex.ToString(), "");
+							}
 						}
 					}
 				}
