@@ -38,7 +38,7 @@ namespace RentaRa.Model
 
             try
             {
-                var connectedList = _allConnectedList.Where(m => m.ProductId == tile.ProductId).ToList();
+                var connectedList = _allConnectedList.Where(m => m.ProductId == tile.ProductId && !m.IsDeleted).ToList();
 
                 if (connectedList.Count > 0)
                 {
@@ -79,9 +79,11 @@ namespace RentaRa.Model
 
                             RestaurantSalesViewModel.CopyProductWithCalculation(newtile, newtile, isCombo,
                                 isActiveTakeAwayMode, isActiveReturnProductsMode, Guid.NewGuid(), true, false);
-                            if (PosHandler.IsAccumulateNumber && GetTheSameTilesVm(tileList, newtile) != null)
+                            var sameTile = PosHandler.IsAccumulateNumber ? GetTheSameTilesVm(tileList, newtile) : null;
+                            if (sameTile != null)
                             {
-                                UpdateConnectedProductList(tileList, tile);
+                                sameTile.SetQuantity(sameTile.Quantity + newtile.Quantity, sameTile.BillUnitProductPriceInclVat,
+                                    sameTile.BillUnitProductPriceExclVat, sameTile.UnitProductDiscount, sameTile.ProductComment);
                             }
                             else
                             {
@@ -253,7 +255,7 @@ namespace RentaRa.Model
 
             if (tilesVm.IsConnectedProducts)
             {
-                return tilesList.FirstOrDefault(x => x.IsConnectedProducts && x.ConnectedProducts.Id == tilesVm.ProductId);
+                return tilesList.FirstOrDefault(x => x.IsConnectedProducts && x.ConnectedProducts.Id == tilesVm.ConnectedProducts.Id);
             }
 
             return tilesList.FirstOrDefault(p =>
