@@ -205,10 +205,10 @@ namespace RentaRa.Model
                             providerInfo.PurchaseNOK = providerInfoLines[3].Substring(providerInfoLines[3].IndexOf(' ') + 1).Trim();
                             providerInfo.Total = providerInfoLines[5].Substring(providerInfoLines[5].IndexOf(':') + 1).Trim();
                             providerInfo.TotalNOK = providerInfoLines[6].Substring(providerInfoLines[6].IndexOf(' ') + 1).Trim();
-                            providerInfo.PinCVM = providerInfoLines[10].Substring(providerInfoLines[10].IndexOf(':') + 1).Trim();
-                            providerInfo.PinCVMNOK = providerInfoLines[11].Substring(providerInfoLines[11].IndexOf(' ') + 1).Trim();
-                            providerInfo.NoCVM = providerInfoLines[12].Substring(providerInfoLines[12].IndexOf(':') + 1).Trim();
-                            providerInfo.NoCVMNOK = providerInfoLines[13].Substring(providerInfoLines[13].IndexOf(' ') + 1).Trim();
+                            providerInfo.PinCVM = providerInfoLines[9].Substring(providerInfoLines[9].IndexOf(':') + 1).Trim();
+                            providerInfo.PinCVMNOK = providerInfoLines[10].Substring(providerInfoLines[10].IndexOf(' ') + 1).Trim();
+                            providerInfo.NoCVM = providerInfoLines[11].Substring(providerInfoLines[11].IndexOf(':') + 1).Trim();
+                            providerInfo.NoCVMNOK = providerInfoLines[12].Substring(providerInfoLines[12].IndexOf(' ') + 1).Trim();
                         }
                         else if (!isDoubleCVM)
                         {
@@ -227,8 +227,8 @@ namespace RentaRa.Model
                             }
                             else
                             {
-                                providerInfo.NoCVM = providerInfoLines[9].Substring(providerInfoLines[9].IndexOf(':') + 1).Trim();
-                                providerInfo.NoCVMNOK = providerInfoLines[10].Substring(providerInfoLines[10].IndexOf(' ') + 1).Trim();
+                                providerInfo.NoCVM = providerInfoLines[11].Substring(providerInfoLines[11].IndexOf(':') + 1).Trim();
+                                providerInfo.NoCVMNOK = providerInfoLines[12].Substring(providerInfoLines[12].IndexOf(' ') + 1).Trim();
                             }
                         }
                         break;
