@@ -21,12 +21,13 @@ namespace RentaRa.Model
             try
             {
                 OrderHandlerListClass result = new OrderHandlerListClass();
+                int tokenRefreshCount = 0;
                 do
                 {
                     result = _syncClass.ReceiveAllOrderHandlingList(page_size, ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl,
                         ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix, false);
-                    if (result.isUnauthorized) { CommonSettings.GetAccessToken("", ""); }
-                } while (result.isUnauthorized);
+                    if (result.isUnauthorized && tokenRefreshCount < 1) { CommonSettings.GetAccessToken("", ""); }
+                } while (result.isUnauthorized && tokenRefreshCount++ < 1);
 
                 if (result.status && result.order_handling_list != null)
                 {
