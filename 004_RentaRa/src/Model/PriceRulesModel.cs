@@ -36,7 +36,7 @@ namespace RentaRa.Model
 
             try
             {
-                var allTilesWhereLinesNotIn = tileList.Where(p => !(p.IsCombo && p.HasConnectedProducts && p.IsConnectedProducts && p.ComboParentProductId != null && p.ComboParentProductId != 0 && p.IsCondiment && p.IsPrefillVoucher && p.IsGiftCard && p.IsCreditNote)).ToList();
+                var allTilesWhereLinesNotIn = tileList.Where(p => !((p.ComboParentProductId != null && p.ComboParentProductId != 0) || p.IsCondiment || p.IsPrefillVoucher || p.IsGiftCard || p.IsCreditNote)).ToList();
 
                 var tilesWithSameIdAsClickedTile = tileToCheck != null ? allTilesWhereLinesNotIn.Where(x => x.ProductId == tileToCheck.ProductId).ToList() : null;
 
@@ -280,7 +280,7 @@ namespace RentaRa.Model
             var multiplyDiscountPercent = absDiscountPercent / 100;
 
             //Type of discount in Price rules is -- Discount percent
-            var discountInCurrency = Math.Round(Convert.ToDecimal(isTakeAway ? tile.ProductTakeAwayPriceInclVat : tile.ProductPriceInclVat) * multiplyDiscountPercent, 2, MidpointRounding.AwayFromZero);
+            var discountInCurrency = Math.Round(Convert.ToDecimal(isTakeAway && tile.IsTakeAway ? tile.ProductTakeAwayPriceInclVat : tile.ProductPriceInclVat) * multiplyDiscountPercent, 2, MidpointRounding.AwayFromZero);
             decimal unitProductPriceInclVat, unitProductPriceExclVat;
             if (discountInCurrency > decimal.Zero)
             {
