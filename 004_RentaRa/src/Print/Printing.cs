@@ -174,6 +174,7 @@ namespace RentaRa.Print
                                                             byttelapp5.AddOrder(orderVM);
                                                             byttelapp5.PrintByttelapp(true);
                                                         }
+                                                        break;
                                                     }
 
                                                 }
