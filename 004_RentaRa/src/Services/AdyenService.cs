@@ -55,11 +55,17 @@ namespace RentaRa.Services
             {
                 try
                 {
-                    getResponse = GetAdyenInfoFromResponse(response);
+                    getResponse = ((HttpWebResponse)response).StatusCode == HttpStatusCode.Unauthorized
+                        ? new AdyenInfoResponse { isUnauthorized = true }
+                        : GetAdyenInfoFromResponse(response);
                 }
                 catch (WebException webException)
                 {
-                    getResponse = ErrorGetAdyenInfo(webException);
+                    getResponse = ErrorGetAdyenInfo(webException) ?? new AdyenInfoResponse
+                    {
+                        message = webException.Message,
+                        status = false
+                    };
                     if (!getResponse.status)
                         if (!getResponse.isUnauthorized)
                         {
@@ -68,16 +74,12 @@ namespace RentaRa.Services
                 }
 
             }
-            else
-            {
-                getResponse = new AdyenInfoResponse
-                {
-                    message = "Null response",
-                    status = false
-                };
-            }
 
-            return getResponse;
+            return getResponse ?? new AdyenInfoResponse
+            {
+                message = "Null response",
+                status = false
+            };
         }
 
         private AdyenInfoResponse GetAdyenInfoFromResponse(WebResponse response)
