@@ -73,6 +73,11 @@ namespace RentaRa.Services
             {
                 response = await request.GetResponseAsync();
             }
+            catch (WebException e) when (e.Response != null)
+            {
+                SendLogError(e, "GetResponseFromRequest");
+                response = e.Response;
+            }
             catch (Exception e)
             {
                 SendLogError(e, "GetResponseFromRequest");
