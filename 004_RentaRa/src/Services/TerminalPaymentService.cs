@@ -153,6 +153,9 @@ namespace RentaRa.Services
             catch (Exception ex)
             {
                 AppLog.Error(nameof(TerminalPaymentService), nameof(StartPaymentTransaction), ex.ToString(), "");
+                AlertOrErrorOccured?.Invoke("Error", languageDictionary.GetLangDictValue("ProblemInTerminal", "There seems problem with terminal. please try again."));
+                TransactionFinished?.Invoke();
+                return false;
             }
 
             return true;
@@ -183,6 +186,9 @@ namespace RentaRa.Services
             catch (Exception ex)
             {
                 AppLog.Error(nameof(TerminalPaymentService), nameof(ReturnOrderTransaction), ex.ToString(), "");
+                AlertOrErrorOccured?.Invoke("Error", languageDictionary.GetLangDictValue("ProblemInTerminal", "There seems problem with terminal. please try again."));
+                TransactionFinished?.Invoke();
+                return false;
             }
             return true;
         }
@@ -751,11 +757,12 @@ namespace RentaRa.Services
                 paymentData.TipsAmount = GetTipsAmount(result.TipAmount, GetTipsModulesConfiguration(result.TipAmount));
                 paymentData.ServiceID = result.ServiceId;
 
-                for (int i = 0; i < result.Receipts.First().Content.Text.FormattedTexts.Count; i++)
+                var formattedTexts = result.Receipts?.FirstOrDefault()?.Content.Text.FormattedTexts;
+                for (int i = 0; formattedTexts != null && i < formattedTexts.Count; i++)
                 {
                     if (i > 5)
                     {
-                        paymentData.ResultString += result.Receipts.First().Content.Text.FormattedTexts[i].Text;
+                        paymentData.ResultString += formattedTexts[i].Text;
                     }
                 }
                 TransactionSuccessful?.Invoke(paymentData, result.TerminalId);
@@ -808,11 +815,12 @@ namespace RentaRa.Services
                     paymentData.TipsAmount = GetTipsAmount(transactionResult.TipAmount, GetTipsModulesConfiguration(transactionResult.TipAmount));
                     paymentData.ServiceID = transactionResult.ServiceId;
 
-                    for (int i = 0; i < transactionResult.Receipts.First().Content.Text.FormattedTexts.Count; i++)
+                    var formattedTexts = transactionResult.Receipts?.FirstOrDefault()?.Content.Text.FormattedTexts;
+                    for (int i = 0; formattedTexts != null && i < formattedTexts.Count; i++)
                     {
                         if (i > 5)
                         {
-                            paymentData.ResultString += transactionResult.Receipts.First().Content.Text.FormattedTexts[i].Text;
+                            paymentData.ResultString += formattedTexts[i].Text;
                         }
                     }
                     TransactionSuccessful?.Invoke(paymentData, transactionResult.TerminalId);
