@@ -132,7 +132,7 @@ namespace RentaRa.SmartWaves
                     }
                     else
                     {
-                        _smartWavesClass = null;
+                        _smartWavesClass = new SmartWaves(DepartmentHandler.SmartWavesKey, DepartmentHandler.SmartWavesSecret);
                     }
                 }
             }
