@@ -192,6 +192,7 @@ namespace RentaRa.ViewModel
                     CommonSettings.GetAccessToken(string.Empty, string.Empty);
                 }
                 OrderHandlerInfoClass orderHandlingInfoResponse;
+                var tokenRefreshed = false;
                 do
                 {
                     orderHandlingInfoResponse = _syncClass.ReceiveOrderHandlingInfo(
@@ -200,7 +201,12 @@ namespace RentaRa.ViewModel
 
                     if (orderHandlingInfoResponse.isUnauthorized)
                     {
+                        if (tokenRefreshed)
+                        {
+                            break;
+                        }
                         CommonSettings.GetAccessToken(string.Empty, string.Empty);
+                        tokenRefreshed = true;
                     }
                 }
                 while (orderHandlingInfoResponse.isUnauthorized);
