@@ -61,6 +61,8 @@ namespace RentaRa.ViewModel
             catch (Exception ex)
             {
                 AppLog.Error("PrefillVoucherViewModel", "TerminalPaymentCommandExecute", ex.ToString(), "");
+                UnlockTerminalVariableSet();
+                new UcErrorMessageBox(_langDataVM.GetLangDictValue("ProblemInTerminal", "There seems problem with terminal. please try again."), true).ShowDialog();
             }
         }
 
