@@ -605,6 +605,7 @@ namespace RentaRa.ViewModel
                                                 AppLog.Info("print n go is not active. PrefillVoucherViewModel => PrintReceipt");
                                                 isConnectionToTermialForPrintNGo = false;
                                                 receipt.PrintReceiptLatest(true);
+                                                break;
                                             }
                                         }
                                     }
@@ -1129,10 +1130,10 @@ namespace RentaRa.ViewModel
                             CommonSettings.GetAccessToken();
                         }
 
-                        while (true)
+                        for (int attempt = 0; ; attempt++)
                         {
                             objCustomerVoucherInfoClass = _syncClass.ReceiveCustomerVoucherInfo(TxtSearch.Trim(), System.Guid.Empty, ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix);
-                            if (!objCustomerVoucherInfoClass.isUnauthorized) break;
+                            if (!objCustomerVoucherInfoClass.isUnauthorized || attempt > 0) break;
                             CommonSettings.GetAccessToken();
                         }
 
@@ -1366,10 +1367,11 @@ namespace RentaRa.ViewModel
                 paymentCardInfo.PaymentBrand = result.PaymentInstrumentData.CardData.PaymentBrand;
                 paymentCardInfo.MaskedPan = result.PaymentInstrumentData.CardData.MaskedPan;
 
-                for (int i = 0; i < result.Receipts.First().Content.Text.FormattedTexts.Count; i++)
+                var formattedTexts = result.Receipts?.FirstOrDefault()?.Content.Text.FormattedTexts;
+                for (int i = 0; formattedTexts != null && i < formattedTexts.Count; i++)
                 {
                     if (i > 5)
-                        paymentCardInfo.ResultString += result.Receipts.First().Content.Text.FormattedTexts[i].Text;
+                        paymentCardInfo.ResultString += formattedTexts[i].Text;
                 }
                 _bankAxept.Add(paymentCardInfo.ResultString.Replace("\n", Environment.NewLine));
                 IsVisibleReturnProgressBar = "Collapsed";
