@@ -155,6 +155,11 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             catch (Exception ex)
             {
                 AppLog.Error("RestaurantSalesViewModel", "CheckVippsPaymentTimerTick", ex.ToString(), "");
+
+                if ((VippsTimerResponse != null) && (!VippsTimerResponse.IsDisposed()))
+                {
+                    VippsTimerResponse.Start();
+                }
             }
         }
 
