@@ -433,13 +433,13 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                 _voucherValue = default(decimal);
 
-                while (true)
+                for (int attempt = 0; attempt < 2; attempt++)
                 {
                     syncResponse = this._syncClass.ReceiveCustomerVoucherInfo(string.Empty,
                     SelectedBasketsViewModel.SelectedBasket.CustomerUuid, ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName,
                     ApplicationVariables.ApiHeaderValuePrefix, false);
 
-                    if (syncResponse.isUnauthorized)
+                    if (syncResponse.isUnauthorized && attempt == 0)
                     {
                         RentaRa.Common.CommonSettings.GetAccessToken("", "");
                     }
