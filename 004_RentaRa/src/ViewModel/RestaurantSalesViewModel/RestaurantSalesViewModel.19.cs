@@ -174,6 +174,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         PriceRuleId = item.PriceRuleId,
                         PriceRuleName = item.PriceRuleName,
                     };
+                    listOrderDetails.Add(itemDetails);
 
                     if (item.IsCombo)
                     {
@@ -221,8 +222,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                             
                         }
                     }
-                    else
-                        listOrderDetails.Add(itemDetails);
                 }
 
                 var orderDTO = new OrderDTO
