@@ -71,7 +71,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             if (tile.ProductCondiments.Count > 0 && source.Count(tv => tv.IsCondiment == false) > 0)
             {
-                foreach (var tilesWithCondiments in source.Where(tv => tv.IsCondiment == false && tv.ProductCondiments != null))
+                foreach (var tilesWithCondiments in source.Where(tv => tv.IsCondiment == false && tv.ProductId == tile.ProductId && tv.ProductCondiments != null))
                 {
                     if (tile.ProductCondiments.Select(c => c.productName).Intersect(tilesWithCondiments.ProductCondiments.Select(c => c.productName)).Count() == tile.ProductCondiments.Count)
                     {
@@ -279,7 +279,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             // THEN apply discount to the basket. (SW Total Discout)
             if (globalDiscounts != null)
             {
-                decimal totalBasketCost = SelectedBasketsViewModel.SelectedBasket.TotalPay - SelectedBasketsViewModel.SelectedBasket.ListTileProduct.Where(t => GetTileCategory(t) == null || GetTileCategory(t).IsDiscountNotAllowed).Sum(p => p.CartTotalProductPriceInclVat);
+                decimal totalBasketCost = SelectedBasketsViewModel.SelectedBasket.TotalPay - SelectedBasketsViewModel.SelectedBasket.ListTileProduct.Where(t => GetTileCategory(t) != null && GetTileCategory(t).IsDiscountNotAllowed).Sum(p => p.CartTotalProductPriceInclVat);
                 foreach (var discount in globalDiscounts)
                 {
                     decimal discountValue = discount.Discount / totalBasketCost;
