@@ -255,7 +255,9 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 if (orderInfoResult.isUnauthorized)
                 {
                     CommonSettings.GetAccessToken("", "");
-                    return GetReturnOrderInfo(innerReturnOrderNumber);
+                    orderInfoResult = _syncClass.ReceiveOrderInfo(
+                        tmpOrderNumber,
+                        ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix);
                 }
 
                 return orderInfoResult;
