@@ -58,6 +58,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         //ASKING THE SCALES AND WAITING FOR THE WEIGHT
         private void GetWeight()
         {
+            _onSerialPortDataReceivedManualResetEvent.Reset();
             SendRequestToScales();
             WaitWeightFromScales();
         }
@@ -321,6 +322,9 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         break;
                     }
                     case "3":
+                        ReceiptTypeTxt = string.Empty;
+                        ReceiptTypeValue = string.Empty;
+                        ReceiptTypeDBTxt = string.Empty;
                         IsVisiblePaymentMenu = "Collapsed";
                         break;
                     default:
@@ -534,7 +538,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                     if (condiments.Count > 0)
                     {
-                        condiments.Where(x => !tile.ProductCondiments.Any(y => x.CondimentParentCartIndexGuid == y.tileAssosiationGuid)).ToList().ForEach(x => SelectedBasketsViewModel.RemoveTile(x));
+                        condiments.Where(x => !tile.ProductCondiments.Any(y => x.CartIndexGuid == y.tileAssosiationGuid)).ToList().ForEach(x => SelectedBasketsViewModel.RemoveTile(x));
                     }
                 }
             }
