@@ -1210,7 +1210,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             get => Math.Round(_lblPriceExclTaxProperty, 2, MidpointRounding.AwayFromZero);
             set
             {
-                Set("CampaignOriginalInclPrice", ref _lblPriceExclTaxProperty, value);
+                Set(ref _lblPriceExclTaxProperty, value);
             }
         }
 
