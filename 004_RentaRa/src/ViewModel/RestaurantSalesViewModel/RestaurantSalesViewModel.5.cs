@@ -5,6 +5,7 @@ using RentaRa.Model;
 using RentaRa.Model.VM;
 using RentaRa.ViewModel.ViewModel;
 using RentaRa.ViewModel.Basket;
+using RentaRa.Views.UserControls;
 using System.Linq;
 using System.Windows;
 using System.Globalization;
@@ -138,6 +139,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             catch (Exception ex)
             {
                 AppLog.Error("Multipayment", "PaymentSuccess", ex.Message, "");
+                new UcErrorMessageBox(_langDataVM.GetLangDictValue("msgErrorInSaveOrder", "Error in save order.!"), true).ShowDialog();
             }
         }
 
