@@ -112,7 +112,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 tileProduct.StarText = tilesVm.StarText;
                 tileProduct.CartTotalProductPriceInclVat = quantity * tileProduct.BillUnitProductPriceInclVat;
                 tileProduct.CartTotalProductPriceExclVat = quantity * tileProduct.BillUnitProductPriceExclVat;
-                tileProduct.ProductVat = quantity * tileProduct.BillUnitProductPriceInclVat - quantity * tileProduct.BillUnitProductPriceInclVat / Convert.ToDecimal(tileProduct.ProductVatRateMultiplier);
+                tileProduct.ProductVat = quantity * tileProduct.BillUnitProductPriceInclVat - quantity * tileProduct.BillUnitProductPriceInclVat / Convert.ToDecimal(tileProduct.BillProductVatRateMultiplier);
                 tileProduct.IsHasExtra = tilesVm.IsHasExtra;
                 tileProduct.ProductComment = tilesVm.ProductComment;
 
@@ -254,14 +254,14 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             foreach (TilesVM item in SelectedBasketsViewModel.SelectedBasket.ListComboProduct)
             {
                 TilesVM comboItem = item;
-                if (comboItem.ComboParentProductId == tilesVm.ProductId)
+                if (comboItem.ComboParentProductId == tilesVm.ProductId && comboItem.CartIndexGuid == tilesVm.CartIndexGuid)
                 {
                     ComboProductsHelper.SetComboBongQty(ref _listBongChangeProduct, ref comboItem, quantity, tilesVm);
                 }
             }
 
             var comboProductsList = SelectedBasketsViewModel.SelectedBasket.ListComboProduct
-                .Where(x => x.ComboParentProductId == tilesVm.ProductId)
+                .Where(x => x.ComboParentProductId == tilesVm.ProductId && x.CartIndexGuid == tilesVm.CartIndexGuid)
                 .ToList();
 
             comboProductsList.ForEach(i => { i.ComboChildQuantity = i.Quantity * quantity; });
