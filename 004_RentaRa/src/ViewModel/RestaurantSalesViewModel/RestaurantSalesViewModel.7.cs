@@ -250,6 +250,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     if (existingCustomers != null)
                     {
                         customerVM.CustomerId = existingCustomers.CustomerId;
+                        customerVM.CustomerUuid = existingCustomers.CustomerUuid;
                         customerVM.ServerCustomerId = customerDto.customerId;
                         customerVM.CustomerName = existingCustomers.CustomerName;
                         customerVM.Email = existingCustomers.Email;
@@ -300,6 +301,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         {
             return new CustomersVM
             {
+                CustomerUuid = customerDto.customerUuid,
                 ServerCustomerId = customerDto.customerId,
                 CustomerName = customerDto.name,
                 Email = customerDto.email,
@@ -546,7 +548,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             if (alreadyReturnedOrders != null && alreadyReturnedOrders.isUnauthorized)
             {
                 CommonSettings.GetAccessToken();
-                return GetAlreadyReturnedOrders(returnOrderNumber);
+                alreadyReturnedOrders = _syncClass.ReceiveReturnOrdersInfo(returnOrderNumber, ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix);
             }
 
             return alreadyReturnedOrders;
