@@ -77,6 +77,10 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             var paymentInfo = new SilentPaymentInfo(terminalInfo.Index, SelectedBasketsViewModel.SelectedBasket.ListTileProduct, SelectedBasketsViewModel.SelectedBasket.ListComboProduct, SelectedBasketsViewModel.SelectedBasket.Total, SelectedBasketsViewModel.SelectedBasket.CartTotalExclVat, SelectedBasketsViewModel.SelectedBasket.RoundOff, GiftCardRestAmount, SelectedBasketsViewModel.SelectedBasket.CartTableObject, SelectedBasketsViewModel.SelectedBasket.CustomerUuid, SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode);
             FillPaymentInfo(paymentInfo);
+            if (paymentInfo.Order == null)
+            {
+                return;
+            }
 
             if (SelectedBasketsViewModel.SelectedBasket.CartTableObject?.BoardOption != null)
             {
@@ -408,6 +412,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             catch (Exception e)
             {
                 AppLog.Error(nameof(RestaurantSalesViewModel) + "_Multipayment", "AddOrder", e.Message);
+                paymentInfo.Order = null;
             }
         }
 
