@@ -164,7 +164,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                         if (ModulesHandler.IsActiveTakeAway)
                         {
-                            LblTAVatPercent = Math.Round(((_staticTilesVM.Campaign.TakeawayVatrateMultiplier ?? (-1)) * 100), 2, MidpointRounding.AwayFromZero).ToString("N0", CultureInfo.CurrentCulture) + "%";
+                            LblTAVatPercent = Math.Round((((_staticTilesVM.Campaign.TakeawayVatrateMultiplier ?? (-1)) - 1) * 100), 2, MidpointRounding.AwayFromZero).ToString("N0", CultureInfo.CurrentCulture) + "%";
                             LblTAPriceExclVat = (_staticTilesVM.Campaign.OldTaProductPriceExclVat ?? 0).ToString("N", CultureInfo.CurrentCulture);
                             LblTAPriceInclVat = (_staticTilesVM.Campaign.OldTaProductPriceInclVat ?? 0).ToString("N", CultureInfo.CurrentCulture);
                         }
