@@ -234,7 +234,11 @@ namespace RentaRa.ViewModel
             if (customerVoucherDTO.isUnauthorized)
             {
                 CommonSettings.GetAccessToken("", "");
-                return SearchCustomerVoucher(voucherText);
+                customerVoucherDTO = _syncClass.ReceiveCustomerVoucherInfo(voucherText, new Guid(), ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl, ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix, false);
+            }
+            if (customerVoucherDTO.isUnauthorized)
+            {
+                return null;
             }
             else
             {
