@@ -575,6 +575,8 @@ BEGIN
               dbo.ParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
               dbo.ParkedOrders.UpdatedBy = @user_id -- int
           WHERE dbo.ParkedOrders.TableId = @to_table_id
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
           UPDATE dbo.ServerParkedOrders
           SET dbo.ServerParkedOrders.CustomerId = @customer_id, -- int
@@ -583,6 +585,8 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
               dbo.ServerParkedOrders.UpdatedBy = @user_id -- int
           WHERE dbo.ServerParkedOrders.TableId = @to_table_id
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
         END
         ELSE
@@ -611,6 +615,8 @@ BEGIN
               dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
           WHERE dbo.ParkedOrders.TableId = @from_table_id
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -621,6 +627,8 @@ BEGIN
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
           WHERE dbo.ServerParkedOrders.TableId = @from_table_id
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           --:::: insert records from server parked orders to main parked orders for SYNC
           INSERT dbo.ParkedOrders (
@@ -707,11 +715,11 @@ BEGIN
               RowNumberUuid,
 			  Comment
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
         ELSE
@@ -730,8 +738,10 @@ BEGIN
               dbo.ParkedOrders.UpdatedBy = @user_id, -- int
               dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
-          WHERE dbo.ParkedOrders.TableId = @from_table_id
-          OR dbo.ParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ParkedOrders.TableId = @from_table_id
+          OR dbo.ParkedOrders.TableId = @to_table_id)
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -746,8 +756,10 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedBy = @user_id, -- int
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
-          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
-          OR dbo.ServerParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ServerParkedOrders.TableId = @from_table_id
+          OR dbo.ServerParkedOrders.TableId = @to_table_id)
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           --:::: insert records from server parked orders to main parked orders for SYNC
           INSERT dbo.ParkedOrders (
@@ -834,12 +846,12 @@ BEGIN
               RowNumberUuid,
 			  Comment
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
 
