@@ -997,6 +997,8 @@ BEGIN
               dbo.ParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
               dbo.ParkedOrders.UpdatedBy = @user_id -- int
           WHERE dbo.ParkedOrders.TableId = @to_table_id
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
           UPDATE dbo.ServerParkedOrders
           SET dbo.ServerParkedOrders.CustomerId = @customer_id, -- int
@@ -1005,6 +1007,8 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, -- datetime
               dbo.ServerParkedOrders.UpdatedBy = @user_id -- int
           WHERE dbo.ServerParkedOrders.TableId = @to_table_id
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
         END
         ELSE
@@ -1033,6 +1037,8 @@ BEGIN
               dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
           WHERE dbo.ParkedOrders.TableId = @from_table_id
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -1043,6 +1049,8 @@ BEGIN
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
           WHERE dbo.ServerParkedOrders.TableId = @from_table_id
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           --:::: insert records from server parked orders to main parked orders for SYNC
           INSERT dbo.ParkedOrders (
@@ -1157,11 +1165,11 @@ BEGIN
 			  IsEditable,
 			  WeightUnit
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
         ELSE
@@ -1180,8 +1188,10 @@ BEGIN
               dbo.ParkedOrders.UpdatedBy = @user_id, -- int
               dbo.ParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ParkedOrders.IsSyncSuccess = 1 -- bit
-          WHERE dbo.ParkedOrders.TableId = @from_table_id
-          OR dbo.ParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ParkedOrders.TableId = @from_table_id
+          OR dbo.ParkedOrders.TableId = @to_table_id)
+          AND dbo.ParkedOrders.IsDeleted = 0
+          AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -1196,8 +1206,10 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedBy = @user_id, -- int
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0, -- tinyint
               dbo.ServerParkedOrders.IsSyncSuccess = 1 -- bit
-          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
-          OR dbo.ServerParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ServerParkedOrders.TableId = @from_table_id
+          OR dbo.ServerParkedOrders.TableId = @to_table_id)
+          AND dbo.ServerParkedOrders.IsDeleted = 0
+          AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           --:::: insert records from server parked orders to main parked orders for SYNC
           INSERT dbo.ParkedOrders (
@@ -1312,12 +1324,12 @@ BEGIN
 			  IsEditable,
 			  WeightUnit
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
 
