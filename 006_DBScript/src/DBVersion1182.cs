@@ -701,7 +701,7 @@ BEGIN
               dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid, 
               dbo.ParkedOrders.UpdatedDateTime = @current_datetime, 
               dbo.ParkedOrders.UpdatedBy = @user_id 
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.TableId = @to_table_id AND dbo.ParkedOrders.IsDeleted = 0 AND dbo.ParkedOrders.IsPaymentDone = 0
 
           UPDATE dbo.ServerParkedOrders
           SET dbo.ServerParkedOrders.CustomerId = @customer_id, 
@@ -709,7 +709,7 @@ BEGIN
               dbo.ServerParkedOrders.PosId = @pos_id, 
               dbo.ServerParkedOrders.UpdatedDateTime = @current_datetime, 
               dbo.ServerParkedOrders.UpdatedBy = @user_id 
-          WHERE dbo.ServerParkedOrders.TableId = @to_table_id
+          WHERE dbo.ServerParkedOrders.TableId = @to_table_id AND dbo.ServerParkedOrders.IsDeleted = 0 AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
         END
         ELSE
@@ -735,7 +735,7 @@ BEGIN
               dbo.ParkedOrders.UpdatedBy = @user_id, 
               dbo.ParkedOrders.FailSyncAttemptCount = 0, 
               dbo.ParkedOrders.IsSyncSuccess = 1 
-          WHERE dbo.ParkedOrders.TableId = @from_table_id
+          WHERE dbo.ParkedOrders.TableId = @from_table_id AND dbo.ParkedOrders.IsDeleted = 0 AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -746,7 +746,7 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedBy = @user_id, 
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0,
               dbo.ServerParkedOrders.IsSyncSuccess = 1 
-          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
+          WHERE dbo.ServerParkedOrders.TableId = @from_table_id AND dbo.ServerParkedOrders.IsDeleted = 0 AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           INSERT dbo.ParkedOrders (
           TableId,
@@ -869,11 +869,11 @@ BEGIN
 			  IsProductCondiment,
 			  ParentRowNumberUuid
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
         ELSE
@@ -889,8 +889,8 @@ BEGIN
               dbo.ParkedOrders.UpdatedBy = @user_id, 
               dbo.ParkedOrders.FailSyncAttemptCount = 0, 
               dbo.ParkedOrders.IsSyncSuccess = 1 
-          WHERE dbo.ParkedOrders.TableId = @from_table_id
-          OR dbo.ParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ParkedOrders.TableId = @from_table_id
+          OR dbo.ParkedOrders.TableId = @to_table_id) AND dbo.ParkedOrders.IsDeleted = 0 AND dbo.ParkedOrders.IsPaymentDone = 0
 
 
           UPDATE dbo.ServerParkedOrders
@@ -904,8 +904,8 @@ BEGIN
               dbo.ServerParkedOrders.UpdatedBy = @user_id, 
               dbo.ServerParkedOrders.FailSyncAttemptCount = 0,
               dbo.ServerParkedOrders.IsSyncSuccess = 1 
-          WHERE dbo.ServerParkedOrders.TableId = @from_table_id
-          OR dbo.ServerParkedOrders.TableId = @to_table_id
+          WHERE (dbo.ServerParkedOrders.TableId = @from_table_id
+          OR dbo.ServerParkedOrders.TableId = @to_table_id) AND dbo.ServerParkedOrders.IsDeleted = 0 AND dbo.ServerParkedOrders.IsPaymentDone = 0
 
           INSERT dbo.ParkedOrders (
           TableId,
@@ -1028,12 +1028,12 @@ BEGIN
 			  IsProductCondiment,
 			  ParentRowNumberUuid
             FROM dbo.ServerParkedOrders spo
-            WHERE spo.TableId = @to_table_id
+            WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
 
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 
-          WHERE dbo.ParkedOrders.TableId = @to_table_id
+          WHERE dbo.ParkedOrders.ParkedOrderUuid = @new_parked_order_uuid
 
         END
 
