@@ -72,6 +72,10 @@ namespace Jaltanex.SelviNix.DBUpdater
                             List<string> lstScript1 = item.Item3.Split(splitScriptContent, StringSplitOptions.RemoveEmptyEntries).Cast<string>().ToList();
                             AppLogs.Info("<803>. DBUpdater->UpdateDatabase ==== start to execute sql script..");
                             result = ExecuteSqlScript(lstScript1, connectionString);
+                            if (!result)
+                            {
+                                break;
+                            }
                         }
                         AppLogs.Info("<804>. DBUpdater->UpdateDatabase ==== isDBChangesDone:" + result.ToString());
                         if (result == true) // Successfully Updated
