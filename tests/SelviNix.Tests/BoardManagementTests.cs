@@ -73,6 +73,15 @@ namespace SelviNix.Tests
         }
 
         [Fact]
+        public void TheFirstRoomIsSelectedWhenTheLastAccessedOneIsGone()
+        {
+            var response = JsonConvert.DeserializeObject<GetRoomsResponse>("{\"code\":200,\"status\":true,\"data\":[" +
+                "{\"roomId\":5,\"roomName\":\"Terrace\",\"sortOrder\":2},{\"roomId\":8,\"roomName\":\"Hall\",\"sortOrder\":1}]}");
+
+            Assert.Equal(8, new RoomsViewModel(response, 3).SelectedRoom.Id);
+        }
+
+        [Fact]
         public void BoardTextGrowsAStepForEach32PixelsOfItsSmallerSideOver64()
         {
             var board = new BoardVisualElement { Width = 150, Height = 129 };

@@ -168,6 +168,23 @@ namespace SelviNix.Tests
         }
 
         [Fact]
+        public void AnAmountTypedWithADotIsReadWithItsDecimalsWhereTheCultureGroupsWithDots()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+
+                Assert.Equal(12.5m, CoreHelper.ConvertToDecimal("12.5"));
+                Assert.Equal(1234.5m, CoreHelper.ConvertToDecimal("1.234,50"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ServerTimeRunsOnFromTheTimeRead()
         {
             var read = new DateTime(2024, 5, 1, 12, 0, 0);
