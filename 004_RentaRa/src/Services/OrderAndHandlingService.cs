@@ -55,27 +55,29 @@ namespace RentaRa.Services
             {
                 try
                 {
-                    orderHandlingInfoResponse = await GetOrderHandlingInfoFromResponse(response);
+                    orderHandlingInfoResponse = ((HttpWebResponse)response).StatusCode == HttpStatusCode.Unauthorized
+                        ? new OrderHandlerInfoClass { isUnauthorized = true }
+                        : await GetOrderHandlingInfoFromResponse(response);
                 }
                 catch (WebException ex)
                 {
-                    orderHandlingInfoResponse = await ErrorGetOrderHandlingHandler(ex);
+                    orderHandlingInfoResponse = await ErrorGetOrderHandlingHandler(ex) ?? new OrderHandlerInfoClass
+                    {
+                        message = ex.Message,
+                        status = false
+                    };
                     if (!orderHandlingInfoResponse.status && !orderHandlingInfoResponse.isUnauthorized)
                     {
                         AppLog.Error("TelreVoClass", nameof(StartSendOrderHandlingInfo), ex.ToString(), "");
                     }
                 }
             }
-            else
-            {
-                orderHandlingInfoResponse = new OrderHandlerInfoClass
-                {
-                    message = "Null response",
-                    status = false
-                };
-            }
 
-            return orderHandlingInfoResponse;
+            return orderHandlingInfoResponse ?? new OrderHandlerInfoClass
+            {
+                message = "Null response",
+                status = false
+            };
         }
 
         private async Task<OrderHandlerInfoClass> ErrorGetOrderHandlingHandler(WebException exception)
