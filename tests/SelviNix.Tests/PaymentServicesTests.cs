@@ -8,7 +8,9 @@ using RentaRa.Common;
 using RentaRa.Common.Baxi;
 using RentaRa.Common.Vim;
 using RentaRa.Model.VM;
+using RentaRa.Services;
 using RentaRa.SmartWaves;
+using TelreVo.DTO;
 using Verifone.Vim.Api;
 using Verifone.Vim.Api.Results;
 using RentaRa.VippsIntegration;
@@ -132,6 +134,24 @@ namespace SelviNix.Tests
         }
 
         #endregion SmartWaves
+
+        #region Back office
+
+        [Fact]
+        public void OrderHandlingErrorAnswersGiveTheServersMessageOrUnauthorized()
+        {
+            using (var server = Server((method, path, body) => body.Contains("\"receiptNumber\":\"7\"")
+                ? (401, "")
+                : (400, "{\"code\":400,\"status\":false,\"message\":\"Order is closed\"}")))
+            {
+                var service = new OrderAndHandlingService("token", server.Url, "Authorization", "Bearer");
+
+                Assert.Equal("Order is closed", service.StartSendOrderHandlingInfo(new OrderDTO { receiptNumber = "8" }).GetAwaiter().GetResult().message);
+                Assert.True(service.StartSendOrderHandlingInfo(new OrderDTO { receiptNumber = "7" }).GetAwaiter().GetResult().isUnauthorized);
+            }
+        }
+
+        #endregion Back office
 
         #region Terminals
 

@@ -117,6 +117,25 @@ namespace SelviNix.Tests
         }
 
         [Fact]
+        public void BongThatNoKitchenPrinterTakesLeavesTheProductsToBong()
+        {
+            PosHandler.KitchenPrinterIp1 = "127.0.0.1";
+            PosHandler.KitchenPrinterPort = TestServer.FreePort().ToString();
+            try
+            {
+                var burger = new TilesVM { ProductName = "Burger", Quantity = 2, IsPrintOnBong = true };
+
+                new Bong(new List<TilesVM> { burger }, new TablesVM { TableNumber = 7 }, "Ola", false, null, new List<TilesVM>()).Print();
+
+                Assert.False(burger.IsBonged);
+            }
+            finally
+            {
+                PosHandler.KitchenPrinterIp1 = null;
+            }
+        }
+
+        [Fact]
         public void ColumnsArePaddedAndTextIsCutOrWrappedToTheLine()
         {
             var receipt = new Receipt();
