@@ -659,6 +659,7 @@ namespace RentaRa.Common.Vim
         public string ServiceID { get; set; }
         public PaymentCardInfo()
         {
+            ResultString = string.Empty;
         }
     }
     #endregion

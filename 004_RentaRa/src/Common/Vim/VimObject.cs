@@ -293,9 +293,10 @@ namespace RentaRa.Common.Vim {
                 TipsAmount = result.TipAmount
             };
 
-            for (int i = 0; i < result.Receipts.First().Content.Text.FormattedTexts.Count; i++) {
+            var formattedTexts = result.Receipts?.FirstOrDefault()?.Content.Text.FormattedTexts;
+            for (int i = 0; formattedTexts != null && i < formattedTexts.Count; i++) {
                 if (i > 5) {
-                    paymentCardInfo.ResultString += result.Receipts.First().Content.Text.FormattedTexts[i].Text;
+                    paymentCardInfo.ResultString += formattedTexts[i].Text;
                 }
             }
             this.TransactionSuccess?.Invoke(this, paymentCardInfo);
