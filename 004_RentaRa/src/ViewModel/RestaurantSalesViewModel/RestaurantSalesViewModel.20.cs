@@ -142,7 +142,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                                             {
                                                 AppLog.Info("print n go is not active. RestaurantSalesViewModel => PrintTempBillCommandExecute");
                                                 report.PrintProformaReceiptLatest();
-                                                continue;
+                                                break;
                                             }
                                         }
                                     }
