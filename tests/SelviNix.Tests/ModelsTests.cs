@@ -5,6 +5,7 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.SqlServer;
 using System.Linq;
+using System.Threading.Tasks;
 using RentaRa.Common;
 using RentaRa.Model;
 using RentaRa.Model.VM;
@@ -188,6 +189,26 @@ namespace SelviNix.Tests
             basket.RemoveTile(discounted);
 
             Assert.Equal(new[] { 40.60m, 41m, 0.40m, 0m }, new[] { basket.Total, basket.TotalPay, basket.RoundOff, basket.CartDiscount });
+        }
+
+        #endregion
+
+        #region Order handling
+
+        [Fact]
+        public void OrderHandlingListIsAskedOnceMoreWithANewTokenWhenTheBackOfficeAnswersUnauthorized()
+        {
+            using (var backOffice = new TestServer((request, body) => (401, "")))
+            {
+                ApplicationVariables.ApiUrl = backOffice.Url;
+                ApplicationVariables.AccessToken = "old";
+
+                var read = Task.Run(() => new OrderHandlerModel().GetOrderHandling());
+
+                Assert.True(read.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Empty(read.Result);
+                Assert.Equal(new[] { "/api/v1/orderhandling", "/api/v1/login", "/api/v1/orderhandling" }, backOffice.Paths);
+            }
         }
 
         #endregion
