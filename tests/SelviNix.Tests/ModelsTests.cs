@@ -159,6 +159,17 @@ namespace SelviNix.Tests
         }
 
         [Fact]
+        public void PriceRuleIsNotAppliedToACondimentLine()
+        {
+            var condiment = Tile(7, 100, 3);
+            condiment.IsCondiment = true;
+
+            var tiles = CheckForPriceRules(new List<TilesVM> { condiment }, Rule(4, DateTime.Now.AddDays(1), 7));
+
+            Assert.Equal(new[] { 0m, 300m }, new[] { Assert.Single(tiles).UnitProductDiscount, tiles[0].CartTotalProductPriceInclVat });
+        }
+
+        [Fact]
         public void PriceRuleThatHasEndedIsNotApplied()
         {
             var tiles = CheckForPriceRules(new List<TilesVM> { Tile(7, 100, 3) }, Rule(3, DateTime.Now.AddMinutes(-1), 7));

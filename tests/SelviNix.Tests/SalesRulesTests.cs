@@ -85,5 +85,35 @@ namespace SelviNix.Tests
             Assert.Equal(new[] { 160m, 40m, 128m }, new[] { basket.Total, basket.CartDiscount, basket.CartTotalExclVat });
             Assert.Equal("Discount\n(20%)", basket.CartDiscountPercent);
         }
+
+        [Fact]
+        public void LineWithAChangedPriceKeepsALineOfItsOwn()
+        {
+            var changed = Parked(7, 1, 80);
+            changed.IsPriceChanged = true;
+
+            var basket = Basket(true, Parked(7, 1, 100), changed);
+
+            Assert.Equal(new[] { 100m, 80m }, basket.ListTileProduct.Select(t => t.CartTotalProductPriceInclVat));
+            Assert.Equal(180m, basket.Total);
+        }
+
+        [Fact]
+        public void SameComboAddedAgainRaisesTheChildrenOfItsOwnLineOnly()
+        {
+            var withComment = Parked(5, 1, 100);
+            withComment.ProductComment = "No onions";
+            TilesVM combo = Parked(5, 1, 100), again = Parked(5, 1, 100);
+            foreach (var line in new[] { withComment, combo, again })
+            {
+                line.IsCombo = true;
+            }
+
+            TilesVM Child(TilesVM parent) => new TilesVM { ProductId = 20, ComboParentProductId = 5, Quantity = 1, ComboChildQuantity = 1, CartIndexGuid = parent.CartIndexGuid };
+            var basket = Basket(true, withComment, Child(withComment), combo, Child(combo), again);
+
+            Assert.Equal(new[] { 1m, 2m }, basket.ListTileProduct.Select(t => t.Quantity));
+            Assert.Equal(new[] { 1m, 2m }, basket.ListComboProduct.Select(t => t.ComboChildQuantity));
+        }
     }
 }
