@@ -864,10 +864,11 @@ namespace RentaRa.BoardManagement
                     if (anyProductToBong)
                     {
                         var bong = new Bong(simpleTilesForBong, tableInfo, customerName, isOrderTakeAway, comboTilesForBong, new List<TilesVM>());
-                        bong.Print();
-
-                        fetchedTiles.Tiles.ForEach(x => x.IsBonged = true);
-                        fetchedTiles.ComboTiles.ForEach(x => x.IsBonged = true);
+                        if (bong.Print())
+                        {
+                            fetchedTiles.Tiles.ForEach(x => x.IsBonged = true);
+                            fetchedTiles.ComboTiles.ForEach(x => x.IsBonged = true);
+                        }
                     }
 
                     var parkedOrderDtosList = _parkedOrdersModel.GetParkedOrderDTOsFromTiles(board.TableId, fetchedTiles.Tiles, fetchedTiles.ComboTiles,
@@ -1387,7 +1388,11 @@ namespace RentaRa.BoardManagement
 
                     var bong = new Bong(bongTilesList, tableToAdd ?? basket.CartTableObject, basket.CustomerName, isTakeAway, bongComboTilesList,
                         bongChangeTilesList);
-                    bong.Print();
+                    if (!bong.Print())
+                    {
+                        filteredSimpleListForBong.ForEach(x => x.IsBonged = false);
+                        filteredComboListForBong.ForEach(x => x.IsBonged = false);
+                    }
                 }
 
                 return _parkedOrdersModel.GetParkedOrderDTOsFromTiles(tableId, simpleTilesList, comboTileList, isTakeAway, isPaymentDone, customerUuid);
