@@ -32,7 +32,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 {
     public partial class RestaurantSalesViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
-        #region Command Methods TM01-82
+        #region Command Methods
 
         private void CreditNotePaymentCommandExecute()
         {
