@@ -100,7 +100,7 @@ namespace TelreVo.DAO
                            payment_method_turnover = _context.PTDB.PaymentMethodTurnover.Where(pt => pt.CashSettlementId == cs.CashSettlementId).Select(pt => new PaymentMethodTurnoverDTO
                            {
                                cashSettlementId = pt.CashSettlementId,
-                               paymentTypeId = (int)pt.PaymentTypeId,
+                               paymentTypeId = pt.PaymentTypeId,
                                paymentType = pt.PaymentType,
                                amount = pt.Amount,
                                numberOfTransactions = pt.NumberOfTransactions
@@ -226,7 +226,7 @@ namespace TelreVo.DAO
                                 cashSettlement.FailSyncAttemptCount = Convert.ToByte((cashSettlement.FailSyncAttemptCount) + 1);
                             }
                         }
-                        cashSettlement.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                        cashSettlement.SyncAttemptDate = DateTime.Now;
                         _context.PTDB.SaveChanges();
                     }
                     isSynced = true;
