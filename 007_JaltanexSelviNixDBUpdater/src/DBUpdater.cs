@@ -36,8 +36,8 @@ namespace Jaltanex.SelviNix.DBUpdater
             AppLogs.Info("<801>. DBUpdater->UpdateDatabase ==== UpdateDatabase called.. installedDBVersion:" + installedDBVersion + ", latestDBVersion: " + latestDBVersion + ", posID: " + Convert.ToString(posID));
             bool result = false;
             AppVersionInfo appver = null;
-            int runningDBVersion = int.Parse(installedDBVersion.Replace(".", "").Replace(",", "").Trim().ToString());
-            int newDBVersion = int.Parse(latestDBVersion.Replace(".", "").Replace(",", "").Trim().ToString());
+            int runningDBVersion = int.Parse(installedDBVersion.Replace(".", "").Replace(",", "").Trim());
+            int newDBVersion = int.Parse(latestDBVersion.Replace(".", "").Replace(",", "").Trim());
             PTDB.Database.Connection.ConnectionString = connectionString;
 
             string dllPath = Path.Combine(Jaltanex.SelviNix.DBUpdater.CommonUnitity.SystemBinUrl, "DBScript.dll");
@@ -69,7 +69,7 @@ namespace Jaltanex.SelviNix.DBUpdater
                         lstScript = lstScript.OrderBy(m => m.Item1).ToList();
                         foreach (var item in lstScript)
                         {
-                            List<string> lstScript1 = item.Item3.Split(splitScriptContent, StringSplitOptions.RemoveEmptyEntries).Cast<string>().ToList();
+                            List<string> lstScript1 = item.Item3.Split(splitScriptContent, StringSplitOptions.RemoveEmptyEntries).ToList();
                             AppLogs.Info("<803>. DBUpdater->UpdateDatabase ==== start to execute sql script..");
                             result = ExecuteSqlScript(lstScript1, connectionString);
                             if (!result)
