@@ -33,10 +33,10 @@ namespace TelreVo.Extensions
             }
             catch (WebException ex)
             {
-                var webException = (HttpWebResponse)ex.Response;
-                if (webException != null)
+                var errorResponse = (HttpWebResponse)ex.Response;
+                if (errorResponse != null)
                 {
-                    response = webException;
+                    response = errorResponse;
                 }
             }
 
