@@ -69,9 +69,9 @@ namespace Jaltanex.SelviNix.DBUpdater
                         lstScript = lstScript.OrderBy(m => m.Item1).ToList();
                         foreach (var item in lstScript)
                         {
-                            List<string> lstScript1 = item.Item3.Split(splitScriptContent, StringSplitOptions.RemoveEmptyEntries).ToList();
+                            List<string> scriptParts = item.Item3.Split(splitScriptContent, StringSplitOptions.RemoveEmptyEntries).ToList();
                             AppLogs.Info("<803>. DBUpdater->UpdateDatabase ==== start to execute sql script..");
-                            result = ExecuteSqlScript(lstScript1, connectionString);
+                            result = ExecuteSqlScript(scriptParts, connectionString);
                             if (!result)
                             {
                                 break;
