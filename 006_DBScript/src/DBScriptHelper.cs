@@ -10,9 +10,9 @@ namespace DBScript
         {
             var retVal = new List<Tuple<int, string, string>>();
 
-            var dbVersion1 = new string(dbVersion.Where(c => c != '.').ToArray());
+            var versionDigits = new string(dbVersion.Where(c => c != '.').ToArray());
 
-            var objScript = GetInstance("DBScript.DBVersion" + dbVersion1);
+            var objScript = GetInstance("DBScript.DBVersion" + versionDigits);
             var objDb = objScript as IDBVersion;
 
             if (objDb != null)
