@@ -12,8 +12,7 @@ namespace DBScript
 
             var versionDigits = new string(dbVersion.Where(c => c != '.').ToArray());
 
-            var objScript = GetInstance("DBScript.DBVersion" + versionDigits);
-            var objDb = objScript as IDBVersion;
+            var objDb = GetInstance("DBScript.DBVersion" + versionDigits) as IDBVersion;
 
             if (objDb != null)
             {
