@@ -68,7 +68,7 @@ namespace SelviNix.Tests
                     aliases[Name(tokens[i + 1])] = tokens.GetRange(start, i - start);
                 }
             }
-            var sql2 = new Evaluator(tokens, parameters, aliases);
+            var evaluator = new Evaluator(tokens, parameters, aliases);
             IEnumerable<object> rows = from.Count == 0 ? new List<object>()
                 : Table(from[0].Groups[1].Value).Select(r => (object)new JoinedRow { [from[0].Groups[2].Value] = r }).ToList();
             foreach (Match join in JoinTable.Matches(sql))
@@ -79,7 +79,7 @@ namespace SelviNix.Tests
                     var matches = Table(join.Groups[2].Value).Select(j => new JoinedRow { [join.Groups[3].Value] = j }).Where(j =>
                     {
                         foreach (var pair in (JoinedRow)r) j[pair.Key] = pair.Value;
-                        return sql2.Filter(new object[] { j }, on).Any();
+                        return evaluator.Filter(new object[] { j }, on).Any();
                     }).ToList();
                     if (matches.Count == 0 && join.Groups[1].Value == "LEFT OUTER")
                     {
@@ -92,20 +92,20 @@ namespace SelviNix.Tests
             }
             for (int i = 0; i < tokens.Count; i++)
             {
-                if (tokens[i] == "WHERE" && !tokens[i + 1].StartsWith("@@")) rows = sql2.Filter(rows, i + 1);
+                if (tokens[i] == "WHERE" && !tokens[i + 1].StartsWith("@@")) rows = evaluator.Filter(rows, i + 1);
             }
             int orderBy = tokens.LastIndexOf("ORDER");
-            if (orderBy >= 0) rows = sql2.Order(rows, orderBy + 2);
+            if (orderBy >= 0) rows = evaluator.Order(rows, orderBy + 2);
             int top = tokens.IndexOf("TOP");
             if (top >= 0) rows = rows.Take(Convert.ToInt32(tokens[top + 2].StartsWith("@") ? parameters[tokens[top + 2].TrimStart('@')] : tokens[top + 2]));
 
             var items = SelectList(tokens);
             var table = new DataTable();
             foreach (var item in items) table.Columns.Add(item.Key, typeof(object));
-            bool aggregate = items.Any(item => sql2.IsAggregate(item.Value));
+            bool aggregate = items.Any(item => evaluator.IsAggregate(item.Value));
             foreach (var row in aggregate ? new object[] { null } : rows.ToArray())
             {
-                table.Rows.Add(items.Select(item => sql2.Value(item.Value, row, rows) ?? DBNull.Value).ToArray());
+                table.Rows.Add(items.Select(item => evaluator.Value(item.Value, row, rows) ?? DBNull.Value).ToArray());
             }
             return table.CreateDataReader();
         }
