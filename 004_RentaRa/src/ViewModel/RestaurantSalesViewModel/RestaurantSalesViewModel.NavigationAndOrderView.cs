@@ -201,7 +201,6 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                             }
                         }
 
-                        //Ref. #20277
                         if (_leftToPay < 0 && !isReturn && Math.Round(Math.Abs(_leftToPay), 0, MidpointRounding.AwayFromZero) >= 1)
                         {
                             CoreHelper.OpenCashDrawer();
