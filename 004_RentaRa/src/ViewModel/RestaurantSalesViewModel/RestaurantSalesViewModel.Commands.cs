@@ -217,7 +217,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         SelectedBasketsViewModel.SelectedBasket.DropTableObject();
                         SelectedBasketsViewModel.SelectedBasket.DropOrderOnHoldReferenceNumber();
                         StringHoldOrderUuid = string.Empty;
-                        PlaceTableButtonSource = (string)_placeTableButtonGray;
+                        PlaceTableButtonSource = _placeTableButtonGray;
                         IsRemoveCustomerVisible = Visibility.Collapsed;
                         IsAddCustomerVisible = Visibility.Visible;
                         GiftCardPaidAmount = 0;
@@ -230,8 +230,8 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         IsGiveCash = false;
                         RoundOffVisibility = "Collapsed";
                         SelectedBasketsViewModel.SelectedBasket.CartDiscountPercent = _langDataVM.GetLangDictValue("lblDiscount", "Discount");
-                        IsVisibleLabelFolderTitle = (string)"Hidden";
-                        IsVisibleFolderBackButton = (string)"Hidden";
+                        IsVisibleLabelFolderTitle = "Hidden";
+                        IsVisibleFolderBackButton = "Hidden";
                         _bankAxept.Clear();
                         lastCardData = null;
                         VisibleGridTiles();
@@ -347,7 +347,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 SelectedBasketsViewModel.SelectedBasket.DropTableObject();
                 SelectedBasketsViewModel.SelectedBasket.DropOrderOnHoldReferenceNumber();
                 StringHoldOrderUuid = string.Empty;
-                PlaceTableButtonSource = (string)_placeTableButtonGray;
+                PlaceTableButtonSource = _placeTableButtonGray;
                 IsRemoveCustomerVisible = Visibility.Collapsed;
                 IsAddCustomerVisible = Visibility.Visible;
                 GiftCardPaidAmount = 0;
@@ -361,8 +361,8 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 SelectedBasketsViewModel.ResetCurrentBasket();
                 OnSelectedBasketChanged();
                 RoundOffVisibility = "Collapsed";
-                IsVisibleLabelFolderTitle = (string)"Hidden";
-                IsVisibleFolderBackButton = (string)"Hidden";
+                IsVisibleLabelFolderTitle = "Hidden";
+                IsVisibleFolderBackButton = "Hidden";
                 _bankAxept.Clear();
                 lastCardData = null;
                 VisibleGridTiles();

@@ -390,7 +390,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         creditNotesList.Add(_Credit);
 
                         OrderMiscVM ordermiscObj = new OrderMiscVM();
-                        ordermiscObj.Amount = (decimal)creditNote.OriginalAmount;
+                        ordermiscObj.Amount = creditNote.OriginalAmount;
                         ordermiscObj.Type = ApplicationVariables.CreditNotesCode;
                         orderMiscList.Add(ordermiscObj);
                     }
