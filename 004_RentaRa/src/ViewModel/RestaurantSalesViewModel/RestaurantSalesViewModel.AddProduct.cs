@@ -157,7 +157,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
 
-            RefreshSecondaryScreen(2);
+            RefreshSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
         }
 
         private bool PaymentValidation()
@@ -342,7 +342,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
             UpdateRestaurantVisuals();
-            RefreshSecondaryScreen(2);
+            RefreshSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
 
             if (PosHandler.UseCustomerDisplay)
             {
@@ -363,7 +363,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         private void ReturnState()
         {
             UpdateRestaurantVisuals();
-            RefreshSecondaryScreen(2);
+            RefreshSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
 
             if (PosHandler.UseCustomerDisplay)
             {

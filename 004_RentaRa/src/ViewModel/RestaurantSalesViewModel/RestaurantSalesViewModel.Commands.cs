@@ -237,7 +237,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         VisibleGridTiles();
                         if (PosHandler.UseCustomerDisplay)
                             CustomerDisplayHandler.SetDefaultLogo(false);
-                        CoreHelper.OpenSecondaryScreen(1, null, "", "");
+                        CoreHelper.OpenSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo, null, "", "");
                     }
                 }
                 else
@@ -368,7 +368,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 VisibleGridTiles();
                 if (PosHandler.UseCustomerDisplay)
                     CustomerDisplayHandler.SetDefaultLogo(false);
-                CoreHelper.OpenSecondaryScreen(1, null, "", "");
+                CoreHelper.OpenSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo, null, "", "");
                 RefreshTotalOrders();
 
             }

@@ -623,7 +623,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
             AddTileAfterTileClick(ChangedPriceOrWeightTile);
             SelectedBasketsViewModel?.SelectedBasket?.RefreshBasket();
-            RefreshSecondaryScreen(2);
+            RefreshSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
 
             // Remove current tile and process next one if it exists
             _productsToAddFromTile.Remove(ChangedPriceOrWeightTile);

@@ -76,7 +76,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     CustomerDisplayHandler.SetDefaultLogo(false);
                 }
                 
-                CoreHelper.OpenSecondaryScreen(1);
+                CoreHelper.OpenSecondaryScreen(EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo);
 
                 //Take Away Text
                 IsVisibleTakeAwayButton = ModulesHandler.IsActiveTakeAway ? "Visible" : "Collapsed";

@@ -105,7 +105,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
         {
             try
             {
-                CoreHelper.OpenSecondaryScreen(1);
+                CoreHelper.OpenSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo);
                 AddFromTiles = true;
                 SelectedBasketsViewModel.ResetCurrentBasket();
 
@@ -124,7 +124,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                     CustomerDisplayHandler.SetDefaultLogo(false);
                 }
 
-                CoreHelper.OpenSecondaryScreen(1);
+                CoreHelper.OpenSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo);
                 UpdateRestaurantVisuals(false, false, false, false);
 
                 RemarksText = string.Empty;
@@ -295,7 +295,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 UpdateRestaurantVisuals(false, false, false, false);
                 SelectedBasketsViewModel.SelectedBasket.RefreshBasket();
                 VisibleGridTiles();
-                RefreshSecondaryScreen(2);
+                RefreshSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
                 ApplicationVariables.ObjJournalModel.InsertJournalEvent(Enums.EnumJournalEventCodes.Other.ToString(), _langDataVM.GetLangDictValue(Enums.EnumJournalEventText.JournalOrderDiscount.ToString(), "Order discount is applied.") + " " + _langDataVM.GetLangDictValue("lblDiscount", "Discount") + ": " + _discountPercentage.ToString("N", CultureInfo.CurrentCulture) + "%", UserInfoDTO.SellerId);
                 if (PosHandler.UseCustomerDisplay)
                 {
@@ -367,11 +367,11 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
 
                 if (SelectedBasketsViewModel.IsBasketIsNotEmpty)
                 {
-                    RefreshSecondaryScreen(2);
+                    RefreshSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
                 }
                 else
                 {
-                    RefreshSecondaryScreen(1);
+                    RefreshSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowDefaultScreen);
                     if (ModulesHandler.IsActiveOrderAndHandling)
                     {
                         SelectedBasketsViewModel.SelectedBasket.ChangeOrderHandlingMode(false);
@@ -417,7 +417,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 {
                     CustomerDisplayHandler.SendToDisplay(_staticTilesVM.Quantity, _staticTilesVM.ProductName, _staticTilesVM.BillUnitProductPriceInclVat, SelectedBasketsViewModel.SelectedBasket.TotalPay);
                 }
-                RefreshSecondaryScreen(2);
+                RefreshSecondaryScreen(Enums.EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen);
                 TxtQuantity = "0";
             }
             catch (Exception ex)
