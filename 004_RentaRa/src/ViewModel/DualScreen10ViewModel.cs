@@ -1,4 +1,5 @@
 using RentaRa.Common;
+using RentaRa.Common.Enums;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -138,7 +139,7 @@ namespace RentaRa.ViewModel
 
                     viewer.AddHandler(ScrollViewer.ScrollChangedEvent, new RoutedEventHandler(this.OnRoutedEvent));
                 }
-                if (DisplayMode == 1)
+                if (DisplayMode == EnumGeneric.CustomerDisplayMethod.ShowDefaultLogo)
                 {
                     GridLogoVisibility = "Visible";
                     GridProductCartVisibility = "Collapsed";
@@ -164,7 +165,7 @@ namespace RentaRa.ViewModel
                         ImageLogoVisibility = "Visible";
                     }
                 }
-                else if (DisplayMode == 2)
+                else if (DisplayMode == EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen)
                 {
                     DisplayCartView(GetProductsList.ToList());
                     GridLogoVisibility = "Collapsed";
