@@ -7,6 +7,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using RentaRa.ViewModel.ViewModel;
 using RentaRa.Common;
+using RentaRa.Model.GlobalObjects;
 using RentaRa.Views;
 
 namespace RentaRa.ViewModel
@@ -105,15 +106,15 @@ namespace RentaRa.ViewModel
                 if (!string.IsNullOrEmpty(_txtAmount.Text))
                 {
                     ViewModelLocator vm = new ViewModelLocator();
-                    if (_TipsModuleView.TipsForViewModelType == 0)
+                    if (_TipsModuleView.TipsForViewModelType == TipsModuleViewType.RestaurantSalesViewModel)
                     {
                         vm.RestaurantSalesViewModel.TipsAmount = CoreHelper.ConvertToDecimal(_txtAmount.Text);
                     }
-                    else if (_TipsModuleView.TipsForViewModelType == 1)
+                    else if (_TipsModuleView.TipsForViewModelType == TipsModuleViewType.SplitBillViewModel)
                     {
                         vm.SplitBillViewModel.TipsAmount = CoreHelper.ConvertToDecimal(_txtAmount.Text);
                     }
-                    else if (_TipsModuleView.TipsForViewModelType == 2)
+                    else if (_TipsModuleView.TipsForViewModelType == TipsModuleViewType.SplitTotalViewModel)
                     {
                         vm.SplitTotalViewModel.TipsAmount = CoreHelper.ConvertToDecimal(_txtAmount.Text);
                     }
