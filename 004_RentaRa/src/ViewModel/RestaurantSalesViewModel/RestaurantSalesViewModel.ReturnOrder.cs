@@ -126,17 +126,17 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                             RefreshCustomer(returnOrderInfo.order_info.customer_info);
                         }
 
-                        string str_on_posId = returnOrderInfo.order_info.payment_details[0].terminalOperator;
-                        if (str_on_posId.Equals("Terminal (Manual)") && basketViewModel.ListTileProduct.Count == 0 && 
+                        string terminalOperator = returnOrderInfo.order_info.payment_details[0].terminalOperator;
+                        if (terminalOperator.Equals("Terminal (Manual)") && basketViewModel.ListTileProduct.Count == 0 && 
                             GetAlreadyReturnOrderTotalPriceAbs(returnOrderInfo.order_info.orderId) == decimal.Zero)
                         {
                             _isTerminalManualAndReturnOrder = MessageBoxManager.ShowQuestionDialog("ManualOrderReturn",
                                 "This order is paid by manual terminal. Do you want to return order and manually terminate transaction on terminal?") == true;
                         }
                         else if (basketViewModel.ListTileProduct.Count == 0 && (
-                                                        str_on_posId == EnumTerminalOperators.verifone.ToString()
-                                                     || str_on_posId == EnumTerminalOperators.paypoint.ToString()
-                                                     || (str_on_posId == EnumTerminalOperators.baxi.ToString() &&
+                                                        terminalOperator == EnumTerminalOperators.verifone.ToString()
+                                                     || terminalOperator == EnumTerminalOperators.paypoint.ToString()
+                                                     || (terminalOperator == EnumTerminalOperators.baxi.ToString() &&
                                                         GetAlreadyReturnOrderTotalPriceAbs(returnOrderInfo.order_info.orderId) == decimal.Zero))
                         )
                         {
@@ -319,7 +319,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             BasketHelper.AddTilesFromReturnOrderToBasket(SelectedBasketsViewModel.SelectedBasket, returnOrderInfo);
         }
 
-        private decimal GetAlreadyReturnOrderTotalPriceAbs(int orderId, int paymentTypeIp = 0)
+        private decimal GetAlreadyReturnOrderTotalPriceAbs(int orderId, int paymentTypeId = 0)
         {
             decimal sumPayment = 0;
 
@@ -336,7 +336,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         if (order.payment_details != null)
                         {
                             totalAbsValue = order.payment_details
-                                .Where(d=>paymentTypeIp == 0 || paymentTypeIp == d.paymentMethodId)
+                                .Where(d=>paymentTypeId == 0 || paymentTypeId == d.paymentMethodId)
                                 .Sum(s => s.amount);
                             sumPayment += Math.Abs(totalAbsValue);
                         }
