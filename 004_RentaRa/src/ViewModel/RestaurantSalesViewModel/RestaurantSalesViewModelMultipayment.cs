@@ -337,25 +337,25 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                             paymentCashCredit.LineNumber = Helpers.TileHelper.GetNextLineNumber(paymentCashCredit, _listPayment); ;
                             _listPayment.Add(paymentCashCredit);
 
-                            CreditNotesVM _Card = new CreditNotesVM();
-                            _Card.CreditNoteNumber = creditNote.CreditNoteNumber;
-                            _Card.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
-                            _Card.IsGiveCash = creditNote.IsGiveCash;
-                            _Card.ExpiryDate = creditNote.ExpiryDate;
-                            _Card.OriginalAmount = creditNote.OriginalAmount;
-                            creditNotesList.Add(_Card);
+                            CreditNotesVM _Credit = new CreditNotesVM();
+                            _Credit.CreditNoteNumber = creditNote.CreditNoteNumber;
+                            _Credit.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
+                            _Credit.IsGiveCash = creditNote.IsGiveCash;
+                            _Credit.ExpiryDate = creditNote.ExpiryDate;
+                            _Credit.OriginalAmount = creditNote.OriginalAmount;
+                            creditNotesList.Add(_Credit);
                         }
                         else if (!creditNote.IsNewCreditNote && creditNote.RestAmount > 0)
                         {
-                            var _Card = new CreditNotesVM();
-                            _Card.CreditNoteNumber = creditNote.CreditNoteNumber;
-                            _Card.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
-                            _Card.OriginalAmount = creditNote.OriginalAmount;
-                            _Card.RestAmount = creditNote.RestAmount;
-                            _Card.ExpiryDate = creditNote.ExpiryDate;
-                            _Card.IsNewCreditNote = creditNote.IsNewCreditNote;
-                            _Card.IsGiveCash = creditNote.IsGiveCash;
-                            creditNotesList.Add(_Card);
+                            var _Credit = new CreditNotesVM();
+                            _Credit.CreditNoteNumber = creditNote.CreditNoteNumber;
+                            _Credit.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
+                            _Credit.OriginalAmount = creditNote.OriginalAmount;
+                            _Credit.RestAmount = creditNote.RestAmount;
+                            _Credit.ExpiryDate = creditNote.ExpiryDate;
+                            _Credit.IsNewCreditNote = creditNote.IsNewCreditNote;
+                            _Credit.IsGiveCash = creditNote.IsGiveCash;
+                            creditNotesList.Add(_Credit);
 
                             PaymentVM paymentCredit = new PaymentVM();
                             paymentCredit.PaymentTypeId = PaymentTypesHandler.CreditNotePaymentTypeId;
@@ -368,15 +368,15 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                         }
                         else
                         {
-                            var _Card = new CreditNotesVM();
-                            _Card.CreditNoteNumber = creditNote.CreditNoteNumber;
-                            _Card.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
-                            _Card.OriginalAmount = creditNote.OriginalAmount;
-                            _Card.RestAmount = creditNote.RestAmount;
-                            _Card.ExpiryDate = creditNote.ExpiryDate;
-                            _Card.IsNewCreditNote = creditNote.IsNewCreditNote;
-                            _Card.IsGiveCash = creditNote.IsGiveCash;
-                            creditNotesList.Add(_Card);
+                            var _Credit = new CreditNotesVM();
+                            _Credit.CreditNoteNumber = creditNote.CreditNoteNumber;
+                            _Credit.CreditNotePaidAmount = creditNote.CreditNotePaidAmount;
+                            _Credit.OriginalAmount = creditNote.OriginalAmount;
+                            _Credit.RestAmount = creditNote.RestAmount;
+                            _Credit.ExpiryDate = creditNote.ExpiryDate;
+                            _Credit.IsNewCreditNote = creditNote.IsNewCreditNote;
+                            _Credit.IsGiveCash = creditNote.IsGiveCash;
+                            creditNotesList.Add(_Credit);
                         }
                     }
                     else
