@@ -1163,7 +1163,7 @@ namespace RentaRa.ViewModel
         /// <summary>
         /// The <see cref="ListPaymentObject" /> property's name.
         /// </summary>
-        public const string ListPaymentObjectPropertyName = "ListListPaymentObject";
+        public const string ListPaymentObjectPropertyName = "ListPaymentObject";
         private List<PaymentVM> _ListPaymentObjectProperty = new List<PaymentVM>();
 
         /// <summary>
