@@ -71,8 +71,8 @@ namespace RentaRa.Model
 
                             if (newtile.RequireWeight && !newtile.ConnectedProducts.IsPerUnit)
                             {
-                                ViewModelLocator libsx = new ViewModelLocator();
-                                libsx.RestaurantSalesViewModel.CheckforWeight(newtile, false);
+                                ViewModelLocator locator = new ViewModelLocator();
+                                locator.RestaurantSalesViewModel.CheckforWeight(newtile, false);
                             }
 
                             newtile.LineNumber = TileHelper.GetNextLineNumber(newtile, tileList);
