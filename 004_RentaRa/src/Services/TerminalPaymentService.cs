@@ -348,8 +348,7 @@ namespace RentaRa.Services
                 {
                     var serviceResponse = SendCardAcquisitionRequest(paymentClient, encryptionCredentialDetails, paymentValue);
                     var transactionId = (serviceResponse.MessagePayload as CardAcquisitionResponse).POIData.POITransactionID.TransactionID;
-                    var codd = SendReturnRequest(transactionId, paymentClient, encryptionCredentialDetails, paymentValue);
-                    return codd;
+                    return SendReturnRequest(transactionId, paymentClient, encryptionCredentialDetails, paymentValue);
                 });
 
                 var paymentResponse = response.MessagePayload as PaymentResponse;
@@ -466,8 +465,7 @@ namespace RentaRa.Services
 
                 var response = await Task.Run<SaleToPOIResponse>(async () =>
                 {
-                    var codd = SendPaymentRequest(paymentClient, encryptionCredentialDetails, paymentValue);
-                    return codd;
+                    return SendPaymentRequest(paymentClient, encryptionCredentialDetails, paymentValue);
                 });
 
 
@@ -644,8 +642,7 @@ namespace RentaRa.Services
 
                 var response = await Task.Run<SaleToPOIResponse>(async () =>
                 {
-                    var codd = SendAbortRequest(paymentClient, encryptionCredentialDetails);
-                    return codd;
+                    return SendAbortRequest(paymentClient, encryptionCredentialDetails);
                 });
             }
             catch
