@@ -120,13 +120,13 @@ namespace RentaRa.BoardManagement.Controls
                 var itemsInLine = (int) boundsWidth/(int) childWidth;
                 if (children.Count > itemsInLine)
                 {
-                    var fff = itemsInLine*childWidth;
-                    space = (boundsWidth - fff)/(itemsInLine - 1);
+                    var itemsWidth = itemsInLine*childWidth;
+                    space = (boundsWidth - itemsWidth)/(itemsInLine - 1);
                 }
                 else
                 {
-                    var fff = itemsInLine*childWidth;
-                    space = (boundsWidth - fff)/(itemsInLine - 1);
+                    var itemsWidth = itemsInLine*childWidth;
+                    space = (boundsWidth - itemsWidth)/(itemsInLine - 1);
                 }
             }
 
