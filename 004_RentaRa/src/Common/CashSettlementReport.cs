@@ -1186,8 +1186,8 @@ namespace RentaRa.Common
             foreach (var mvaLine in listReturnVatTurnover)
             {
 
-                double vatRoundedValue = Math.Round((double)(double)mvaLine.Vat.Value, 2);
-                double turnoverRoundedVValue = Math.Round((double)(double)mvaLine.Turnover.Value, 2) + vatRoundedValue;
+                double vatRoundedValue = Math.Round((double)mvaLine.Vat.Value, 2);
+                double turnoverRoundedVValue = Math.Round((double)mvaLine.Turnover.Value, 2) + vatRoundedValue;
 
                 builder.AddPrintElement(
                     new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).
@@ -1293,8 +1293,8 @@ namespace RentaRa.Common
             foreach (var mvaLine in listBruttoVatTurnover.ToList())
             {
 
-                double vatRoundedValue = Math.Round((double)(double)mvaLine.Vat.Value, 2);
-                double turnoverRoundedVValue = Math.Round((double)(double)mvaLine.Turnover.Value, 2) + vatRoundedValue;
+                double vatRoundedValue = Math.Round((double)mvaLine.Vat.Value, 2);
+                double turnoverRoundedVValue = Math.Round((double)mvaLine.Turnover.Value, 2) + vatRoundedValue;
 
                 builder.AddPrintElement(
                     new TextPrintElement.Builder().TextAlignment(TextAlignment.Left).

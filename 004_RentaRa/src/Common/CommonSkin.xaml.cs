@@ -21,7 +21,7 @@ namespace RentaRa.Common
         }
         private void MyWindow_SizeChanged(object sender, RoutedEventArgs e)
         {
-            Window currWin = (Window)Application.Current.Windows[(Application.Current.Windows.Count - 1)];
+            Window currWin = Application.Current.Windows[(Application.Current.Windows.Count - 1)];
             AppLog.Info("currWin.Name" + currWin.Name + "currWin.Height " + currWin.Height + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenHeight);
             AppLog.Info("currWin.Width " + currWin.Width + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenWidth);
             if (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth)
@@ -48,7 +48,7 @@ namespace RentaRa.Common
         }
         private void MyWindow_SizeChanged(object sender, RoutedEventArgs e)
         {
-            Window currWin = (Window)Application.Current.Windows[(Application.Current.Windows.Count - 1)];
+            Window currWin = Application.Current.Windows[(Application.Current.Windows.Count - 1)];
             AppLog.Info("currWin.Name" + currWin.Name + "currWin.Height " + currWin.Height + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenHeight);
             AppLog.Info("currWin.Width " + currWin.Width + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenWidth);
             if (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth)
@@ -72,7 +72,7 @@ namespace RentaRa.Common
         }
         private void MyWindow_SizeChanged(object sender, RoutedEventArgs e)
         {
-            Window currWin = (Window)Application.Current.Windows[(Application.Current.Windows.Count - 1)];
+            Window currWin = Application.Current.Windows[(Application.Current.Windows.Count - 1)];
             AppLog.Info("currWin.Name" + currWin.Name + "currWin.Height " + currWin.Height + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenHeight);
             AppLog.Info("currWin.Width " + currWin.Width + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenWidth);
             if (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth)
@@ -96,7 +96,7 @@ namespace RentaRa.Common
         }
         private void MyWindow_SizeChanged(object sender, RoutedEventArgs e)
         {
-            Window currWin = (Window)Application.Current.Windows[(Application.Current.Windows.Count - 1)];
+            Window currWin = Application.Current.Windows[(Application.Current.Windows.Count - 1)];
             AppLog.Info("currWin.Name" + currWin.Name + "currWin.Height " + currWin.Height + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenHeight);
             AppLog.Info("currWin.Width " + currWin.Width + "SystemParameters.PrimaryScreenHeight :" + SystemParameters.PrimaryScreenWidth);
             if (currWin.Height < SystemParameters.PrimaryScreenHeight || currWin.Width < SystemParameters.PrimaryScreenWidth)

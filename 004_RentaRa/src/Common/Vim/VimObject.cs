@@ -238,7 +238,7 @@ namespace RentaRa.Common.Vim {
                     .Builder()
                     .Type(TokenType.PAN)
                     .Build();
-                transactionParameters = (TransactionParameters)new TransactionParameters
+                transactionParameters = new TransactionParameters
                     .PurchaseBuilder()
                     .EcrId(this.PosId)
                     .EcrTransactionId(transactionId)
@@ -255,7 +255,7 @@ namespace RentaRa.Common.Vim {
             TransactionParameters transactionParameters;
             try {
                 var transactionId = new TransactionId(DateTime.Now.ToLongTimeString(), DateTime.Now);
-                transactionParameters = (TransactionParameters)new TransactionParameters
+                transactionParameters = new TransactionParameters
                     .RefundBuilder()
                     .EcrId(this.PosId)
                     .EcrTransactionId(transactionId)
