@@ -66,7 +66,7 @@ namespace RentaRa.Common.Baxi
         {
                 if(BaxiCtrlObject.IsOpen())
                 {
-                    var arguments = new AdministrationArgs(12594,"4813");
+                    var arguments = new AdministrationArgs((int)BaxiAdminCodes.ADM_CANCEL,"4813");
                     BaxiCtrlObject.Administration(arguments);
                     return true;
                 }
