@@ -55,8 +55,8 @@ namespace RentaRa.Common.Baxi
         public bool Administration(BaxiAdminCodes adminCode)
         {
 
-            var transferamounArgs = new AdministrationArgs((int)adminCode, "0000");
-            if (BaxiCtrlObject.Administration(transferamounArgs) == 1) return true;
+            var administrationArgs = new AdministrationArgs((int)adminCode, "0000");
+            if (BaxiCtrlObject.Administration(administrationArgs) == 1) return true;
 
             AppLog.Error("Payment rejection. Reject code: " + BaxiCtrlObject.MethodRejectCode.ToString()
                         + " , Reject info: " + BaxiCtrlObject.MethodRejectInfo);
