@@ -20,6 +20,7 @@ using Verifone.Vim.Api.Common;
 using Verifone.Vim.Api.Common.TextFormatting;
 using TextAlignment = Verifone.Vim.Api.Common.TextFormatting.TextAlignment;
 using RentaRa.Model.VM;
+using RentaRa.Print.ESCPOSPrintingVariables;
 using PT = BriraDor;
 using common = RentaRa.Common;
 
@@ -609,7 +610,7 @@ namespace RentaRa.Common
                     }
                 }
 
-                AddText(Convert.ToChar(27).ToString() + "@");
+                AddText(Convert.ToChar(PrintCommands.ESC).ToString() + "@");
                 Encoding currentEnconding = Encoding.Default;
                 CutPrint();
                 if (istoFile)
