@@ -21,13 +21,13 @@ namespace RentaRa.Model
             try
             {
                 OrderHandlerListClass result = new OrderHandlerListClass();
-                int tokenRefreshCount = 0;
-                do
+                for (int attempt = 0; ; attempt++)
                 {
                     result = _syncClass.ReceiveAllOrderHandlingList(page_size, ApplicationVariables.AccessToken, ApplicationVariables.ApiUrl,
                         ApplicationVariables.ApiHeaderName, ApplicationVariables.ApiHeaderValuePrefix, false);
-                    if (result.isUnauthorized && tokenRefreshCount < 1) { CommonSettings.GetAccessToken("", ""); }
-                } while (result.isUnauthorized && tokenRefreshCount++ < 1);
+                    if (!result.isUnauthorized || attempt > 0) break;
+                    CommonSettings.GetAccessToken("", "");
+                }
 
                 if (result.status && result.order_handling_list != null)
                 {
