@@ -1383,15 +1383,12 @@ namespace RentaRa.BoardManagement
                     var bongChangeTilesList = _locator.RestaurantSalesViewModel._listBongChangeProduct.Select(x => (TilesVM)x.Clone()).ToList();
                     _locator.RestaurantSalesViewModel._listBongChangeProduct.Clear();
 
-                    filteredSimpleListForBong.ForEach(x => x.IsBonged = true);
-                    filteredComboListForBong.ForEach(x => x.IsBonged = true);
-
                     var bong = new Bong(bongTilesList, tableToAdd ?? basket.CartTableObject, basket.CustomerName, isTakeAway, bongComboTilesList,
                         bongChangeTilesList);
-                    if (!bong.Print())
+                    if (bong.Print())
                     {
-                        filteredSimpleListForBong.ForEach(x => x.IsBonged = false);
-                        filteredComboListForBong.ForEach(x => x.IsBonged = false);
+                        filteredSimpleListForBong.ForEach(x => x.IsBonged = true);
+                        filteredComboListForBong.ForEach(x => x.IsBonged = true);
                     }
                 }
 
