@@ -187,6 +187,11 @@ namespace PTVerifoneTerminal.PTVerifoneTerminal
             {
                 string plainTextToPrint = content.Text.PlainText;
                 PrintRequest?.Invoke(this, plainTextToPrint);
+                printReceiver.PrintSuccess();
+            }
+            else
+            {
+                printReceiver.PrintFailure();
             }
         }
 

@@ -716,6 +716,7 @@ BEGIN
 			  Comment
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
@@ -847,6 +848,7 @@ BEGIN
 			  Comment
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
 
           UPDATE dbo.ParkedOrders

@@ -1166,6 +1166,7 @@ BEGIN
 			  WeightUnit
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 -- bit
@@ -1325,6 +1326,7 @@ BEGIN
 			  WeightUnit
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
 
           UPDATE dbo.ParkedOrders

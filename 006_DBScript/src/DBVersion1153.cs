@@ -454,11 +454,11 @@ BEGIN
              trt.CustomerName
 
 
-  SELECT
+  SELECT TOP 50
     *
   FROM (
   
-  SELECT TOP 50
+  SELECT
     tb.TableId,
     tb.TableNumber,
     tb.RoomId,
@@ -512,10 +512,10 @@ BEGIN
            po.Total,
            po.CustomerId,
            po.CustomerName
-  ORDER BY tb.TableNumber
   
   ) a
   WHERE rn = 1
+  ORDER BY TableNumber
 
 
 

@@ -870,6 +870,7 @@ BEGIN
 			  ParentRowNumberUuid
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
           UPDATE dbo.ParkedOrders
           SET dbo.ParkedOrders.IsSyncSuccess = 0 
@@ -1029,6 +1030,7 @@ BEGIN
 			  ParentRowNumberUuid
             FROM dbo.ServerParkedOrders spo
             WHERE spo.ParkedOrderUuid = @new_parked_order_uuid
+            AND NOT EXISTS (SELECT 1 FROM dbo.ParkedOrders po WHERE po.RowNumberUuid = spo.RowNumberUuid)
 
 
           UPDATE dbo.ParkedOrders

@@ -156,6 +156,10 @@ namespace SelviNix.Tests
             Assert.Equal(8, discounted.ProductId);
             Assert.Equal(30m, discounted.CartTotalProductPriceInclVat);
             Assert.Equal(130m, tiles.Sum(t => t.CartTotalProductPriceInclVat));
+
+            var weighed = CheckForPriceRules(new List<TilesVM> { Tile(7, 100, 2), Tile(8, 60, 0.5m) }, Rule(5, DateTime.Now.AddDays(1), 7, 8), 5);
+
+            Assert.Equal(new[] { 2m, 0.5m }, new[] { 7, 8 }.Select(id => weighed.Where(t => t.ProductId == id).Sum(t => t.Quantity)));
         }
 
         [Fact]

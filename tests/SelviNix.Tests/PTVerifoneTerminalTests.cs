@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using PTVerifoneTerminal.PTVerifoneTerminal;
 using Verifone.Vim.Api.Results;
@@ -51,6 +52,7 @@ namespace SelviNix.Tests
 
             Assert.Equal(125.50m, result.AuthorizedAmount);
             Assert.Contains("PURCHASE\nEUR 125.50\nAPPROVED", Assert.Single(printed));
+            Assert.Contains("ECR printed for terminal", File.ReadAllText(Directory.GetFiles(applicationPath, "vim.log", SearchOption.AllDirectories).Single()));
         }
 
         [Fact]

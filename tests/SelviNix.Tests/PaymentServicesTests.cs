@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BBS.BAXI;
@@ -77,6 +78,18 @@ namespace SelviNix.Tests
                 var details = Assert.IsType<VippsErrorResponse>(Vipps.GetOrderDetails(payment));
                 Assert.Null(details.VippsErrors);
                 Assert.Equal("Vipps token missing", details.AzureError.ResponseInfo.ResponseMessage);
+            }
+        }
+
+        [Fact]
+        public void TablesVippsQrCodeIsDownloadedOrNotGivenWhenTheLinkFails()
+        {
+            using (var server = new TestServer((request, body) => request.Url.AbsolutePath == "/table1.png" ? (200, "PNG") : (404, "")))
+            {
+                Assert.True(new QrCodeModel().TryGetTableQrCodePath(server.Url + "table1.png", "table1.png", out string qrCodePath));
+                Assert.Equal("PNG", File.ReadAllText(qrCodePath));
+
+                Assert.False(new QrCodeModel().TryGetTableQrCodePath(server.Url + "gone.png", "gone.png", out qrCodePath));
             }
         }
 

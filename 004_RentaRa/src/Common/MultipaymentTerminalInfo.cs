@@ -217,6 +217,7 @@ namespace RentaRa.Common
 
         private decimal transactionAmount = 0;
         private bool isReconciliation = false;
+        private bool isLogoutRetried = false;
 
         public void StartReconciliation()
         {
@@ -398,6 +399,7 @@ namespace RentaRa.Common
                 if (result.TerminalId != SerialNumber) return;
 
                 AppLog.Info($"Terminal {SerialNumber}-{Index} Logout Success ");
+                isLogoutRetried = false;
                 if(Status != EnumTerminalStatus.Error) Status = EnumTerminalStatus.Ready;
             });
         }
@@ -409,7 +411,8 @@ namespace RentaRa.Common
                 if (result.TerminalId != SerialNumber) return;
 
                 AppLog.Info($"Terminal {SerialNumber}-{Index} Logout Failure error={result.AdditionalReason}");
-                Logout(result.EcrId);
+                isLogoutRetried = !isLogoutRetried;
+                if (isLogoutRetried) Logout(result.EcrId);
             });
         }
 

@@ -11,7 +11,14 @@ namespace RentaRa.Common
         /// </summary>
         public bool TryGetTableQrCodePath(string vippsLinkQr, string vippsQrName, out string qrCodePath)
         {
-            qrCodePath = DownloadVippsQrCodePicture(vippsLinkQr, vippsQrName);
+            try
+            {
+                qrCodePath = DownloadVippsQrCodePicture(vippsLinkQr, vippsQrName);
+            }
+            catch (WebException)
+            {
+                qrCodePath = string.Empty;
+            }
             return !string.IsNullOrWhiteSpace(qrCodePath);
         }
 

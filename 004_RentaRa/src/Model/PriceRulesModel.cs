@@ -502,7 +502,7 @@ namespace RentaRa.Model
                 discountStackTile = cheapestTile;
             }
             discountStackTile.IsStackOfPriceRulesDiscounts = true;
-            discountStackTile.SetQuantity(1, discountStackTile.ProductPriceInclVat, discountStackTile.ProductPriceExclVat, discountStackTile.UnitProductDiscount, discountStackTile.ProductComment);
+            discountStackTile.SetQuantity(discountStackTile.Quantity, discountStackTile.ProductPriceInclVat, discountStackTile.ProductPriceExclVat, discountStackTile.UnitProductDiscount, discountStackTile.ProductComment);
 
             UpdateDiscountedTile(priceRule, discountStackTile, tilesList, isTakeAway);
             tilesList.Remove(discountStackTile);

@@ -167,32 +167,32 @@ namespace RentaRa.ViewModel
                 }
                 else if (DisplayMode == EnumGeneric.CustomerDisplayMethod.ShowOrderDetailsOnSecondaryScreen)
                 {
-                    DisplayCartView(GetProductsList.ToList());
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";
+                    DisplayCartView(GetProductsList.ToList());
                 }
                 else if (DisplayMode == 3)
                 {
-                    DisplayPaymentView();
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";
+                    DisplayPaymentView();
                 }
                 else if (DisplayMode == 4)
                 {
-                    DisplayCartView(GetProductsList.ToList());
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";
+                    DisplayCartView(GetProductsList.ToList());
 
                 }
                 else if (DisplayMode == 5)
                 {
-                    DisplayPaymentView();
                     GridLogoVisibility = "Collapsed";
                     GridProductCartVisibility = "Collapsed";
                     GridPaymentVisibility = "Visible";
+                    DisplayPaymentView();
                     lockApp = true;
                     bgThread = new Thread(new ThreadStart(SetTheLock));
                     bgThread.Name = "SaveReportActionExecute";

@@ -121,12 +121,12 @@ namespace RentaRa.BoardManagement.Controls
                 if (children.Count > itemsInLine)
                 {
                     var itemsWidth = itemsInLine*childWidth;
-                    space = (boundsWidth - itemsWidth)/(itemsInLine - 1);
+                    space = itemsInLine > 1 ? (boundsWidth - itemsWidth)/(itemsInLine - 1) : 0;
                 }
                 else
                 {
                     var itemsWidth = itemsInLine*childWidth;
-                    space = (boundsWidth - itemsWidth)/(itemsInLine - 1);
+                    space = itemsInLine > 1 ? (boundsWidth - itemsWidth)/(itemsInLine - 1) : 0;
                 }
             }
 

@@ -326,6 +326,10 @@ namespace RentaRa.Common.Vim
                 // Let the terminal know we handled the print request
                 printReceiver.PrintSuccess();
             }
+            else
+            {
+                printReceiver.PrintFailure();
+            }
         }
 
         public void PrintFailure()

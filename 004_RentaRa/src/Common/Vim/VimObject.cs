@@ -215,6 +215,9 @@ namespace RentaRa.Common.Vim {
                 this.PrintRequest?.Invoke(this, requestData, plainText);
                 printReceiver.PrintSuccess();
             }
+            else {
+                printReceiver.PrintFailure();
+            }
         }
         #endregion
 

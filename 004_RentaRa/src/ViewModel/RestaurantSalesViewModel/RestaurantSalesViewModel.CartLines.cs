@@ -170,7 +170,7 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
             {
                 if ((tilesVm.CustomerGroupProductDiscount > 0) && (tilesVm.PriceRuleId != null && tilesVm.PriceRuleId > 0))
                 {
-                    updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat - tilesVm.CustomerGroupProductDiscount : tilesVm.ProductPriceInclVat - tilesVm.CustomerGroupProductDiscount - discount;
+                    updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat - tilesVm.CustomerGroupProductDiscount - discount : tilesVm.ProductPriceInclVat - tilesVm.CustomerGroupProductDiscount - discount;
                 }
                 else
                 {
@@ -202,11 +202,11 @@ namespace RentaRa.ViewModel.RestaurantSalesViewModel
                 {
                     if ((tilesVm.CustomerGroupProductDiscount > 0) && (tilesVm.PriceRuleId != null && tilesVm.PriceRuleId > 0))
                     {
-                        updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat - tilesVm.CustomerGroupProductDiscount : tilesVm.ProductPriceInclVat - tilesVm.CustomerGroupProductDiscount - tilesVm.UnitProductDiscount;
+                        updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat - tilesVm.CustomerGroupProductDiscount - tilesVm.UnitProductDiscount : tilesVm.ProductPriceInclVat - tilesVm.CustomerGroupProductDiscount - tilesVm.UnitProductDiscount;
                     }
                     else
                     {
-                        updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat : tilesVm.ProductPriceInclVat - tilesVm.UnitProductDiscount;
+                        updatedExcVat = SelectedBasketsViewModel.SelectedBasket.IsActiveTakeAwayMode && tilesVm.IsTakeAway ? tilesVm.ProductTakeAwayPriceInclVat - tilesVm.UnitProductDiscount : tilesVm.ProductPriceInclVat - tilesVm.UnitProductDiscount;
                     }
                     calcBillDiscount = Math.Round(updatedExcVat - (updatedExcVat - updatedExcVat / Convert.ToDecimal(tilesVm.BillProductVatRateMultiplier)), 2, MidpointRounding.AwayFromZero);
                 }
